@@ -1,0 +1,28 @@
+using System.Text;
+using System.Resources;
+using System.Reflection;
+
+namespace Zenledor.ASTDReports
+{
+	class ResourceLoaderStr
+	{
+        private static ResourceManager s_rm;
+        /// <summary>
+        /// Creates the manager on first use. A missing resource file gives "##ID##" instead of
+        /// throwing.
+        /// </summary>
+        public static string GetString(string IDS)
+        {
+            try
+            {
+                if (s_rm == null)
+                    s_rm = new ResourceManager("Zenledor.ASTDReports.Resources.Strings", Assembly.GetExecutingAssembly());
+                return s_rm.GetString(IDS);
+            }
+            catch (MissingManifestResourceException)
+            {
+                return "##" + IDS + "##";
+            }
+        }
+	}
+}
