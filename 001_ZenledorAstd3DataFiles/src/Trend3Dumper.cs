@@ -806,12 +806,12 @@ namespace Zenledor.Astd3DataFiles
       // BeginTime as a UTC FILETIME plus i × trendsStep. FILETIME and DateTime ticks are both 100
       // ns units, so a step of 10,000,000 puts rows one second apart. Every row is marked valid.
       List<long> in_time_data = new List<long> { trendFile.BeginTime.ToFileTimeUtc() };
-      List<sbyte> in_validity_data = new List<sbyte> { (sbyte)ValidityDataTypes.ValidValue };
+      List<sbyte> in_validity_data = new List<sbyte> { (sbyte)ValidityDataTypes.ValidityDataTypeGood };
 
       for (int i = 1; i < rowCount; ++i)
       {
         in_time_data.Add(in_time_data[i - 1] + trendsStep);
-        in_validity_data.Add((sbyte)ValidityDataTypes.ValidValue);
+        in_validity_data.Add((sbyte)ValidityDataTypes.ValidityDataTypeGood);
       }
 
       ParamTimeValueSelector paramTimeValueSelector =
@@ -822,7 +822,7 @@ namespace Zenledor.Astd3DataFiles
       {
         // When a BaseTime trend exists, rows whose base time is invalid are dropped entirely. This
         // relies on its validity array having at least rowCount entries.
-        if (index != -1 && timeTagsMap[baseTime].TimeValidities[currRow] == (sbyte)ValidityDataTypes.InvalidValue)
+        if (index != -1 && timeTagsMap[baseTime].TimeValidities[currRow] == (sbyte)ValidityDataTypes.ValidityDataTypeError)
           continue;
 
         // Columns follow the order in which trends were added to indexItemMap and to

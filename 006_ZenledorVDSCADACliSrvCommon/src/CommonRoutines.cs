@@ -25,8 +25,8 @@ namespace Zenledor.VD_SCADA_CliSrvCommon
             // two states. Any other value, including casts outside the enum, gives false.
             switch (validity)
             {
-                case ValidityDataTypes.Valid:
-                case ValidityDataTypes.Invalid:
+                case ValidityDataTypes.ValidityDataTypeGood:
+                case ValidityDataTypes.ValidityDataTypeError:
                     return true;
                 default:
                     return false;

@@ -91,7 +91,7 @@ namespace Zenledor.DPE_IO_Block
                     tempDataRegister.Data = new DataNodeDouble();
                     tempDataRegister.Data.Data = Double.NaN;
                     tempDataRegister.Data.State =
-                        ValidityDataTypes.Invalid;
+                        ValidityDataTypes.ValidityDataTypeError;
                     m_DataRegisters.Add(tempDataRegister.ID, tempDataRegister);
                 }
                 catch (Exception ex)

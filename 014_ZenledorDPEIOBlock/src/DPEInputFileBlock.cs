@@ -69,7 +69,7 @@ namespace Zenledor.DPE_IO_Block
                 {
                     dataRegister.Data.Data = values[node.Position];
                 }
-                dataRegister.Data.State = ValidityDataTypes.Valid;
+                dataRegister.Data.State = ValidityDataTypes.ValidityDataTypeGood;
                 dataRegister.Data.Time = DateTime.Now;
             }
 

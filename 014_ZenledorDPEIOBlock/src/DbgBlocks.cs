@@ -253,13 +253,13 @@ namespace Zenledor.DPE_IO_Block
                 foreach (SDANode node in SDATags)
                 {
                     DataRegister reg = Dpe.GetRegister(node.NodeID);
-                    ValidityDataTypes validity = ValidityDataTypes.DISABLED;
+                    ValidityDataTypes validity = ValidityDataTypes.ValidityDataTypeAbsent;
                     if(reg.Data != null)
                     {
                         validity = reg.Data.State;
                     }
                     // Disabled registers and registers without data are never written.
-                    if (validity != ValidityDataTypes.DISABLED)
+                    if (validity != ValidityDataTypes.ValidityDataTypeAbsent)
                     {
                         if (m_DiagnosesTags.Contains(node.SDATagID))
                         {
@@ -469,7 +469,7 @@ namespace Zenledor.DPE_IO_Block
 			{
 				DataRegister reg = Dpe.GetRegister(node.NodeID);
 
-				ValidityDataTypes validity = ValidityDataTypes.DISABLED;
+				ValidityDataTypes validity = ValidityDataTypes.ValidityDataTypeAbsent;
 				if (reg.Data != null)
 				{
 					validity = reg.Data.State;
@@ -477,12 +477,12 @@ namespace Zenledor.DPE_IO_Block
 
 				// Only the register set through StationaryModeRegNum is handled here; it stays -1
 				// until set.
-				if (validity != ValidityDataTypes.DISABLED && reg.Data != null && node.NodeID == m_StationaryModeRegNum)
+				if (validity != ValidityDataTypes.ValidityDataTypeAbsent && reg.Data != null && node.NodeID == m_StationaryModeRegNum)
 				{
 					// The cast unboxes, so reg.Data.Data must hold a boxed uint here; any other
 					// boxed type throws InvalidCastException. Only a VALID value of exactly 1
 					// counts as stationary.
-					bool stationaryModeNewValue = (reg.Data.State == ValidityDataTypes.VALID && (uint)reg.Data.Data == 1);
+					bool stationaryModeNewValue = (reg.Data.State == ValidityDataTypes.ValidityDataTypeGood && (uint)reg.Data.Data == 1);
 					CheckStationaryMode(stationaryModeNewValue);
 					break;
 				}
@@ -492,13 +492,13 @@ namespace Zenledor.DPE_IO_Block
 			{
 				DataRegister reg = Dpe.GetRegister(node.NodeID);
 				
-				ValidityDataTypes validity = ValidityDataTypes.DISABLED;
+				ValidityDataTypes validity = ValidityDataTypes.ValidityDataTypeAbsent;
 				if (reg.Data != null)
 				{
 					validity = reg.Data.State;
 				}
 
-				if (validity != ValidityDataTypes.DISABLED && reg.Data != null &&
+				if (validity != ValidityDataTypes.ValidityDataTypeAbsent && reg.Data != null &&
 					node.NodeID != m_StationaryModeRegNum)
 				{
 					if (m_RegimeParamTags.Contains(node.SDATagID))

@@ -13,7 +13,7 @@ namespace Zenledor.DPE_Common
 		public virtual double Data { get { return 0; } set { } }
 		private long ts;
 		public long TS { get { return ts; } set { ts = value; } }
-		private ValidityDataTypes state = ValidityDataTypes.Unassigned;
+		private ValidityDataTypes state = ValidityDataTypes.ValidityDataTypeUndefined;
 		public ValidityDataTypes State { get { return state; } set { state = value; } }
 
 		private int reg_id = 0;

@@ -71,8 +71,8 @@ namespace MeasurementsAnalizers
             {
                 switch (d.Validity)
                 {
-                    case ValidityDataTypes.Good:
-                    case ValidityDataTypes.Late:
+                    case ValidityDataTypes.ValidityDataTypeGood:
+                    case ValidityDataTypes.ValidityDataTypeOutdated:
                         {
                             if (!float.IsInfinity(d.Value) && !float.IsNaN(d.Value))
                             {

@@ -1429,7 +1429,7 @@ namespace Zenledor.VD_SCADA_VCSLib
 									byte channelDirection = 0;
 									byte harmonicNum = 0;
 
-									TagConverter.SplitVibroParameterTag(tag, out pointNumber, out type, out channelDirection, out harmonicNum); 
+									TagConverter.SplitVibroParameterTag(tag, ref pointNumber, ref type, ref channelDirection, ref harmonicNum); 
 
 									IList<Sdko2MachineElementDO> machineElements = m_SystemController.GetMachineElements(m_ShopId, m_MachineId);
 									foreach (Sdko2MachineElementDO machineElement in machineElements)
@@ -1471,7 +1471,7 @@ namespace Zenledor.VD_SCADA_VCSLib
 									UInt16 pointNumber = 0;
 									ParameterTagIDs type = ParameterTagIDs.ErrorType;
 
-									TagConverter.SplitTachoParameterTag(tag, out pointNumber, out type); 
+									TagConverter.SplitTachoParameterTag(tag, ref pointNumber, ref type); 
                             
 									IList<Sdko2TachoPointDO> pointsTacho = m_SystemController.GetMachineTachoPoints(m_ShopId, m_MachineId);
 									foreach (Sdko2TachoPointDO pointTacho in pointsTacho)
@@ -1496,7 +1496,7 @@ namespace Zenledor.VD_SCADA_VCSLib
 									UInt16 pointNumber = 0;
 									ParameterTagIDs type = ParameterTagIDs.ErrorType;
 
-									TagConverter.SplitRegimeParameterTag(tag, out pointNumber, out type); 
+									TagConverter.SplitRegimeParameterTag(tag, ref pointNumber, ref type); 
                             
 									IList<Sdko2RegimePointDO> pointsRegime = m_SystemController.GetMachineRegimePoints(m_ShopId, m_MachineId);
 									foreach (Sdko2RegimePointDO pointRegime in pointsRegime)
