@@ -9,7 +9,7 @@ namespace Zenledor.VD_SCADA_CliSrvCommon
     /// Root storage bound to one XML file. Sub-storages become nested elements, and property sets
     /// become elements holding their text.
     /// </summary>
-    public sealed class PropertySetXmlStorage : PropertySetStorage, IPropertySetPermanentStorage
+    public class PropertySetXmlStorage : PropertySetStorage, IPropertySetPermanentStorage
     {
         /// <summary>
         /// Initializes a new instance of the <see cref="PropertySetXmlStorage"/> class.
@@ -51,7 +51,7 @@ namespace Zenledor.VD_SCADA_CliSrvCommon
                     reader.XmlResolver = null;
                     reader.WhitespaceHandling = WhitespaceHandling.None;
                     while (reader.Read())
-                        if (reader.NodeType == XmlNodeType.Element && reader.Name == m_DocumentElementName && reader.Read())
+                        if (reader.NodeType == XmlNodeType.Element && reader.Depth == 1)
                             ReadSubStorage(this, reader);
                 }
             }
