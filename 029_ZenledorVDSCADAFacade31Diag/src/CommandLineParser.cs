@@ -533,23 +533,23 @@ namespace Zenledor.VD_SCADA_Facade_3_1_Diag {
             // Anything other than these five tokens, including a missing value, throws.
             switch (arg.ToUpper()) {
                 case "VERT":
-                    m_TestParameters.Direction = DirectionTypes.Vertical;
+                    m_TestParameters.Direction = DirectionTypes.DirectionVert;
                     break;
 
                 case "HOR":
-                    m_TestParameters.Direction = DirectionTypes.Horizontal;
+                    m_TestParameters.Direction = DirectionTypes.DirectionHor;
                     break;
 
                 case "AXIAL":
-                    m_TestParameters.Direction = DirectionTypes.Axial;
+                    m_TestParameters.Direction = DirectionTypes.DirectionAxial;
                     break;
 
                 case "X":
-                    m_TestParameters.Direction = DirectionTypes.X;
+                    m_TestParameters.Direction = DirectionTypes.DirectionRadX;
                     break;
 
                 case "Y":
-                    m_TestParameters.Direction = DirectionTypes.Y;
+                    m_TestParameters.Direction = DirectionTypes.DirectionRadY;
                     break;
 
                 default:

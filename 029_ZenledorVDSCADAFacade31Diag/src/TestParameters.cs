@@ -48,7 +48,7 @@ namespace Zenledor.VD_SCADA_Facade_3_1_Diag
         {
             set
             {
-                if (m_TestType != TestType.NONE)
+                if (m_TestType != TestType.Unknown)
                     throw new ArgumentException("Параметр TestType уже инициализирован");
 
                 m_TestType = value;
@@ -255,7 +255,7 @@ namespace Zenledor.VD_SCADA_Facade_3_1_Diag
         {
             set
             {
-                if (m_Direction != DirectionTypes.NONE)
+                if (m_Direction != DirectionTypes.DirectionNone)
                     throw new ArgumentException("Параметр Direction уже инициализирован");
 
                 m_Direction = value;
@@ -495,7 +495,7 @@ namespace Zenledor.VD_SCADA_Facade_3_1_Diag
         private TimeSpan m_LongPrognosis = TimeSpan.MaxValue;
         private TimeSpan m_ShortPrognosis = TimeSpan.MaxValue;
         
-        private DirectionTypes m_Direction = DirectionTypes.NONE;
+        private DirectionTypes m_Direction = DirectionTypes.DirectionNone;
             
         private ulong m_MessageID = ulong.MaxValue;
 
