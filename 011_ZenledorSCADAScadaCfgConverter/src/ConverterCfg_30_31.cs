@@ -325,7 +325,7 @@ namespace Zenledor.SCADA.ScadaCfgConverter
 		}
 		void ReadShopView(XmlNode viewsNode)
 		{
-			SHOP_VIEW shopView = m_Cfg30.views.shop_view;
+			CfgStructs30.SHOP_VIEW shopView = m_Cfg30.views.shop_view;
 
 			XmlNode shopViewNode = viewsNode.SelectNodes("shop_view").Item(0);
 			XmlNodeList machine_view_array_list = shopViewNode.SelectNodes("machine_view_array");
