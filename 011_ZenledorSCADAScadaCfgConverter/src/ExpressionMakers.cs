@@ -179,7 +179,7 @@ namespace Zenledor.SCADA.ScadaCfgConverter
             {
                 bool firstTag = true;
                 StringBuilder sb = new StringBuilder();
-                foreach (ChannelExpressionMaker ce in m_ChannelExpressionMakers.Values)
+                foreach (ChannelExpressionMaker ce in m_ChannelExpressionMakers.Values.Where(c => !c.IsEmpty()))
                 {
                     if (firstTag)
                     {
