@@ -70,10 +70,10 @@ namespace Zenledor.Astd3DataFiles
 			CleanVariables();
 			switch( type )
 			{
-				case Astd3DataFileTypes.Trend3:
+				case Astd3DataFileTypes.Astd3DataFileTypeTrend64:
 					m_DataType=CheckFileTypeBase.Trend3;
 					break;
-				case Astd3DataFileTypes.BlackBox3:
+				case Astd3DataFileTypes.Astd3DataFileTypeBlackBox64:
 					m_DataType=CheckFileTypeBase.BlackBox3;
 					break;
 				default:
@@ -219,17 +219,17 @@ namespace Zenledor.Astd3DataFiles
 			paramTag=new ParamTag3();
 			switch( bandType )
 			{
-				case BandTypes.basNone:
+				case BandTypes.BandTypeUndefined:
 					m_CurrentTrendDescriptor=new TrendDescriptor3( valuesCount, trendType, TrendDataType );
 					break;	
-				case BandTypes.basLow:
+				case BandTypes.BandTypeAbsolute:
 					m_CurrentTrendDescriptor=new BandDescriptor3( valuesCount, trendType, TrendDataType);
 					break;
-				case BandTypes.basHigh:
-				case BandTypes.basHighAlarm:
+				case BandTypes.BandTypeRelative:
+				case BandTypes.BandTypeRelativePercent:
 					m_CurrentTrendDescriptor=new RelBandDescriptor3( valuesCount, trendType, TrendDataType, bandType );
 					break;
-				case BandTypes.basRemainder:
+				case BandTypes.BandTypeRemainder:
 					m_CurrentTrendDescriptor=new RemaiderBandDescriptor3( valuesCount, trendType, TrendDataType );
 					break;
 				default :
@@ -252,7 +252,7 @@ namespace Zenledor.Astd3DataFiles
 				ParamTag3 pd=(ParamTag3)m_ParamTags[trendIndex];
 				m_File.CurrentDataPosition=(UInt32)pd.ParamDescriptorOffset;
 				m_File.ReadData( (UInt32)(pd.DataOffset-pd.ParamDescriptorOffset),out descrData );
-				Astd3MemoryStream descrStream=new Astd3MemoryStream( descrData, m_File .SystemID.CodePage );
+				Astd3MemoryStream descrStream=new Astd3MemoryStream( descrData, CodePage );
 				m_CurrentTrendDescriptor=TrendDescriptor3.ReadFromStream( descrStream, pd );
 				m_CurrentTrendDescriptor.SetModifyFags( m_CanModify );
 				m_CurrentTrendDescriptorIndex=trendIndex;
@@ -276,7 +276,7 @@ namespace Zenledor.Astd3DataFiles
 						UInt32 dataSize=BitConverter.ToUInt32( buf, 0 );
 				
 						m_File.ReadData( dataSize , out buf );
-						Astd3MemoryStream dataStream=new Astd3MemoryStream( buf, m_File.SystemID.CodePage );
+						Astd3MemoryStream dataStream=new Astd3MemoryStream( buf, CodePage );
 						m_CurrentTrendData=new TrendData3( m_File, pd, trendDescriptor3 );
 						m_CurrentTrendData.ReadFromStream( dataStream );
 						m_CurrentTrendData.SetModifyFags( m_CanModify );
@@ -378,7 +378,7 @@ namespace Zenledor.Astd3DataFiles
 						break;
 					case E_ASTD3_FILE_OPEN_MODE.omRead :
 						Astd3DataFileTypes type=CheckFileTypeBase.GetFileType( m_File.Header.DataType );
-						if( !( type==Astd3DataFileTypes.Trend3 || type== Astd3DataFileTypes.BlackBox3 ) )
+						if( !( type==Astd3DataFileTypes.Astd3DataFileTypeTrend64 || type== Astd3DataFileTypes.Astd3DataFileTypeBlackBox64 ) )
 							throw new Astd3DataFileException( ResourceLoaderStr.GetString( "InvalidFormat" ) );
 
 						Astd3MemoryStream metaMemoryStram=new Astd3MemoryStream( m_File.MetaData, CodePage );
@@ -387,7 +387,7 @@ namespace Zenledor.Astd3DataFiles
 						break;
 					case E_ASTD3_FILE_OPEN_MODE.omReadQuickly:
 						type=CheckFileTypeBase.GetFileType( m_File.Header.DataType );
-						if( !( type==Astd3DataFileTypes.Trend3 || type== Astd3DataFileTypes.BlackBox3 ) )
+						if( !( type==Astd3DataFileTypes.Astd3DataFileTypeTrend64 || type== Astd3DataFileTypes.Astd3DataFileTypeBlackBox64 ) )
 							throw new Astd3DataFileException( ResourceLoaderStr.GetString( "InvalidFormat" ) );
 		
 						metaMemoryStram=new Astd3MemoryStream( m_File.MetaData, CodePage );

@@ -36,7 +36,7 @@ namespace Zenledor.Astd3DataFiles
 
     public override BandTypes BandType
     {
-      get { return BandTypes.BandType_Absolute; }
+      get { return BandTypes.BandTypeAbsolute; }
     }
 
     /// <summary>

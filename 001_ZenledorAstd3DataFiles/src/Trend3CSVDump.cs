@@ -112,26 +112,26 @@ namespace Zenledor.Astd3DataFiles
       string value = "0;";
       switch (trendDescriptor.TrendDataType)
       {
-        case DataTypes.DataType_Float:
-          float[] floatValues = trendData.GetFloatValues();
-          if (index < floatValues.Length) value = floatValues[index] + ";";
+        case DataTypes.DataTypeFloat:
+          float[] singleValues = trendData.GetFloatValues();
+          if (index < singleValues.Length) value = singleValues[index] + ";";
           m_Row += value;
           break;
 
-        case DataTypes.DataType_Int32:
-        case DataTypes.DataType_BCDint32:
+        case DataTypes.DataTypeInteger:
+        case DataTypes.DataTypeBoolean:
           int[] int32Values = trendData.GetInt32Values();
           if (index < int32Values.Length) value = int32Values[index] + ";";
           m_Row += value;
           break;
 
-        case DataTypes.DataType_BCDuint32:
+        case DataTypes.DataTypeUnsignedInteger:
           uint[] uint32Values = trendData.GetUInt32Values();
           if (index < uint32Values.Length) value = uint32Values[index] + ";";
           m_Row += value;
           break;
 
-        case DataTypes.DataType_Int16:
+        case DataTypes.DataTypeInteger16:
           // Int16 channels that have float boundaries are exported from the float values, not the
           // raw integers.
           if (trendDescriptor.FloatBoundaries == null)
@@ -148,20 +148,20 @@ namespace Zenledor.Astd3DataFiles
           }
           break;
 
-        case DataTypes.DataType_ByteArray:
+        case DataTypes.DataTypeByte:
           byte[] byteValues = trendData.GetByteValues();
           if (index < byteValues.Length) value = byteValues[index] + ";";
           m_Row += value;
           break;
 
 
-        case DataTypes.DataType_SByteArray:
+        case DataTypes.DataTypeSByte:
           sbyte[] sbyteValues = trendData.GetSByteValues();
           if (index < sbyteValues.Length) value = sbyteValues[index] + ";";
           m_Row += value;
           break;
 
-        case DataTypes.DataType_UInt16:
+        case DataTypes.DataTypeUnsignedInteger16:
           if (trendDescriptor.FloatBoundaries == null)
           {
             UInt16[] uint16Values = trendData.GetUInt16Values();
@@ -176,7 +176,7 @@ namespace Zenledor.Astd3DataFiles
           }
           break;
 
-        case DataTypes.DataType_FileTime:
+        case DataTypes.DataTypeFileTime:
           long[] times = trendData.GetDateTimeValues();
           // FILETIME is converted to local time and written as an OLE date, like the row time.
           if (index < times.Length) value = DateTime.FromFileTime(times[index]).ToOADate() + ";";

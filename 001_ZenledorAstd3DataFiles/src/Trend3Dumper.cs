@@ -355,7 +355,7 @@ namespace Zenledor.Astd3DataFiles
         // Data types without a case here produce no value lines, only the separator below.
         switch (trendDescriptor.TrendDataType)
         {
-          case DataTypes.Byte:
+          case DataTypes.DataTypeByte:
             byte[] byteValues = trendData3.GetByteValues();
 
             for (int sub_index = 0; sub_index < Math.Ceiling(timeStep / 2f); sub_index++)
@@ -400,7 +400,7 @@ namespace Zenledor.Astd3DataFiles
             }
 
             break;
-          case DataTypes.SByte:
+          case DataTypes.DataTypeSByte:
             sbyte[] sbyteValues = trendData3.GetSByteValues();
 
             for (int sub_index = 0; sub_index < Math.Ceiling(timeStep / 2f); sub_index++)
@@ -430,7 +430,7 @@ namespace Zenledor.Astd3DataFiles
             }
 
             break;
-          case DataTypes.Float:
+          case DataTypes.DataTypeFloat:
             float[] floatValues = trendData3.GetFloatValues();
 
             for (int sub_index = 0; sub_index < Math.Ceiling(timeStep / 2f); sub_index++)
@@ -460,7 +460,7 @@ namespace Zenledor.Astd3DataFiles
             }
 
             break;
-          case DataTypes.Int16:
+          case DataTypes.DataTypeInteger16:
             short[] shortValues = null;
             float[] fShortValues = null;
             // Int16 trends that carry float boundaries are read through GetFloatValues. Only
@@ -507,9 +507,9 @@ namespace Zenledor.Astd3DataFiles
                 sb.AppendLine(strForPrint.Trim());
             }
             break;
-          case DataTypes.Int32:
+          case DataTypes.DataTypeInteger:
           // TimeSpan values share the Int32 representation and are printed as plain integers.
-          case DataTypes.TimeSpan:
+          case DataTypes.DataTypeBoolean:
             int[] intValues = trendData3.GetInt32Values();
 
             for (int sub_index = 0; sub_index < Math.Ceiling(timeStep / 2f); sub_index++)
@@ -539,7 +539,7 @@ namespace Zenledor.Astd3DataFiles
             }
 
             break;
-          case DataTypes.UInt32:
+          case DataTypes.DataTypeUnsignedInteger:
             uint[] uIntValues = trendData3.GetUInt32Values();
 
             for (int sub_index = 0; sub_index < Math.Ceiling(timeStep / 2f); sub_index++)
@@ -569,7 +569,7 @@ namespace Zenledor.Astd3DataFiles
             }
 
             break;
-          case DataTypes.UInt16:
+          case DataTypes.DataTypeUnsignedInteger16:
             ushort[] ushortValues = trendData3.GetUInt16Values();
 
             for (int sub_index = 0; sub_index < Math.Ceiling(timeStep / 2f); sub_index++)
@@ -599,7 +599,7 @@ namespace Zenledor.Astd3DataFiles
             }
 
             break;
-          case DataTypes.DateTime:
+          case DataTypes.DataTypeFileTime:
             long[] dateValues = trendData3.GetDateTimeValues();
             // Debug.WriteLine is compiled only into DEBUG builds, so this loop writes nothing to
             // the dump.

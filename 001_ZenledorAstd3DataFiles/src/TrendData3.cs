@@ -46,8 +46,8 @@ namespace Zenledor.Astd3DataFiles
             m_States = new sbyte[m_MaxValuesCount];
             for (int i = 0; i < m_MaxValuesCount; i++)
             {
-                m_Validities[i] = (sbyte)Validity.OK;
-                m_States[i] = (sbyte)State.Normal;
+                m_Validities[i] = (sbyte)ValidityDataTypes.ValidityDataTypeGood;
+                m_States[i] = (sbyte)EventStatusTypes.EventStatusTypePassive;
             }
         }
 
@@ -78,7 +78,7 @@ namespace Zenledor.Astd3DataFiles
         public void SetValues(float[] values)
         {
             CheckModify();
-            CheckSetCompatibility(DataTypes.DataTypeSingle);
+            CheckSetCompatibility(DataTypes.DataTypeFloat);
             CheckSize(values.Length);
             Buffer.BlockCopy(values, 0, m_SingleValues, 0, 4*values.Length);
             m_TrendDescriptor.WriteValuesCount = values.Length;
@@ -87,7 +87,7 @@ namespace Zenledor.Astd3DataFiles
         public void SetValues(short[] values)
         {
             CheckModify();
-            CheckSetCompatibility(DataTypes.DataTypeInt16);
+            CheckSetCompatibility(DataTypes.DataTypeInteger16);
             CheckSize(values.Length);
             Buffer.BlockCopy(values, 0, m_Int16Values, 0, 2 * values.Length);
             m_TrendDescriptor.WriteValuesCount = values.Length;
@@ -96,7 +96,7 @@ namespace Zenledor.Astd3DataFiles
         public void SetValues(ushort[] values)
         {
             CheckModify();
-            CheckSetCompatibility(DataTypes.DataTypeUInt16);
+            CheckSetCompatibility(DataTypes.DataTypeUnsignedInteger16);
             CheckSize(values.Length);
             Buffer.BlockCopy(values, 0, m_UInt16Values, 0, 2 * values.Length);
             m_TrendDescriptor.WriteValuesCount = values.Length;
@@ -105,7 +105,7 @@ namespace Zenledor.Astd3DataFiles
         public void SetValues(int[] values)
         {
             CheckModify();
-            CheckSetCompatibility(DataTypes.DataTypeInt32);
+            CheckSetCompatibility(DataTypes.DataTypeInteger);
             CheckSize(values.Length);
             Buffer.BlockCopy(values, 0, m_Int32Values, 0, 4 * values.Length);
             m_TrendDescriptor.WriteValuesCount = values.Length;
@@ -114,7 +114,7 @@ namespace Zenledor.Astd3DataFiles
         public void SetValues(uint[] values)
         {
             CheckModify();
-            CheckSetCompatibility(DataTypes.DataTypeUInt32);
+            CheckSetCompatibility(DataTypes.DataTypeUnsignedInteger);
             CheckSize(values.Length);
             Buffer.BlockCopy(values, 0, m_UInt32Values, 0, 4 * values.Length);
             m_TrendDescriptor.WriteValuesCount = values.Length;
@@ -141,7 +141,7 @@ namespace Zenledor.Astd3DataFiles
         public void SetValues(long[] values)
         {
             CheckModify();
-            CheckSetCompatibility(DataTypes.DataTypeDateAndTime);
+            CheckSetCompatibility(DataTypes.DataTypeFileTime);
             CheckSize(values.Length);
             Buffer.BlockCopy(values, 0, m_DateTimeValues, 0, 8 * values.Length);
             m_TrendDescriptor.WriteValuesCount = values.Length;
@@ -169,8 +169,8 @@ namespace Zenledor.Astd3DataFiles
         {
             Debug.WriteLine("TrendData3::InsertValues. Values count = " + values.Length);
             var singlePresentationType =
-                m_TrendDescriptor.TrendDataType == DataTypes.DataTypeSingle
-                || m_TrendDescriptor.TrendDataType == DataTypes.DataTypeUInt16;
+                m_TrendDescriptor.TrendDataType == DataTypes.DataTypeFloat
+                || m_TrendDescriptor.TrendDataType == DataTypes.DataTypeUnsignedInteger16;
 
             if (!singlePresentationType)
             {
@@ -200,7 +200,7 @@ namespace Zenledor.Astd3DataFiles
 
             m_SingleValues = values;
             
-            if (m_TrendDescriptor.TrendDataType == DataTypes.DataTypeUInt16)
+            if (m_TrendDescriptor.TrendDataType == DataTypes.DataTypeUnsignedInteger16)
             {
                 m_UInt16Values = ConvertSingleToUInt16Values();
             }
@@ -280,7 +280,7 @@ namespace Zenledor.Astd3DataFiles
 
             switch (m_TrendDescriptor.TrendDataType)
             {
-                case DataTypes.DataTypeInt32:
+                case DataTypes.DataTypeInteger:
                     {
                         m_Int32Values = values;
                         byte nextByte = memStream.ReadByte();
@@ -656,8 +656,8 @@ namespace Zenledor.Astd3DataFiles
                     m_SingleValues = null;
                     m_DateTimeValues = null;
                     break;
-                case DataTypes.DataTypeInt16:
-                    if (m_TrendDescriptor.TrendDataType != DataTypes.DataTypeInt16)
+                case DataTypes.DataTypeInteger16:
+                    if (m_TrendDescriptor.TrendDataType != DataTypes.DataTypeInteger16)
                     {
                         var errorMessage = string.Format("Incompatibility value types. SetValue Type = {0}, Trend Value Type = {1}", setValueType, m_TrendDescriptor.TrendDataType);
                         throw new Astd3DataFileException(errorMessage);
@@ -671,9 +671,9 @@ namespace Zenledor.Astd3DataFiles
                     m_SingleValues = null;
                     m_DateTimeValues = null;
                     break;
-                case DataTypes.DataTypeSingle:
-                    if ((m_TrendDescriptor.TrendDataType != DataTypes.DataTypeSingle)
-                        && (m_TrendDescriptor.TrendDataType != DataTypes.DataTypeUInt16))
+                case DataTypes.DataTypeFloat:
+                    if ((m_TrendDescriptor.TrendDataType != DataTypes.DataTypeFloat)
+                        && (m_TrendDescriptor.TrendDataType != DataTypes.DataTypeUnsignedInteger16))
                     {
                         var errorMessage = string.Format("Incompatibility value types. SetValue Type = {0}, Trend Value Type = {1}", setValueType, m_TrendDescriptor.TrendDataType);
                         throw new Astd3DataFileException(errorMessage);
@@ -687,8 +687,8 @@ namespace Zenledor.Astd3DataFiles
                     m_SingleValues = new float[m_MaxValuesCount];
                     m_DateTimeValues = null;
                     break;
-                case DataTypes.DataTypeInt32:
-                    if ((m_TrendDescriptor.TrendDataType != DataTypes.DataTypeInt32)
+                case DataTypes.DataTypeInteger:
+                    if ((m_TrendDescriptor.TrendDataType != DataTypes.DataTypeInteger)
                         && (m_TrendDescriptor.TrendDataType != DataTypes.DataTypeBoolean))
                     {
                         var errorMessage = string.Format("Incompatibility value types. SetValue Type = {0}, Trend Value Type = {1}", setValueType, m_TrendDescriptor.TrendDataType);
@@ -703,8 +703,8 @@ namespace Zenledor.Astd3DataFiles
                     m_SingleValues = null;
                     m_DateTimeValues = null;
                     break;
-                case DataTypes.DataTypeUInt32:
-                    if ((m_TrendDescriptor.TrendDataType != DataTypes.DataTypeUInt32)
+                case DataTypes.DataTypeUnsignedInteger:
+                    if ((m_TrendDescriptor.TrendDataType != DataTypes.DataTypeUnsignedInteger)
                         && (m_TrendDescriptor.TrendDataType != DataTypes.DataTypeBoolean))
                     {
                         var errorMessage = string.Format("Incompatibility value types. SetValue Type = {0}, Trend Value Type = {1}", setValueType, m_TrendDescriptor.TrendDataType);
@@ -719,9 +719,9 @@ namespace Zenledor.Astd3DataFiles
                     m_SingleValues = null;
                     m_DateTimeValues = null;
                     break;
-                case DataTypes.DataTypeUInt16:
-                    if ((m_TrendDescriptor.TrendDataType != DataTypes.DataTypeUInt16)
-                        && (m_TrendDescriptor.TrendDataType != DataTypes.DataTypeSingle))
+                case DataTypes.DataTypeUnsignedInteger16:
+                    if ((m_TrendDescriptor.TrendDataType != DataTypes.DataTypeUnsignedInteger16)
+                        && (m_TrendDescriptor.TrendDataType != DataTypes.DataTypeFloat))
                     {
                         var errorMessage = string.Format("Incompatibility value types. SetValue Type = {0}, Trend Value Type = {1}", setValueType, m_TrendDescriptor.TrendDataType);
                         throw new Astd3DataFileException(errorMessage);
@@ -735,8 +735,8 @@ namespace Zenledor.Astd3DataFiles
                     m_SingleValues = null;
                     m_DateTimeValues = null;
                     break;
-                case DataTypes.DataTypeDateAndTime:
-                    if (m_TrendDescriptor.TrendDataType != DataTypes.DataTypeDateAndTime)
+                case DataTypes.DataTypeFileTime:
+                    if (m_TrendDescriptor.TrendDataType != DataTypes.DataTypeFileTime)
                     {
                         var errorMessage = string.Format("Incompatibility value types. SetValue Type = {0}, Trend Value Type = {1}", setValueType, m_TrendDescriptor.TrendDataType);
                         throw new Astd3DataFileException(errorMessage);
@@ -777,23 +777,23 @@ namespace Zenledor.Astd3DataFiles
                 case DataTypes.DataTypeSByte:
                     m_SByteValues = new sbyte[0];
                     break;
-                case DataTypes.DataTypeInt16:
+                case DataTypes.DataTypeInteger16:
                     m_Int16Values = new short[0];
                     break;
-                case DataTypes.DataTypeSingle:
+                case DataTypes.DataTypeFloat:
                     m_SingleValues = new float[0];
                     break;
-                case DataTypes.DataTypeInt32:
+                case DataTypes.DataTypeInteger:
                 case DataTypes.DataTypeBoolean:
                     m_Int32Values = new int[0];
                     break;
-                case DataTypes.DataTypeUInt32:
+                case DataTypes.DataTypeUnsignedInteger:
                     m_UInt32Values = new uint[0];
                     break;
-                case DataTypes.DataTypeUInt16:
+                case DataTypes.DataTypeUnsignedInteger16:
                     m_UInt16Values = new ushort[0];
                     break;
-                case DataTypes.DataTypeDateAndTime:
+                case DataTypes.DataTypeFileTime:
                     m_DateTimeValues = new long[0];
                     break;
                 default:
@@ -878,15 +878,15 @@ namespace Zenledor.Astd3DataFiles
                 case DataTypes.DataTypeByte:
                 case DataTypes.DataTypeSByte:
                     return index;
-                case DataTypes.DataTypeInt16:
-                case DataTypes.DataTypeUInt16:
+                case DataTypes.DataTypeInteger16:
+                case DataTypes.DataTypeUnsignedInteger16:
                     return (uint)index * 2;
-                case DataTypes.DataTypeSingle:
+                case DataTypes.DataTypeFloat:
                     return (uint)index * 4;
-                case DataTypes.DataTypeInt32:
-                case DataTypes.DataTypeUInt32:
+                case DataTypes.DataTypeInteger:
+                case DataTypes.DataTypeUnsignedInteger:
                     return (uint)index * 4;
-                case DataTypes.DataTypeDateAndTime:
+                case DataTypes.DataTypeFileTime:
                     return (uint)index * 8;
                 default:
                     throw new NotSupportedException("Unknown trend value type");
@@ -965,7 +965,7 @@ namespace Zenledor.Astd3DataFiles
                     buf = new byte[GetBufferSize(m_SByteValues.Length)];
                     Buffer.BlockCopy(m_SByteValues, 0, buf, 0, m_SByteValues.Length);
                     break;
-                case DataTypes.DataTypeInt16:
+                case DataTypes.DataTypeInteger16:
                     if (m_Int16Values == null)
                     {
                         return new byte[GetBufferSize(m_MaxValuesCount)];
@@ -973,7 +973,7 @@ namespace Zenledor.Astd3DataFiles
                     buf = new byte[GetBufferSize(m_Int16Values.Length)];
                     Buffer.BlockCopy(m_Int16Values, 0, buf, 0, 2 * m_Int16Values.Length);
                     break;
-                case DataTypes.DataTypeUInt16:
+                case DataTypes.DataTypeUnsignedInteger16:
                     if (m_UInt16Values == null)
                     {
                         return new byte[GetBufferSize(m_MaxValuesCount)];
@@ -981,7 +981,7 @@ namespace Zenledor.Astd3DataFiles
                     buf = new byte[GetBufferSize(m_UInt16Values.Length)];
                     Buffer.BlockCopy(m_UInt16Values, 0, buf, 0, 2 * m_UInt16Values.Length);
                     break;
-                case DataTypes.DataTypeInt32:
+                case DataTypes.DataTypeInteger:
                     if (m_Int32Values == null)
                     {
                         return new byte[GetBufferSize(m_MaxValuesCount)];
@@ -989,7 +989,7 @@ namespace Zenledor.Astd3DataFiles
                     buf = new byte[GetBufferSize(m_Int32Values.Length)];
                     Buffer.BlockCopy(m_Int32Values, 0, buf, 0, 4 * m_Int32Values.Length);
                     break;
-                case DataTypes.DataTypeUInt32:
+                case DataTypes.DataTypeUnsignedInteger:
                     if (m_UInt32Values == null)
                     {
                         return new byte[GetBufferSize(m_MaxValuesCount)];
@@ -997,7 +997,7 @@ namespace Zenledor.Astd3DataFiles
                     buf = new byte[GetBufferSize(m_UInt32Values.Length)];
                     Buffer.BlockCopy(m_UInt32Values, 0, buf, 0, 4 * m_UInt32Values.Length);
                     break;
-                case DataTypes.DataTypeSingle:
+                case DataTypes.DataTypeFloat:
                     if ((m_UInt16Values == null) && (m_SingleValues == null))
                     {
                         return new byte[GetBufferSize(m_MaxValuesCount)];
@@ -1013,7 +1013,7 @@ namespace Zenledor.Astd3DataFiles
                     buf = new byte[4 * m_SingleValues.Length];
                     Buffer.BlockCopy(m_SingleValues, 0, buf, 0, 4 * m_SingleValues.Length);
                     break;
-                case DataTypes.DataTypeDateAndTime:
+                case DataTypes.DataTypeFileTime:
                     if (m_DateTimeValues == null)
                     {
                         return new byte[GetBufferSize(m_MaxValuesCount)];
@@ -1036,15 +1036,15 @@ namespace Zenledor.Astd3DataFiles
                     case DataTypes.DataTypeByte:
                     case DataTypes.DataTypeSByte:
                     return valuesCount;
-                    case DataTypes.DataTypeSingle:
+                    case DataTypes.DataTypeFloat:
                     return valuesCount * 4;
-                    case DataTypes.DataTypeInt16:
-                    case DataTypes.DataTypeUInt16:
+                    case DataTypes.DataTypeInteger16:
+                    case DataTypes.DataTypeUnsignedInteger16:
                     return valuesCount * 2;
-                    case DataTypes.DataTypeInt32:
-                    case DataTypes.DataTypeUInt32:
+                    case DataTypes.DataTypeInteger:
+                    case DataTypes.DataTypeUnsignedInteger:
                     return valuesCount * 4;
-                    case DataTypes.DataTypeDateAndTime:
+                    case DataTypes.DataTypeFileTime:
                     return valuesCount * 8;
                     default:
                     throw new NotSupportedException("Unknown trend value type");
@@ -1121,7 +1121,7 @@ namespace Zenledor.Astd3DataFiles
                 m_Validities = new sbyte[count];
                 for (var i = 0; i < m_Validities.Length; i++)
                 {
-                    m_Validities[i] = (sbyte)Validity.OK;
+                    m_Validities[i] = (sbyte)ValidityDataTypes.ValidityDataTypeGood;
                 }
             }
         }
@@ -1147,7 +1147,7 @@ namespace Zenledor.Astd3DataFiles
                 m_States = new sbyte[count];
                 for (var i = 0; i < m_States.Length; i++)
                 {
-                    m_States[i] = (sbyte)State.Normal;
+                    m_States[i] = (sbyte)EventStatusTypes.EventStatusTypePassive;
                 }
             }
         }
@@ -1164,7 +1164,7 @@ namespace Zenledor.Astd3DataFiles
 
             var pos = 0;
             byte[] data = null;
-            m_File.ReadData(DataPrefixSize, ref data);
+            m_File.ReadData(DataPrefixSize, out data);
             uint overallSize = BitConverter.ToUInt32(data, pos);
             pos += 4;
             var pack = data[pos];
@@ -1198,17 +1198,17 @@ namespace Zenledor.Astd3DataFiles
                 statesCount = 0;
 
             SeekToDataOffset(startDataPosition);
-            m_File.ReadData(dataCountOfBytes, ref data);
+            m_File.ReadData(dataCountOfBytes, out data);
             var stData = new Astd3MemoryStream(data, 1251u);
             ReadValuesFromStream(stData, dataCountOfBytes, count, false);
             
             SeekToDataOffset(dataSectionSize + startIndex);
-            m_File.ReadData(validitiesCount, ref data);
+            m_File.ReadData(validitiesCount, out data);
             var stVali = new Astd3MemoryStream(data, 1251u);
             ReadValiditiesFromStream(stVali, validitiesCount, count, false);
             
             SeekToDataOffset(dataSectionSize + validitySize + startIndex);
-            m_File.ReadData(statesCount, ref data);
+            m_File.ReadData(statesCount, out data);
             var stStat = new Astd3MemoryStream(data, 1251u);
             ReadStatesFromStream(stStat, statesCount, count, false);
         }
@@ -1273,7 +1273,7 @@ namespace Zenledor.Astd3DataFiles
 
                     Buffer.BlockCopy(buf, 0, m_SByteValues, 0, GetBufferSize(count));
                     break;
-                case DataTypes.DataTypeInt16:
+                case DataTypes.DataTypeInteger16:
                     m_Int16Values = new Int16[count];
                     stream.Read(dataSectionSize, out buf);
 
@@ -1285,7 +1285,7 @@ namespace Zenledor.Astd3DataFiles
 
                     Buffer.BlockCopy(buf, 0, m_Int16Values, 0, GetBufferSize(count));
                     break;
-                case DataTypes.DataTypeUInt16:
+                case DataTypes.DataTypeUnsignedInteger16:
                     m_UInt16Values = new ushort[count];
                     stream.Read(dataSectionSize, out buf);
 
@@ -1297,7 +1297,7 @@ namespace Zenledor.Astd3DataFiles
 
                     Buffer.BlockCopy(buf, 0, m_UInt16Values, 0, GetBufferSize(count));
                     break;
-                case DataTypes.DataTypeSingle:
+                case DataTypes.DataTypeFloat:
                     m_SingleValues = new float[count];
                     stream.Read(dataSectionSize, out buf);
 
@@ -1309,7 +1309,7 @@ namespace Zenledor.Astd3DataFiles
 
                     Buffer.BlockCopy(buf, 0, m_SingleValues, 0, GetBufferSize(count));
                     break;
-                case DataTypes.DataTypeInt32:
+                case DataTypes.DataTypeInteger:
                     m_Int32Values = new int[count];
                     stream.Read(dataSectionSize, out buf);
 
@@ -1321,7 +1321,7 @@ namespace Zenledor.Astd3DataFiles
 
                     Buffer.BlockCopy(buf, 0, m_Int32Values, 0, GetBufferSize(count));
                     break;
-                case DataTypes.DataTypeUInt32:
+                case DataTypes.DataTypeUnsignedInteger:
                     m_UInt32Values = new uint[count];
                     stream.Read(dataSectionSize, out buf);
 
@@ -1333,7 +1333,7 @@ namespace Zenledor.Astd3DataFiles
 
                     Buffer.BlockCopy(buf, 0, m_UInt32Values, 0, GetBufferSize(count));
                     break;
-                case DataTypes.DataTypeDateAndTime:
+                case DataTypes.DataTypeFileTime:
                     m_DateTimeValues = new long[count];
                     stream.Read(dataSectionSize, out buf);
 
@@ -1352,7 +1352,7 @@ namespace Zenledor.Astd3DataFiles
         {
             switch (m_TrendDescriptor.TrendDataType)
             {
-                case DataTypes.DataTypeSingle:
+                case DataTypes.DataTypeFloat:
                     if (m_SingleValues == null)
                     {
                         if (m_UInt16Values == null)
@@ -1375,13 +1375,13 @@ namespace Zenledor.Astd3DataFiles
                         return m_SingleValues;
                     }
                     return m_SingleValues;
-                case DataTypes.DataTypeInt16:
+                case DataTypes.DataTypeInteger16:
                     if (m_Int16Values == null)
                     {
                         return new float[0];
                     }
                     return ConvertInt16ToFloat(m_Int16Values, m_TrendDescriptor.IntBoundaries, m_TrendDescriptor.FloatBoundaries);
-                case DataTypes.DataTypeUInt16:
+                case DataTypes.DataTypeUnsignedInteger16:
                     if (m_UInt16Values == null)
                     {
                         return new float[0];
@@ -1492,10 +1492,10 @@ namespace Zenledor.Astd3DataFiles
         {
            m_File.CurrentDataPosition = (uint)m_ParamTag.DataOffset;
            byte[] buffer = null, data = null;
-           m_File.ReadData(4, ref buffer);
+           m_File.ReadData(4, out buffer);
            var overallSize = BitConverter.ToUInt32(buffer, 0);
     
-           m_File.ReadData(overallSize, ref data);
+           m_File.ReadData(overallSize, out data);
            var astd3Stream = new Astd3MemoryStream(data, 1251u);
            ReadFromStream( astd3Stream);
         }

@@ -238,7 +238,7 @@ namespace Zenledor.Astd3DataFiles
       BandTypes bandType = (BandTypes)(-1);
       if (remaiderBand != null)
       {
-        bandType = BandTypes.BandType_Remaider;
+        bandType = BandTypes.BandTypeRemainder;
       }
       else if (relBand != null)
       {
@@ -413,14 +413,14 @@ namespace Zenledor.Astd3DataFiles
         case (BandTypes)(-1):
           trendDescriptor = new TrendDescriptor3(maxValuesCount, trendType, trendDataType);
           break;
-        case BandTypes.BandType_Absolute:
+        case BandTypes.BandTypeAbsolute:
           trendDescriptor = new BandDescriptor3(maxValuesCount, trendType, trendDataType);
           break;
-        case BandTypes.BandType_Multiplier:
-        case BandTypes.BandType_Automatic:
+        case BandTypes.BandTypeRelative:
+        case BandTypes.BandTypeRelativePercent:
           trendDescriptor = new RelBandDescriptor3(maxValuesCount, trendType, trendDataType, bandType);
           break;
-        case BandTypes.BandType_Remaider:
+        case BandTypes.BandTypeRemainder:
           trendDescriptor = new RemaiderBandDescriptor3(maxValuesCount, trendType, trendDataType);
           break;
         default:

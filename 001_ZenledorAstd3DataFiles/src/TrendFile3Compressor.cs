@@ -224,8 +224,8 @@ namespace Zenledor.Astd3DataFiles
 
             // Tacho and synchronous bands are read as relative band descriptors. Their phase tag
             // is optional and is created only when the source has one.
-            if (srcTrendDescriptor.BandType == BandTypes.AE_BAND_TYPE_TACHO
-                || srcTrendDescriptor.BandType == BandTypes.AE_BAND_TYPE_SYNCHRONOUS)
+            if (srcTrendDescriptor.BandType == BandTypes.BandTypeRelative
+                || srcTrendDescriptor.BandType == BandTypes.BandTypeRelativePercent)
             {
                 IRelBandDescriptor3 srcRelBandDescriptor = (IRelBandDescriptor3)srcTrendDescriptor;
                 IRelBandDescriptor3 dstRelBandDescriptor = (IRelBandDescriptor3)dstTrendDescriptor;
@@ -242,7 +242,7 @@ namespace Zenledor.Astd3DataFiles
 
             // For grid bands, the excluded-band list is sized from the source. A length of zero
             // creates an empty list, and the loop below does not run.
-            if (srcTrendDescriptor.BandType == BandTypes.AE_BAND_TYPE_GRID)
+            if (srcTrendDescriptor.BandType == BandTypes.BandTypeRemainder)
             {
                 IRemaiderBandDescriptor3 srcRemainBandDescriptor = (IRemaiderBandDescriptor3)srcTrendDescriptor;
                 IRemaiderBandDescriptor3 dstRemainBandDescriptor = (IRemaiderBandDescriptor3)dstTrendDescriptor;
@@ -277,54 +277,54 @@ namespace Zenledor.Astd3DataFiles
             TrendData3 srcData = (TrendData3)srcTrendData;
             TrendData3 dstData = (TrendData3)dstTrendData;
 
-            // AE_INT32 and AE_TINT32 share the int path. Any other data type throws
+            // DataTypeInteger and DataTypeBoolean share the int path. Any other data type throws
             // NotSupportedException, which Compress wraps, and the partial output is then deleted.
             switch (srcTrendDescriptor.TrendDataType)
             {
-                case DataTypes.AE_INT8:
+                case DataTypes.DataTypeByte:
                     {
                         byte[] valuesArray = srcData.GetByteValues();
                         dstTrendData.SetValues(valuesArray);
                         break;
                     }
-                case DataTypes.AE_SBYTE8:
+                case DataTypes.DataTypeSByte:
                     {
                         sbyte[] valuesArray = srcData.GetSByteValues();
                         dstTrendData.SetValues(valuesArray);
                         break;
                     }
-                case DataTypes.AE_INT16:
+                case DataTypes.DataTypeInteger16:
                     {
                         short[] valuesArray = srcData.GetInt16Values();
                         dstTrendData.SetValues(valuesArray);
                         break;
                     }
-                case DataTypes.AE_INT32:
-                case DataTypes.AE_TINT32:
+                case DataTypes.DataTypeInteger:
+                case DataTypes.DataTypeBoolean:
                     {
                         int[] valuesArray = srcData.GetInt32Values();
                         dstTrendData.SetValues(valuesArray);
                         break;
                     }
-                case DataTypes.AE_UINT32:
+                case DataTypes.DataTypeUnsignedInteger:
                     {
                         uint[] valuesArray = srcData.GetUInt32Values();
                         dstTrendData.SetValues(valuesArray);
                         break;
                     }
-                case DataTypes.AE_UINT16:
+                case DataTypes.DataTypeUnsignedInteger16:
                     {
                         ushort[] valuesArray = srcData.GetUInt16Values();
                         dstTrendData.SetValues(valuesArray);
                         break;
                     }
-                case DataTypes.AE_FLOAT:
+                case DataTypes.DataTypeFloat:
                     {
                         float[] valuesArray = srcData.GetFloatValues();
                         dstTrendData.SetValues(valuesArray);
                         break;
                     }
-                case DataTypes.AE_DATETIME:
+                case DataTypes.DataTypeFileTime:
                     {
                         long[] valuesArray = srcData.GetDateTimeValues();
                         dstTrendData.SetValues(valuesArray);

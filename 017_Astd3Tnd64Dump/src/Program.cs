@@ -44,7 +44,7 @@ namespace Astd3Tnd64Dump
                     return 2;
                 }
 
-                DumpType DmpType = DumpType.Meta;
+                DumpType DmpType = DumpType.MetaOnly;
                 List<string> Tags = new List<string>();
                 DateTime DateFrom = DateTime.SpecifyKind(DateTime.MinValue, DateTimeKind.Local);
                 DateTime DateTo = DateTime.SpecifyKind(DateTime.MaxValue, DateTimeKind.Local);
@@ -54,11 +54,11 @@ namespace Astd3Tnd64Dump
                 foreach (var arg in args)
                 {
                     if (string.Compare(arg, "/meta", true) == 0)
-                        DmpType = DumpType.Meta;
+                        DmpType = DumpType.MetaOnly;
                     else if (string.Compare(arg, "/full", true) == 0)
-                        DmpType = DumpType.Full;
+                        DmpType = DumpType.FullDump;
                     else if (string.Compare(arg, "/csv", true) == 0)
-                        DmpType = DumpType.DivByCSV;
+                        DmpType = DumpType.CSVDump;
                     else if (arg.StartsWith("/tags:"))
                     {
                         string txt = arg.Remove(0, "/tags:".Length);
@@ -82,25 +82,21 @@ namespace Astd3Tnd64Dump
                             // Parsed with the current culture. Unreadable text throws and is
                             // reported by the handler below.
                             DateFrom = Convert.ToDateTime(strDate);
+                            // The typed time is local, like the times in the trend file.
                             DateFrom = DateTime.SpecifyKind(DateFrom, DateTimeKind.Local);
-                            // The typed time is read as local and passed on in UTC. For example,
-                            // 16:00 at UTC+3 becomes 13:00. The unset bounds above keep Local
-                            // kind.
-                            DateFrom = DateFrom.ToUniversalTime();
                         }
                         if (arg.StartsWith("/to:"))
                         {
                             var strDate = arg.Remove(0, "/to:".Length);
                             DateTo = Convert.ToDateTime(strDate);
                             DateTo = DateTime.SpecifyKind(DateTo, DateTimeKind.Local);
-                            DateTo = DateTo.ToUniversalTime();
                         }
                     }
                 }
 
                 string inFilePath = args[0];
                 // The dump is written next to the input file, with only the extension changed.
-                string outFilePath = Path.ChangeExtension(inFilePath, (DmpType == DumpType.DivByCSV)? ".csv" : ".txt");
+                string outFilePath = Path.ChangeExtension(inFilePath, (DmpType == DumpType.CSVDump)? ".csv" : ".txt");
                 Console.WriteLine(string.Format("Создание дампа файла трендов в файле '{0}'. Подождите...", outFilePath));
                 {                                                                 
                     Trend3Dumper d = new Trend3Dumper();

@@ -34,6 +34,8 @@ namespace Zenledor.DomainObjects {
         Astd3DataFileTypeAPFDeviceData = 11,           // Данные APF последнего выбега/разбега
         Astd3DataFileTypeBumpTest = 12,                // Данные теста удара
         Astd3DataFileTypeBlackBox64 = 13,              // "Черный ящик" - данные БЯ в формате ASTD v64
+        AIP = 14,                                      // Scanned sequentially by Astd3DataFilesBase (013)
+        AIG = 15,                                      // Scanned sequentially by Astd3DataFilesBase (013)
     }
 
 /// <summary>
