@@ -432,6 +432,7 @@ namespace Zenledor.Astd3DataFiles
       trendDescriptor.WriteValuesCount = writeValuesCount;
       trendDescriptor.TimeStep = timeStep;
       trendDescriptor.PProperties.Name = paramName;
+      trendDescriptor.OrderNumber = orderNumber;
       trendDescriptor.PProperties.OrderNumer = orderNumber;
       trendDescriptor.Region.HaveHighAlarmLevel = paramRegion.HaveHighAlarmLevel;
       trendDescriptor.Region.HaveHighWarningLevel = paramRegion.HaveHighWarningLevel;
