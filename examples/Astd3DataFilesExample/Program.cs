@@ -33,7 +33,7 @@ namespace Astd3DataFilesExample
             // Vibration velocity of point 1, horizontal: float values with alarm levels.
             ITrendDescriptor3 desc;
             ITrendData3 data = CreateTrend(file, "V1H2", "СКЗ виброскорости, опора 1, гор.", DataTypes.DataTypeFloat,
-                BandTypes.BandTypeUndefined, UnitTypes.UnitType_mm_s, Enumerable.Range(0, ValuesCount).Select(i => 2.5 + 0.25 * i).ToArray(), out desc);
+                BandTypes.BandTypeUndefined, UnitTypes.UnitType_mm_s, 2.5, 4.75, out desc);
             desc.Region.HaveHighWarningLevel = true;
             desc.Region.HighWarningLevel = 4.5f;
             desc.Region.HaveHighAlarmLevel = true;
@@ -42,7 +42,7 @@ namespace Astd3DataFilesExample
 
             // Point 1, vertical, in the 10..1000 Hz band: 16-bit values, two of them marked doubtful.
             data = CreateTrend(file, "V1V2", "Полоса 10-1000 Гц, опора 1, верт.", DataTypes.DataTypeInteger16,
-                BandTypes.BandTypeAbsolute, UnitTypes.UnitType_mkm, Enumerable.Range(0, ValuesCount).Select(i => 100.0 + 3 * i).ToArray(), out desc);
+                BandTypes.BandTypeAbsolute, UnitTypes.UnitType_mkm, 100, 127, out desc);
             ((IBandDescriptor3)desc).BProperties.LowBandRange = 10;
             ((IBandDescriptor3)desc).BProperties.HighBandRange = 1000;
             data.SetValues(Enumerable.Range(0, ValuesCount).Select(i => (short)(100 + 3 * i)).ToArray());
@@ -52,7 +52,7 @@ namespace Astd3DataFilesExample
 
             // Rotor speed of tacho point 2: 32-bit values with the state of each value.
             data = CreateTrend(file, "T2", "Обороты ротора", DataTypes.DataTypeInteger,
-                BandTypes.BandTypeUndefined, UnitTypes.UnitType_rpm, Enumerable.Range(0, ValuesCount).Select(i => 3000.0 + 10 * i).ToArray(), out desc);
+                BandTypes.BandTypeUndefined, UnitTypes.UnitType_rpm, 3000, 3090, out desc);
             data.SetValues(Enumerable.Range(0, ValuesCount).Select(i => 3000 + 10 * i).ToArray());
             data.SetStates(Enumerable.Range(0, ValuesCount).Select(i => (sbyte)(i < 8 ? EventStatusTypes.EventStatusTypePassive : EventStatusTypes.EventStatusTypeHighWarning)).ToArray());
 
@@ -73,15 +73,15 @@ namespace Astd3DataFilesExample
         }
 
         static ITrendData3 CreateTrend(ITndFile3 file, string tag, string name, DataTypes dataType, BandTypes bandType,
-            UnitTypes unit, double[] values, out ITrendDescriptor3 desc)
+            UnitTypes unit, double min, double max, out ITrendDescriptor3 desc)
         {
             IParamTag3 paramTag;
             ITrendData3 data;
             file.CreateTrend(ValuesCount, bandType, TrendTypes.TrendTypeParameter, dataType, out paramTag, out desc, out data);
             paramTag.Tag64.TagTextID = tag;
             paramTag.BeginTime = BeginTime;
-            paramTag.MinValue = values.Min();
-            paramTag.MaxValue = values.Max();
+            paramTag.MinValue = min;
+            paramTag.MaxValue = max;
             desc.TimeStep = TimeSpan.FromSeconds(1).Ticks;
             desc.PProperties.Name = name;
             desc.PProperties.UnitType = unit;
