@@ -508,7 +508,7 @@ namespace Zenledor.Astd3DataFiles
             }
             break;
           case DataTypes.DataTypeInteger:
-          // TimeSpan values share the Int32 representation and are printed as plain integers.
+          // Boolean values share the Int32 representation and are printed as plain integers.
           case DataTypes.DataTypeBoolean:
             int[] intValues = trendData3.GetInt32Values();
 
