@@ -110,6 +110,7 @@ namespace Zenledor.VD_SCADA_TrendView
             pane.CurveList.Clear();
             if (machine == null || family == null)
             {
+                m_Status.Text = string.Empty;
                 Chart.Invalidate();
                 return;
             }
@@ -139,11 +140,24 @@ namespace Zenledor.VD_SCADA_TrendView
             Chart.Invalidate();
         }
 
+        private static PointPairList TrendPoints(Trends trends, Tag1 tag)
+        {
+            var points = new PointPairList();
+            RawTrendBaseDO trend;
+            var continuous = trends.TagTrends.TryGetValue(tag.TagID, out trend) ? trend as ContinuousRawTrendDO : null;
+            if (continuous != null)
+                for (int i = 0; i < continuous.Times.Count; i++)
+                    points.Add(new XDate(DateTime.FromFileTimeUtc(continuous.Times[i]).ToLocalTime()), continuous.Values[i]);
+            return points;
+        }
+
         protected Button AddButton(string text, EventHandler click)
         {
             var button = new Button { Text = text, AutoSize = true };
             button.Click += click;
             ToolPanel.Controls.Add(button);
+            if (m_Status != null)
+                ToolPanel.Controls.SetChildIndex(m_Status, ToolPanel.Controls.Count - 1);
             return button;
         }
 
@@ -155,6 +169,8 @@ namespace Zenledor.VD_SCADA_TrendView
 
         private void FillFamilies()
         {
+            if (SelectedFamily != null)
+                m_FamilyID = SelectedFamily.ID;
             m_Families.Items.Clear();
             Sdko2MachineDO machine = SelectedMachine;
             if (machine != null && machine.MachineModel != null && machine.MachineModel.Families != null)
@@ -163,7 +179,6 @@ namespace Zenledor.VD_SCADA_TrendView
             m_Families.SelectedItem = m_Families.Items.Cast<Item<Sdko2FamilyDO>>().FirstOrDefault(item => item.Value.ID == m_FamilyID);
             if (m_Families.SelectedItem == null)
                 ShowTrends();
-            m_FamilyID = uint.MaxValue;
         }
 
         private ComboBox AddComboBox(string label, int width)

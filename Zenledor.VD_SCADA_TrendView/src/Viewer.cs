@@ -58,27 +58,41 @@ namespace Zenledor.VD_SCADA_TrendView
 
             using (var controller = new SCADAController(culture))
             {
-                var sink = new MessageViewEvents();
-                ICfgService cfgService;
-                try
+                Exception error = controller.Connect(serverName, port);
+                if (error != null)
                 {
-                    Exception error = controller.Connect(serverName, port);
-                    if (error != null)
-                        throw error;
-                    cfgService = new ShopConfiguration(controller.GetMachinesInfo(shopID));
-                }
-                catch (Exception error)
-                {
-                    sink.OnError(error);
+                    s_Sink.OnError(error);
                     return;
                 }
-
                 var viewProps = new PropertiesXmlStorage(Path.Combine(Path.GetDirectoryName(Application.CommonAppDataPath), VIEW_PROPERTIES_FILE_NAME), true);
                 var userProps = new PropertiesXmlStorage(Path.Combine(Path.GetDirectoryName(Application.LocalUserAppDataPath), VIEW_PROPERTIES_FILE_NAME), true);
-                Application.Run(createForm(controller, cfgService, controller, sink, viewProps, userProps, FamilyTypes.MachineModel));
+                Form form = CreateForm(createForm, controller, shopID, viewProps, userProps);
+                if (form != null)
+                    Application.Run(form);
                 controller.Disconnect();
             }
         }
+
+        /// <summary>
+        /// Reads the shop's configuration from the connected server and builds the window through
+        /// createForm; an error is shown in a message, and null returned.
+        /// </summary>
+        public static Form CreateForm(CreateFormHandler createForm, SCADAController controller, uint shopID,
+                                      IPropertiesStorage viewProps, IPropertiesStorage userProps)
+        {
+            try
+            {
+                var cfgService = new ShopConfiguration(controller.GetMachinesInfo(shopID));
+                return createForm(controller, cfgService, controller, s_Sink, viewProps, userProps, FamilyTypes.MachineModel);
+            }
+            catch (Exception error)
+            {
+                s_Sink.OnError(error);
+                return null;
+            }
+        }
+
+        private static readonly ITndViewEvents s_Sink = new MessageViewEvents();
 
         private class ShopConfiguration : ICfgService
         {
