@@ -5,6 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using Zenledor.DomainObjects;
@@ -23,7 +24,9 @@ namespace Zenledor.VD_SCADA_Facade_3_1
 
         private static void AppendProperties(object obj, StringBuilder text, string indent)
         {
-            foreach (PropertyInfo property in obj.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            // Base class properties first, each class in its own order.
+            foreach (PropertyInfo property in obj.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance)
+                .OrderBy(p => Depth(p.DeclaringType)))
                 if (property.GetIndexParameters().Length == 0)
                     AppendValue(property.Name, property.GetValue(obj, null), text, indent);
         }
@@ -64,6 +67,14 @@ namespace Zenledor.VD_SCADA_Facade_3_1
             }
             else
                 text.Append(Scalar(value));
+        }
+
+        private static int Depth(Type type)
+        {
+            int depth = 0;
+            for (; type != null; type = type.BaseType)
+                depth++;
+            return depth;
         }
 
         private static string Scalar(object value)

@@ -15,8 +15,8 @@ namespace Zenledor.VD_SCADA_Facade_3_1
         internal const string DIAGNOSES = "element_diagnosis_info";
 
         public IList<Sdko2ParameterDO> Parameters { get; set; }
-        /// <summary>TagID of an integer parameter → name of the handbook of its values.</summary>
-        public IDictionary<long, string> IntegerParameterHandbooks { get; set; }
+        /// <summary>Tag of an integer parameter → name of the handbook of its values.</summary>
+        public IDictionary<Tag1, string> IntegerParameterHandbooks { get; set; }
         public IDictionary<string, Sdko2StateRecordDO[]> Handbooks { get; set; }
 
         /// <summary>A value that is not good gets its validity's item, a good one the item of its region status.</summary>
@@ -34,8 +34,8 @@ namespace Zenledor.VD_SCADA_Facade_3_1
 
         public Sdko2StateRecordDO GetIntegerParamValueHandbookItem(long tag, int value, ValidityDataTypes validity)
         {
-            string handbook;
-            if (!IntegerParameterHandbooks.TryGetValue(tag, out handbook))
+            string handbook = IntegerParameterHandbooks.FirstOrDefault(h => h.Key.TagID == tag).Value;
+            if (handbook == null)
                 return null;
             return validity != ValidityDataTypes.ValidityDataTypeGood ? Item(PARAMETER_STATES, (int)validity) : Item(handbook, value);
         }

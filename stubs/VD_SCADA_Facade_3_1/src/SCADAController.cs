@@ -69,11 +69,11 @@ namespace Zenledor.VD_SCADA_Facade_3_1
                 Open(folder);
                 ServerName = server;
                 ServerPort = port;
-                return null;
+                return ConnectError = null;
             }
             catch (Exception ex)
             {
-                return new SCADAFacadeException(string.Format("Нет подключения к серверу ВД-SCADA {0}:{1}: {2}", server, port, ex.Message), ex);
+                return ConnectError = new SCADAFacadeException(string.Format("{0}:{1}: {2}", server, port, ex.Message), ex);
             }
         }
 

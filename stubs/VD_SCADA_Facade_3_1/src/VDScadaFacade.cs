@@ -43,6 +43,9 @@ namespace Zenledor.VD_SCADA_Facade_3_1
         private string m_Folder;
         private XElement m_Config;
 
+        /// <summary>Why the last connection attempt failed; calls without a connection report it.</summary>
+        protected Exception ConnectError { get; set; }
+
         protected void Open(string folder)
         {
             m_Config = XElement.Load(Path.Combine(folder, "Config.xml"));
@@ -69,7 +72,7 @@ namespace Zenledor.VD_SCADA_Facade_3_1
         private void CheckConnected()
         {
             if (m_Config == null)
-                throw new SCADAFacadeException("Нет подключения к серверу ВД-SCADA");
+                throw new SCADAFacadeException("Нет подключения к серверу ВД-SCADA" + (ConnectError == null ? string.Empty : ": " + ConnectError.Message));
         }
 
         #region Configuration
@@ -200,8 +203,8 @@ namespace Zenledor.VD_SCADA_Facade_3_1
         public ParameterViewHandbooks GetReportParameterHandbooks(uint shopID, uint machineID)
         {
             List<XElement> parameters = ModelOf(shopID, machineID).Descendants("parameter").ToList();
-            Dictionary<long, string> valueHandbooks = parameters.Where(p => A(p, "handbook").Length > 0)
-                .ToDictionary(p => Tag(p, "tag").TagID, p => A(p, "handbook"));
+            Dictionary<Tag1, string> valueHandbooks = parameters.Where(p => A(p, "handbook").Length > 0)
+                .ToDictionary(p => Tag(p, "tag"), p => A(p, "handbook"));
             string[] used = valueHandbooks.Values.Concat(new[] {
                 ParameterViewHandbooks.PARAMETER_STATES, ParameterViewHandbooks.REGION_STATES, ParameterViewHandbooks.DIAGNOSES }).Distinct().ToArray();
             return new ParameterViewHandbooks {
