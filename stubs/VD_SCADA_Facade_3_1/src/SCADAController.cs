@@ -65,7 +65,7 @@ namespace Zenledor.VD_SCADA_Facade_3_1
                 }
                 string folder = Environment.GetEnvironmentVariable(SERVER_DATA_VARIABLE);
                 if (string.IsNullOrEmpty(folder))
-                    folder = Path.Combine(Path.GetDirectoryName(typeof(SCADAController).Assembly.Location), "SampleData");
+                    folder = Path.Combine(Path.GetDirectoryName(new Uri(typeof(SCADAController).Assembly.CodeBase).LocalPath), "SampleData");
                 Open(folder);
                 ServerName = server;
                 ServerPort = port;
