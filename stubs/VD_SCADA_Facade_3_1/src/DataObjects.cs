@@ -82,7 +82,10 @@ namespace Zenledor.VD_SCADA_Facade_3_1
             Tag1 tag = value as Tag1;
             if (tag != null)
                 return tag.TagTextID;
-            return Convert.ToString(value, CultureInfo.InvariantCulture);
+            // An enum value that has an alias prints as its first declared name.
+            FieldInfo name = value is Enum ? value.GetType().GetFields(BindingFlags.Public | BindingFlags.Static)
+                .FirstOrDefault(f => f.GetValue(null).Equals(value)) : null;
+            return name != null ? name.Name : Convert.ToString(value, CultureInfo.InvariantCulture);
         }
     }
 
