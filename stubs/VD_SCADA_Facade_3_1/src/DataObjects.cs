@@ -5,6 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using Zenledor.DomainObjects;
@@ -23,7 +24,9 @@ namespace Zenledor.VD_SCADA_Facade_3_1
 
         private static void AppendProperties(object obj, StringBuilder text, string indent)
         {
-            foreach (PropertyInfo property in obj.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            // Base class properties first, each class in its own order.
+            foreach (PropertyInfo property in obj.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance)
+                .OrderBy(p => Depth(p.DeclaringType)))
                 if (property.GetIndexParameters().Length == 0)
                     AppendValue(property.Name, property.GetValue(obj, null), text, indent);
         }
@@ -66,12 +69,23 @@ namespace Zenledor.VD_SCADA_Facade_3_1
                 text.Append(Scalar(value));
         }
 
+        private static int Depth(Type type)
+        {
+            int depth = 0;
+            for (; type != null; type = type.BaseType)
+                depth++;
+            return depth;
+        }
+
         private static string Scalar(object value)
         {
             Tag1 tag = value as Tag1;
             if (tag != null)
                 return tag.TagTextID;
-            return Convert.ToString(value, CultureInfo.InvariantCulture);
+            // An enum value that has an alias prints as its first declared name.
+            FieldInfo name = value is Enum ? value.GetType().GetFields(BindingFlags.Public | BindingFlags.Static)
+                .FirstOrDefault(f => f.GetValue(null).Equals(value)) : null;
+            return name != null ? name.Name : Convert.ToString(value, CultureInfo.InvariantCulture);
         }
     }
 

@@ -65,15 +65,15 @@ namespace Zenledor.VD_SCADA_Facade_3_1
                 }
                 string folder = Environment.GetEnvironmentVariable(SERVER_DATA_VARIABLE);
                 if (string.IsNullOrEmpty(folder))
-                    folder = Path.Combine(Path.GetDirectoryName(typeof(SCADAController).Assembly.Location), "SampleData");
+                    folder = Path.Combine(Path.GetDirectoryName(new Uri(typeof(SCADAController).Assembly.CodeBase).LocalPath), "SampleData");
                 Open(folder);
                 ServerName = server;
                 ServerPort = port;
-                return null;
+                return ConnectError = null;
             }
             catch (Exception ex)
             {
-                return new SCADAFacadeException(string.Format("Нет подключения к серверу ВД-SCADA {0}:{1}: {2}", server, port, ex.Message), ex);
+                return ConnectError = new SCADAFacadeException(string.Format("{0}:{1}: {2}", server, port, ex.Message), ex);
             }
         }
 

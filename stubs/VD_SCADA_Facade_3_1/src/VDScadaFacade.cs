@@ -9,6 +9,8 @@
 //   Files/Reports/Shift/<shop>/yyyyMMdd_HHmm*.mht   shift reports, named by server-local time
 //   Schemes/model_<id>.*, Schemes/shop_<id>.*        mnemonic schemes
 //   EventLog.log               events written through WriteLogEvent
+// A folder of one's own: copy SampleData and edit it. Trend samples (issue 5) and the message
+// journal (issue 6) are to go beside these, in Trends/ and Journal.xml.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -43,6 +45,9 @@ namespace Zenledor.VD_SCADA_Facade_3_1
         private string m_Folder;
         private XElement m_Config;
 
+        /// <summary>Why the last connection attempt failed; calls without a connection report it.</summary>
+        protected Exception ConnectError { get; set; }
+
         protected void Open(string folder)
         {
             m_Config = XElement.Load(Path.Combine(folder, "Config.xml"));
@@ -69,7 +74,7 @@ namespace Zenledor.VD_SCADA_Facade_3_1
         private void CheckConnected()
         {
             if (m_Config == null)
-                throw new SCADAFacadeException("Нет подключения к серверу ВД-SCADA");
+                throw new SCADAFacadeException("Нет подключения к серверу ВД-SCADA" + (ConnectError == null ? string.Empty : ": " + ConnectError.Message));
         }
 
         #region Configuration
@@ -200,8 +205,8 @@ namespace Zenledor.VD_SCADA_Facade_3_1
         public ParameterViewHandbooks GetReportParameterHandbooks(uint shopID, uint machineID)
         {
             List<XElement> parameters = ModelOf(shopID, machineID).Descendants("parameter").ToList();
-            Dictionary<long, string> valueHandbooks = parameters.Where(p => A(p, "handbook").Length > 0)
-                .ToDictionary(p => Tag(p, "tag").TagID, p => A(p, "handbook"));
+            Dictionary<Tag1, string> valueHandbooks = parameters.Where(p => A(p, "handbook").Length > 0)
+                .ToDictionary(p => Tag(p, "tag"), p => A(p, "handbook"));
             string[] used = valueHandbooks.Values.Concat(new[] {
                 ParameterViewHandbooks.PARAMETER_STATES, ParameterViewHandbooks.REGION_STATES, ParameterViewHandbooks.DIAGNOSES }).Distinct().ToArray();
             return new ParameterViewHandbooks {
