@@ -124,7 +124,7 @@ namespace Zenledor.VD_SCADA_SignalView
                     var receiver = new AsyncOpResult<Orbit>();
                     m_Controller.RequestChannelWave(Config.ShopID, Config.MachineNum, signal.PointNum, signal.Direction, receiver);
                     foreach (Orbit wave in receiver.Wait())
-                        pane.AddCurve(signal.ToString(), WavePoints(wave), s_Colours[colour++ % s_Colours.Length], SymbolType.None);
+                        pane.AddCurve(signal.ToString(), WavePoints(wave, signal.Direction), s_Colours[colour++ % s_Colours.Length], SymbolType.None);
                 }
                 Chart.AxisChange();
                 Chart.Invalidate();
@@ -148,6 +148,15 @@ namespace Zenledor.VD_SCADA_SignalView
                                            Config.ConnectionServerName, Config.ShopID, inspection.Key, Config.MachineNum));
             File.WriteAllBytes(fileName, inspection.Value);
             return fileName;
+        }
+
+        private static PointPairList WavePoints(Orbit wave, DirectionTypes direction)
+        {
+            IList<float> values = wave.Waves[direction];
+            var points = new PointPairList();
+            for (int i = 0; i < values.Count; i++)
+                points.Add(1000.0 * i / wave.SampleFrequency, values[i]);
+            return points;
         }
 
         private void ListSignals()

@@ -8,6 +8,7 @@ using Zenledor.VD_SCADA_SignalView;
 
 namespace Zenledor.Tests
 {
+    [Collection("Windows Forms")]
     public class SignalViewerTests
     {
         const string Program026 = "Zenledor.VD_SCADA_SignalViewer.";
@@ -65,6 +66,24 @@ namespace Zenledor.Tests
             Assert.Equal("r", reloaded.GetExistingPropertySetStorage("Sub").GetExistingPropertySetStorage("Deep").GetPropertySets().ReadProperties("R"));
             Assert.Equal("q", reloaded.GetExistingPropertySetStorage("Sub").GetPropertySets().ReadProperties("Q"));
             Assert.Equal("z", reloaded.GetExistingPropertySetStorage("Sub2").GetPropertySets().ReadProperties("Z"));
+        }
+
+        [Fact]
+        public void FormDrawsTheWavesOfTheConfiguredMachineFromTheServer()
+        {
+            ViewersTests.SampleServer().Dispose();
+            var config = new SignalViewConfig { ConnectionServerName = "localhost", ShopID = 1, MachineNum = 2, AutoRequestPeriodSec = 60, MaxServerSignalCount = 4 };
+            using (var form = new SignalViewForm(config, ViewersTests.TempStorage()))
+            {
+                form.SignalView.Connect();
+                Assert.True(form.SignalView.Connected);
+                var curves = form.SignalView.Chart.GraphPane.CurveList;
+                Assert.Equal(4, curves.Count);
+                Assert.Equal(1024, curves[0].Points.Count);
+                double rms = Math.Sqrt(Enumerable.Range(0, 1024).Average(i => curves[0].Points[i].Y * curves[0].Points[i].Y));
+                Assert.InRange(rms, 1.5, 3.5);
+                form.SignalView.Disconnect();
+            }
         }
     }
 }
