@@ -166,7 +166,7 @@ namespace Zenledor.VD_SCADA_SignalView
                 foreach (Sdko2VibroPointDO point in m_Controller.GetElementVibroPoints(Config.ShopID, Config.MachineNum, element.LogicNumber))
                     foreach (Sdko2VibroChannelDO channel in point.Channels)
                         if (Config.MaxServerSignalCount <= 0 || m_Signals.Items.Count < Config.MaxServerSignalCount)
-                            m_Signals.Items.Add(new Signal(point, channel), true);
+                            m_Signals.Items.Add(new Signal(point, channel), m_Signals.Items.Count == 0);
         }
 
         private void ApplyFields()

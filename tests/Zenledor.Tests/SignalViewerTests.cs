@@ -8,7 +8,6 @@ using Zenledor.VD_SCADA_SignalView;
 
 namespace Zenledor.Tests
 {
-    [Collection("Windows Forms")]
     public class SignalViewerTests
     {
         const string Program026 = "Zenledor.VD_SCADA_SignalViewer.";
@@ -78,7 +77,7 @@ namespace Zenledor.Tests
                 form.SignalView.Connect();
                 Assert.True(form.SignalView.Connected);
                 var curves = form.SignalView.Chart.GraphPane.CurveList;
-                Assert.Equal(4, curves.Count);
+                Assert.Single(curves);
                 Assert.Equal(1024, curves[0].Points.Count);
                 double rms = Math.Sqrt(Enumerable.Range(0, 1024).Average(i => curves[0].Points[i].Y * curves[0].Points[i].Y));
                 Assert.InRange(rms, 1.5, 3.5);

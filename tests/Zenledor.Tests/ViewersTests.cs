@@ -13,8 +13,6 @@ using Zenledor.VD_SCADA_TrendView;
 
 namespace Zenledor.Tests
 {
-    /// <summary>Windows Forms under Mono may not be built on two threads at once, so the window tests share one collection.</summary>
-    [Collection("Windows Forms")]
     public class ViewersTests
     {
         /// <summary>
