@@ -19,7 +19,10 @@ namespace CPE_Enum_Constants
         /// </summary>
         NotUse,
         Use,
-        UseOption
+        UseOption,
+        indef = NotUse,
+        noAttr = Use,
+        Attr = UseOption
     }
 
     /// <summary>
@@ -29,7 +32,8 @@ namespace CPE_Enum_Constants
     {
         NotUse,
         Use,
-        Forced
-
+        Forced,
+        defAttrBadSetConst = Use,
+        defAttrAlwaysSetConst = Forced
     }
 }

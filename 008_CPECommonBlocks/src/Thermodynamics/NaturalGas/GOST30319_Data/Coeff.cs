@@ -118,7 +118,7 @@ namespace CPE_CommonBlocks.Thermodynamics.NaturalGas.GOST30319_Data
             double sum2 = 0.0;
             for (int i = 0; i < mol_fr.Count-1; i++)
             {
-                for (int j = 2; j < mol_fr.Count; j++)
+                for (int j = i + 1; j < mol_fr.Count; j++)
                 {
                     sum2 = sum2 + Math.Pow(table.A1["K"][i] * table.A1["K"][j], 2.5) * mol_fr[i] * mol_fr[j]
                         * (Math.Pow(table.A2["K"][i][j], 5) - 1.0);
@@ -195,7 +195,7 @@ namespace CPE_CommonBlocks.Thermodynamics.NaturalGas.GOST30319_Data
             result1 = 0.0;
             for (int i = 0; i < mol_fr.Count-1; i++)
             {   
-                for (int j = 1; j < mol_fr.Count; j++)
+                for (int j = i + 1; j < mol_fr.Count; j++)
                 {
                     result1 = result1 + mol_fr[i] * mol_fr[j] * (table.A1["G"][i] + table.A1["G"][j])
                         * (table.A2["G"][i][j] - 1);                                                                    // (A.32)
@@ -223,7 +223,7 @@ namespace CPE_CommonBlocks.Thermodynamics.NaturalGas.GOST30319_Data
             double sum2 = 0.0;
             for (int i = 0; i < mol_fr.Count - 1; i++)
             {
-                for (int j = 1; j < mol_fr.Count; j++)
+                for (int j = i + 1; j < mol_fr.Count; j++)
                 {
                     sum2 = sum2 + mol_fr[i] * mol_fr[j] * Math.Pow(table.A1["E"][i] * table.A1["E"][j], 2.5)
                             * (Math.Pow(table.A2["V"][i][j], 5) - 1.0);
