@@ -12,7 +12,7 @@ namespace ClusterProcessorClassLibrary
     /// new ones) the history is clustered again: in time order each record joins the nearest
     /// cluster whose mean X lies within ClusterRadius, or begins a new one. Calc predicts Y for X
     /// as the mean Y of the nearest cluster. The history and the clusters are kept in the two
-    /// streams given to Config and saved into them after each Exe.
+    /// streams given to Config: loaded there and saved into them after each Exe.
     /// </summary>
     public class CProcessorNodeBase<THistory, TInput>
         where THistory : CRTInputNode, new()
@@ -84,12 +84,18 @@ namespace ClusterProcessorClassLibrary
             active = false;
         }
 
+        /// <summary>
+        /// Forgets the records and clusters, also in the two streams, and lets the streams go, so
+        /// that a node configured on the same streams afterwards starts afresh.
+        /// </summary>
         public void DeInit()
         {
-            resultStream = null;
-            historyStream = null;
             history = new List<THistory>();
             clusters = new List<List<THistory>>();
+            newRecords = 0;
+            Save();
+            resultStream = null;
+            historyStream = null;
         }
 
         void Clusterize()
