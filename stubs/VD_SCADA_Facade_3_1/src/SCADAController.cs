@@ -58,11 +58,9 @@ namespace Zenledor.VD_SCADA_Facade_3_1
         {
             try
             {
-                if (!IsLocalAddress(server))
-                {
-                    Dns.GetHostAddresses(server);
+                // Only this computer serves the stand-in; no connection to another host is tried.
+                if (!IsLocalAddress(server) && !Dns.GetHostAddresses(server).Any(a => IsLocalAddress(a.ToString())))
                     throw new SocketException((int)SocketError.ConnectionRefused);
-                }
                 string folder = Environment.GetEnvironmentVariable(SERVER_DATA_VARIABLE);
                 if (string.IsNullOrEmpty(folder))
                     folder = Path.Combine(Path.GetDirectoryName(new Uri(typeof(SCADAController).Assembly.CodeBase).LocalPath), "SampleData");
@@ -95,7 +93,7 @@ namespace Zenledor.VD_SCADA_Facade_3_1
         /// <summary>For each interface, whether the server implements it.</summary>
         public bool[] CheckImplementationInterfaces(Type[] interfaces)
         {
-            GetAstdServerLocalTime();
+            CheckConnected();
             return interfaces.Select(i => i.IsAssignableFrom(typeof(VDScadaFacade))).ToArray();
         }
     }

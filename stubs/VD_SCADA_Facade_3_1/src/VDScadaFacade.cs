@@ -71,7 +71,7 @@ namespace Zenledor.VD_SCADA_Facade_3_1
             get { CheckConnected(); return m_Folder; }
         }
 
-        private void CheckConnected()
+        protected void CheckConnected()
         {
             if (m_Config == null)
                 throw new SCADAFacadeException("Нет подключения к серверу ВД-SCADA" + (ConnectError == null ? string.Empty : ": " + ConnectError.Message));
