@@ -7,8 +7,6 @@ using System.Xml;
 using System.IO;
 
 using Zenledor.VD_SCADA_Facade_3_1;
-using Zenledor.VD_SCADA_Sdko2Paths;
-using Zenledor.VD_SCADA_Utils;
 
 namespace Zenledor.VD_SCADA_VCSLib
 {
