@@ -68,9 +68,15 @@ namespace Zenledor.VD_SCADA_Facade_3_1
     public class MessageJournalItemDO : DataObject
     {
         public ulong ItemID { get; set; }
+        public uint ShopID { get; set; }
         public uint MachineNum { get; set; }
+        public uint ElementNum { get; set; }
+        public MessageJournalSeverityTypes Severity { get; set; }
+        public MessageJournalSourceTypes Source { get; set; }
         public uint DiagnosisCode { get; set; }
         public DateTime StateBeginTime { get; set; }
+        /// <summary>DateTime.MinValue while the message is not terminated.</summary>
+        public DateTime StateEndTime { get; set; }
         /// <summary>DateTime.MinValue while the message is not confirmed.</summary>
         public DateTime StateConfirmTime { get; set; }
     }

@@ -1,5 +1,5 @@
-// Stand-in for the VD-SCADA server (see README, "Stand-ins"): the trend, express-diagnostics and
-// message-journal members. Issues 5 and 6 compute them from the data folder; until then each one
+// Stand-in for the VD-SCADA server (see README, "Stand-ins"): the trend and express-diagnostics
+// members. Issues 5 and 6 compute them from the data folder; until then each one
 // fails with SCADAFacadeException.
 using System;
 using System.Collections.Generic;
@@ -49,15 +49,5 @@ namespace Zenledor.VD_SCADA_Facade_3_1
         public void RequestPointOrbit(uint shopID, uint machineID, uint pointID, IAsyncOpEvents<Orbit> events) { throw Pending("RequestPointOrbit"); }
         public void RequestMachineInspection(uint shopID, uint machineID, IAsyncOpEvents<KeyValuePair<DateTime, byte[]>> events) { throw Pending("RequestMachineInspection"); }
         public void CreateMachineInspection(uint shopID, uint machineID, IAsyncOpEvents<KeyValuePair<DateTime, string>> events) { throw Pending("CreateMachineInspection"); }
-
-        public void ConfirmJournalMessage(uint shopID, uint machineID, ulong messageID) { throw Pending("ConfirmJournalMessage"); }
-        public void ConfirmJournalMessages(uint shopID, uint machineID, IList<ulong> messageIDs) { throw Pending("ConfirmJournalMessages"); }
-        public uint AdviseJournalMessages(uint shopID, uint machineID) { throw Pending("AdviseJournalMessages"); }
-        public void UnadviseJournalMessages(uint adviseID) { throw Pending("UnadviseJournalMessages"); }
-        public Dictionary<ulong, MessageJournalItemDO> GetCurrentJournalMessages(uint adviseID) { throw Pending("GetCurrentJournalMessages"); }
-        public Dictionary<uint, Dictionary<ulong, DateTime>> GetNonConfirmedJournalMessageIDs(uint shopID, TimeSpan depth) { throw Pending("GetNonConfirmedJournalMessageIDs"); }
-        public TimeSpan GetMessageJournalViewDepth() { throw Pending("GetMessageJournalViewDepth"); }
-        public void GetJournalMessages(MessageJournalFilter filter, IAsyncOpEvents<Dictionary<ulong, MessageJournalItemDO>> events) { throw Pending("GetJournalMessages"); }
-        public void GetJournalMessages2(MessageJournalFilter filter, IAsyncOpEvents<Dictionary<ulong, MessageJournalItemDO>> events) { throw Pending("GetJournalMessages2"); }
     }
 }

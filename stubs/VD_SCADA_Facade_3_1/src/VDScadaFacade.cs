@@ -9,6 +9,7 @@
 //   Files/Reports/Shift/<shop>/yyyyMMdd_HHmm*.mht   shift reports, named by server-local time
 //   Schemes/model_<id>.*, Schemes/shop_<id>.*        mnemonic schemes
 //   EventLog.log               events written through WriteLogEvent
+//   Journal.xml, JournalConfirmations.txt   the message journal (VDScadaFacade.Journal.cs)
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
