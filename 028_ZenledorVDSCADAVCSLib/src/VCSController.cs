@@ -147,6 +147,7 @@ namespace Zenledor.VD_SCADA_VCSLib
 			if (filterFamilyNode != null)
 			{
 				int fId;
+				IFamilyConfig family;
 				XmlNodeList famList = filterFamilyNode.SelectNodes("family[@id]");
 
 				foreach (XmlNode fNode in famList)
@@ -154,16 +155,16 @@ namespace Zenledor.VD_SCADA_VCSLib
 					// An ID that does not parse becomes 0 and is then looked up as family 0.
 					Int32.TryParse(fNode.Attributes["id"].Value, out fId);
 
-					if (inputCollection.Contains((uint)fId))
+					if (inputCollection.TryGetValue((uint)fId, out family))
 					{
 						// A family listed twice in the filter makes Add throw ArgumentException.
-						m_Collection.Add((uint)fId, inputCollection[fId]);
+						m_Collection.Add((uint)fId, family);
 
 						// First is the first family, in filter order, that the input collection
 						// contains.
 						if (m_FirstItem == null)
 						{
-							m_FirstItem = inputCollection[fId];
+							m_FirstItem = family;
 						}
 					}
 				}
