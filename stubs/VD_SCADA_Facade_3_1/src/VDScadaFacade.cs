@@ -10,6 +10,8 @@
 //   Schemes/model_<id>.*, Schemes/shop_<id>.*        mnemonic schemes
 //   EventLog.log               events written through WriteLogEvent
 //   Journal.xml, JournalConfirmations.txt   the message journal (VDScadaFacade.Journal.cs)
+// A folder of one's own: copy SampleData and edit it. Trend samples (issue 5) are to go beside
+// these, in Trends/.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -70,7 +72,7 @@ namespace Zenledor.VD_SCADA_Facade_3_1
             get { CheckConnected(); return m_Folder; }
         }
 
-        private void CheckConnected()
+        protected void CheckConnected()
         {
             if (m_Config == null)
                 throw new SCADAFacadeException("Нет подключения к серверу ВД-SCADA" + (ConnectError == null ? string.Empty : ": " + ConnectError.Message));
