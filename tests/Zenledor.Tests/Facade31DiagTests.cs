@@ -1,48 +1,30 @@
 using System;
 using System.IO;
-using System.Reflection;
 using Xunit;
 using Zenledor.VD_SCADA_Facade_3_1;
 
 namespace Zenledor.Tests
 {
     /// <summary>029 Facade_Diag from its Main against a copy of the server stand-in's sample data.</summary>
+    [Collection(ServerDataCollection.Name)]
     public class Facade31DiagTests : IDisposable
     {
-        private readonly string m_Data = Path.Combine(Path.GetTempPath(), "facade31diag-" + Guid.NewGuid().ToString("N"));
+        private readonly ServerDataFolder m_Folder = new ServerDataFolder();
+        private readonly string m_Data;
 
         public Facade31DiagTests()
         {
-            string sample = Path.Combine(Path.GetDirectoryName(new Uri(typeof(SCADAController).Assembly.CodeBase).LocalPath), "SampleData");
-            foreach (string file in Directory.GetFiles(sample, "*", SearchOption.AllDirectories))
-            {
-                string copy = Path.Combine(m_Data, file.Substring(sample.Length + 1));
-                Directory.CreateDirectory(Path.GetDirectoryName(copy));
-                File.Copy(file, copy);
-            }
-            Environment.SetEnvironmentVariable(SCADAController.SERVER_DATA_VARIABLE, m_Data);
+            m_Data = m_Folder.Folder;
         }
 
         public void Dispose()
         {
-            Environment.SetEnvironmentVariable(SCADAController.SERVER_DATA_VARIABLE, null);
-            Directory.Delete(m_Data, true);
+            m_Folder.Dispose();
         }
 
         private static int Run(out string output, params string[] args)
         {
-            TextWriter console = Console.Out;
-            StringWriter writer = new StringWriter();
-            Console.SetOut(writer);
-            try
-            {
-                return (int)Assembly.Load("Facade_Diag").EntryPoint.Invoke(null, new object[] { args });
-            }
-            finally
-            {
-                Console.SetOut(console);
-                output = writer.ToString();
-            }
+            return ServerDataFolder.RunFacadeDiag(out output, args);
         }
 
         [Fact]
