@@ -13,6 +13,7 @@ namespace Zenledor.AstdFilesCommon
         public static readonly byte[] Unknown = new byte[8];
         public static readonly byte[] Trend3 = Encoding.ASCII.GetBytes("TND64V3\0");
         public static readonly byte[] BlackBox3 = Encoding.ASCII.GetBytes("BBX64V3\0");
+        public static readonly byte[] VDEInspection = Encoding.ASCII.GetBytes("VDEINSP\0");
 
         public static Astd3DataFileTypes GetFileType(byte[] dataType)
         {
@@ -20,6 +21,8 @@ namespace Zenledor.AstdFilesCommon
                 return Astd3DataFileTypes.Astd3DataFileTypeTrend64;
             if (dataType != null && dataType.SequenceEqual(BlackBox3))
                 return Astd3DataFileTypes.Astd3DataFileTypeBlackBox64;
+            if (dataType != null && dataType.SequenceEqual(VDEInspection))
+                return Astd3DataFileTypes.Astd3DataFileTypeVDEInspection;
             return Astd3DataFileTypes.Astd3DataFileTypeUndefined;
         }
     }

@@ -125,13 +125,19 @@ namespace Zenledor.Tests
 
         static int RunDumpProgram(params string[] args)
         {
+            return RunProgram("Astd3Tnd64Dump", args);
+        }
+
+        /// <summary>Runs the Main of a console program with no console input and its output dropped.</summary>
+        internal static int RunProgram(string assemblyName, params string[] args)
+        {
             TextReader oldIn = Console.In;
             TextWriter oldOut = Console.Out;
             Console.SetIn(new StringReader(""));
             Console.SetOut(new StringWriter());
             try
             {
-                return (int)Assembly.Load("Astd3Tnd64Dump").EntryPoint.Invoke(null, new object[] { args });
+                return (int)Assembly.Load(assemblyName).EntryPoint.Invoke(null, new object[] { args });
             }
             finally
             {
