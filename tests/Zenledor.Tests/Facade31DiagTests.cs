@@ -7,6 +7,7 @@ using Zenledor.VD_SCADA_Facade_3_1;
 namespace Zenledor.Tests
 {
     /// <summary>029 Facade_Diag from its Main against a copy of the server stand-in's sample data.</summary>
+    [Collection("Server data folder")]
     public class Facade31DiagTests : IDisposable
     {
         private readonly string m_Data = Path.Combine(Path.GetTempPath(), "facade31diag-" + Guid.NewGuid().ToString("N"));

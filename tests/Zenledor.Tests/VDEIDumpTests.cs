@@ -1,35 +1,44 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using System.Text;
 using System.Xml.Linq;
 using Astd3DataFileLib;
 using Xunit;
-using Zenledor.Astd3DataFiles;
 using Zenledor.AstdFilesCommon;
-using Zenledor.DomainObjects;
+using Zenledor.VD_SCADA_Facade_3_1;
 
 namespace Zenledor.Tests
 {
-    public class VDEIDumpTests : IDisposable
+    /// <summary>016 from its Main on an inspection that the server stand-in makes from its sample data.</summary>
+    [Collection("Server data folder")]
+    public class VDEIDumpTests : IDisposable, IAsyncOpEvents<KeyValuePair<DateTime, byte[]>>
     {
         readonly string m_Dir = Path.Combine(Path.GetTempPath(), "insp_" + Guid.NewGuid().ToString("N"));
         readonly string m_File;
+        readonly ManualResetEvent m_Done = new ManualResetEvent(false);
+        KeyValuePair<DateTime, byte[]> m_Inspection;
 
         public VDEIDumpTests()
         {
             Directory.CreateDirectory(m_Dir);
             m_File = Path.Combine(m_Dir, "insp.dat");
-            MachinePoint point = new MachinePoint { Name = "Опора 1", Number = 1 };
-            ChannelProperties channel = new ChannelProperties { Name = "Опора 1, вертикаль", Direction = DirectionTypes.DirectionVert };
-            VDEInspection inspection = new VDEInspection { Time = new DateTime(2026, 12, 14, 9, 30, 0) };
-            inspection.Machine.Name = "ГПА №1";
-            inspection.Measurements.Add(new VDEInspectionMeasurement { Point = point, Channel = channel,
-                Parameter = new ParameterProperties { Name = "V1V1", ParameterValueType = ValueTypes.ValueTypeRms }, Values = new[] { 4.25f } });
-            Astd3VDInspectionFile file = new Astd3VDInspectionFile();
-            file.Open(m_File, E_ASTD3_FILE_OPEN_MODE.E_ASTD3_OPEN_RC);
-            file.WriteInspections(new[] { inspection });
-            file.Close();
+            using (SCADAController controller = new SCADAController(CultureInfo.InvariantCulture))
+            {
+                Assert.Null(controller.Connect("localhost", 0));
+                controller.RequestMachineInspection(1, 1, this);
+                Assert.True(m_Done.WaitOne(10000));
+            }
+            File.WriteAllBytes(m_File, m_Inspection.Value);
         }
+
+        public void Data(KeyValuePair<DateTime, byte[]> inspection) { m_Inspection = inspection; }
+        public void EndOfData() { m_Done.Set(); }
+        public void Percent(byte percent) { }
+        public void ServerError(Exception ex) { }
+        public EventHandler Cancel { get; set; }
 
         public void Dispose()
         {
@@ -52,18 +61,19 @@ namespace Zenledor.Tests
         public void InspectionDumpsToTextInBothModesAndToXml()
         {
             string regular = DumpText("/r");
-            Assert.Contains("; Name = ГПА №1;", regular);
-            Assert.Contains("Direction = DirectionVert", regular);
-            Assert.Contains("ParameterValueType = ValueTypeRms", regular);
-            Assert.Contains("Values (1): 4.25", regular);
+            Assert.Contains("; Name = ГПА №1; Comments = ГПА-16 Волна;", regular);
+            Assert.Contains("Name = Опора 1, вертикаль; Comments = ; Angle = 0; Direction = DirectionVert;", regular);
+            Assert.Contains("Name = V1V1; Comments = СКЗ виброскорости, опора 1 В; IsCalculated = False; ParameterValueType = ValueTypeRms;", regular);
+            Assert.Contains("Values (1): 3.1" + Environment.NewLine, regular);
+            Assert.Contains("Values (64): 0 1.45 2.76 ", regular);
             string strict = DumpText("/s");
-            Assert.Contains("Direction = 10", strict);
-            Assert.Contains("ParameterValueType = 1", strict);
+            Assert.Contains("Direction = 10;", strict);
+            Assert.Contains("ParameterValueType = 1;", strict);
 
             Assert.Equal(0, RunDumpProgram(m_File, "/xml", "/xml"));
-            XElement xml = XElement.Load(Path.ChangeExtension(m_File, ".xml"));
-            Assert.Equal("2026-12-14T09:30:00", (string)xml.Element("inspection").Attribute("time"));
-            Assert.Equal("4.25", (string)xml.Element("inspection").Element("measurement").Element("values"));
+            XElement inspection = XElement.Load(Path.ChangeExtension(m_File, ".xml")).Element("inspection");
+            Assert.Equal(m_Inspection.Key.ToString("s"), (string)inspection.Attribute("time"));
+            Assert.Equal("3.1", (string)inspection.Element("measurement").Element("values"));
         }
 
         [Fact]

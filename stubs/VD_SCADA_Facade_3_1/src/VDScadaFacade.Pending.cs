@@ -47,8 +47,6 @@ namespace Zenledor.VD_SCADA_Facade_3_1
         public void UnregisterEDRequest(uint requestID) { throw Pending("UnregisterEDRequest"); }
         public void RequestChannelWave(uint shopID, uint machineID, uint pointID, DirectionTypes direction, IAsyncOpEvents<Orbit> events) { throw Pending("RequestChannelWave"); }
         public void RequestPointOrbit(uint shopID, uint machineID, uint pointID, IAsyncOpEvents<Orbit> events) { throw Pending("RequestPointOrbit"); }
-        public void RequestMachineInspection(uint shopID, uint machineID, IAsyncOpEvents<KeyValuePair<DateTime, byte[]>> events) { throw Pending("RequestMachineInspection"); }
-        public void CreateMachineInspection(uint shopID, uint machineID, IAsyncOpEvents<KeyValuePair<DateTime, string>> events) { throw Pending("CreateMachineInspection"); }
 
         public void ConfirmJournalMessage(uint shopID, uint machineID, ulong messageID) { throw Pending("ConfirmJournalMessage"); }
         public void ConfirmJournalMessages(uint shopID, uint machineID, IList<ulong> messageIDs) { throw Pending("ConfirmJournalMessages"); }
