@@ -63,7 +63,7 @@ namespace Zenledor.Astd3DataFiles
 			try
 			{
 				if (CheckFileTypeBase.GetFileType(m_File.Header.DataType) != Astd3DataFileTypes.Astd3DataFileTypeVDEInspection)
-					throw new Astd3DataFileException(ResourceLoaderStr.GetString("InvalidFormat"));
+					throw new Astd3DataFileException(ResourceLoaderStr.GetString("InvalidInspectionFormat"));
 				byte[] data;
 				Astd3FileStream stream = new Astd3FileStream(m_File, CodePage);
 				stream.Read(stream.ReadUInt32(), out data);

@@ -9,6 +9,8 @@
 //   Files/Reports/Shift/<shop>/yyyyMMdd_HHmm*.mht   shift reports, named by server-local time
 //   Schemes/model_<id>.*, Schemes/shop_<id>.*        mnemonic schemes
 //   EventLog.log               events written through WriteLogEvent
+//   Measurements.xml           last parameter values and channel waves of the machines, for the
+//                              inspections (VDScadaFacade.Inspection.cs)
 // A folder of one's own: copy SampleData and edit it. Trend samples (issue 5) and the message
 // journal (issue 6) are to go beside these, in Trends/ and Journal.xml.
 using System;
