@@ -44,12 +44,6 @@ namespace Zenledor.Astd3DataFiles
 		{
 		}
 
-		/// <summary>The inspections read from the file, or written to it.</summary>
-		public IList<VDEInspection> Inspections
-		{
-			get { return m_Inspections.AsReadOnly(); }
-		}
-
 		protected override byte[] Astd3DataFileType
 		{
 			get { return CheckFileTypeBase.VDEInspection; }
@@ -92,10 +86,11 @@ namespace Zenledor.Astd3DataFiles
 			{
 				mng.WriteListObjectsToStream(m_Inspections, bw);
 			}
+			byte[] data = ms.ToArray();
 			Astd3FileStream stream = new Astd3FileStream(m_File, CodePage);
 			stream.Position = 0;
-			stream.Write((uint)ms.ToArray().Length);
-			stream.Write(ms.ToArray());
+			stream.Write((uint)data.Length);
+			stream.Write(data);
 		}
 
 		/// <summary>Dumps all inspections as text (code page 1251) to the file at path.</summary>
