@@ -10,6 +10,8 @@
 //   Schemes/model_<id>.*, Schemes/shop_<id>.*        mnemonic schemes
 //   EventLog.log               events written through WriteLogEvent
 //   Journal.xml, JournalConfirmations.txt   the message journal (VDScadaFacade.Journal.cs)
+//   Measurements.xml           last parameter values and channel waves of the machines, for the
+//                              inspections (VDScadaFacade.Inspection.cs)
 // A folder of one's own: copy SampleData and edit it. Trend samples (issue 5) are to go beside
 // these, in Trends/.
 using System;
