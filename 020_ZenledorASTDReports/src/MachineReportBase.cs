@@ -5,11 +5,6 @@ using System.IO;
 using FastReport;
 using FastReport.Export;
 using FastReport.Table;
-using FastReport.Print;
-using FastReport.Table.Design;
-using FastReport.TypeConverters;
-using FastReport.TypeEditors;
-using FastReport.Design;
 using FastReport.Utils;
 
 using Zenledor.ASTDReports;

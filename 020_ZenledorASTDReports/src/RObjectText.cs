@@ -1,4 +1,4 @@
-using FastReport.Export.Xml;
+using FastReport;
 using FastReport.Utils;
 
 namespace Zenledor.ASTDReports

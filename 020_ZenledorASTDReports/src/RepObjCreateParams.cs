@@ -1,6 +1,5 @@
 using FastReport;
 using FastReport.Utils;
-using FastReport.Preview;
 using FastReport.Table;
 
 namespace Zenledor.ASTDReports

@@ -2,11 +2,7 @@ using System.Drawing.Printing;
 using System.Drawing.Design;
 using System.Windows.Forms;
 using FastReport.Table;
-using FastReport.TypeConverters;
-using FastReport.TypeEditors;
-using FastReport.Design;
 using FastReport;
-using FastReport.Dialog;
 using FastReport.Utils;
 
 namespace Zenledor.ASTDReports

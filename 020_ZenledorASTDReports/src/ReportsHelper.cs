@@ -4,12 +4,8 @@ using System.Drawing.Printing;
 using System.Windows.Forms;
 
 using FastReport;
-using FastReport.Barcode;
 using FastReport.Data;
-using FastReport.Design;
-using FastReport.Dialog;
 using FastReport.Export.Pdf;
-using FastReport.Preview;
 using FastReport.Table;
 using FastReport.Utils;
 

@@ -16,6 +16,7 @@ namespace Zenledor.ASTDReports
         Right = 2,
         Center = 4,
         Width = 8,
+        Justify = 16,
         All = 15
     }
 

@@ -4,6 +4,7 @@ using System.Text;
 using System.Windows.Forms;
 using System.Drawing;
 using FastReport;
+using FastReport.Engine;
 using FastReport.Table;
 using FastReport.Utils;
 using Zenledor.ASTDReports;

@@ -5,8 +5,6 @@ using Zenledor.ASTDReports;
 
 
 using FastReport;
-using FastReport.Dialog;
-using FastReport.Barcode;
 using FastReport.Table;
 using FastReport.Utils;
 using FastReport.Data;

@@ -9,8 +9,6 @@ using System.Windows.Forms;
 using Zenledor.ASTDReports;
 
 using FastReport;
-using FastReport.Dialog;
-using FastReport.Barcode;
 using FastReport.Table;
 using FastReport.Utils;
 using FastReport.Data;
@@ -372,7 +370,7 @@ namespace Zenledor.ASTDReports.MachineParamsReport
         {
             RObjectTable table = (RObjectTable)sender;
 
-            Engine engine = table.Report.Engine;
+            FastReport.Engine.ReportEngine engine = table.Report.Engine;
 
 
             int row = 0;
