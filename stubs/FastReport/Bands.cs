@@ -32,6 +32,16 @@ namespace FastReport
             get { return Objects; }
         }
 
+        internal override void Widened(float grown)
+        {
+            foreach (ReportComponentBase obj in Objects)
+            {
+                if ((obj.Anchor & AnchorStyles.Right) == 0) continue;
+                if ((obj.Anchor & AnchorStyles.Left) != 0) obj.Width += grown;
+                else obj.Left += grown;
+            }
+        }
+
         /// <summary>Height that holds every object at its printed height.</summary>
         public float CalcHeight()
         {

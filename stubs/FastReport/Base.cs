@@ -42,11 +42,23 @@ namespace FastReport
     {
         public float Left { get; set; }
         public float Top { get; set; }
-        public float Width { get; set; }
+        private float m_Width;
+
+        /// <summary>A band that gets wider moves its objects anchored right, or widens those anchored left and right.</summary>
+        public float Width
+        {
+            get { return m_Width; }
+            set { float grown = value - m_Width; m_Width = value; Widened(grown); }
+        }
+
         public float Height { get; set; }
-        // Kept for the caller; the stand-in's layout places objects by Left/Top/Width only.
         public AnchorStyles Anchor { get; set; }
+        // Kept for the caller; the stand-in's layout places objects by Left/Top/Width only.
         public DockStyle Dock { get; set; }
+
+        internal virtual void Widened(float grown)
+        {
+        }
     }
 
     public class ReportComponentBase : ComponentBase

@@ -10,7 +10,7 @@ namespace FastReport.Utils
         public const float Millimeters = 3.78f;
     }
 
-    /// <summary>The stand-in's few texts are fixed, so a locale file changes nothing.</summary>
+    /// <summary>The stand-in shows no texts of its own, so a locale file changes nothing.</summary>
     public static class Res
     {
         public static void LoadLocale(Stream stream)
