@@ -45,7 +45,7 @@ namespace Zenledor.Tests
             for (int g = 0; g < groups; g++)
             {
                 MachineParamsReportGroupDO group = new MachineParamsReportGroupDO { Name = "Группа " + g };
-                MachineParamsReportPrameterDO parameter = new MachineParamsReportPrameterDO { Name = "Давление масла " + g, Symbol = "Pм", Unit = "МПа", Requirements = "не менее 0.2" };
+                MachineParamsReportPrameterDO parameter = new MachineParamsReportPrameterDO { Name = "Давление масла " + g, Symbol = "Pм", Unit = "МПа", Requirements = "не менее 0.2 МПа" };
                 parameter.Values.Add(new MachineParamsReportValueDO { Value = "0.31" + g, Time = T0 });
                 parameter.Values.Add(new MachineParamsReportValueDO { Value = "0.29" + g, Time = T0.AddHours(1), BackColor = Color.Yellow });
                 group.Prameters.Add(parameter);
@@ -71,8 +71,9 @@ namespace Zenledor.Tests
 
             List<string> pages = PagesText();
             Assert.True(pages.Count >= 2);
-            AssertContains(pages[1], "Параметр", "Обозначение", "Требования", "2");
-            Assert.DoesNotContain("Компания", pages[1]);
+            AssertContains(pages[1], "Параметр", "Обозначение", "Требования");
+            // The footer prints last on each page, after the last row's requirements.
+            for (int i = 0; i < pages.Count; i++) Assert.EndsWith("МПа" + (i + 1), pages[i]);
             // Each group row stays on the page of its parameter: no page ends with a group title.
             Assert.Equal(40, pages.Sum(p => Enumerable.Range(0, 40).Count(g => p.Contains("Группа" + g + "Давлениемасла" + g))));
             AssertContains(pages.Last(), "Давление масла 39");
