@@ -40,9 +40,10 @@ namespace FastReport
     /// <summary>Position and size in pixels (96 per inch), relative to the parent.</summary>
     public class ComponentBase : Base
     {
+        private float m_Width;
+
         public float Left { get; set; }
         public float Top { get; set; }
-        private float m_Width;
 
         /// <summary>A band that gets wider moves its objects anchored right, or widens those anchored left and right.</summary>
         public float Width
