@@ -68,10 +68,11 @@ namespace Zenledor.Tests
         }
 
         [Fact]
-        public void FormDrawsTheWavesOfTheConfiguredMachineFromTheServer()
+        public void FormDrawsTheWavesOfTheConfiguredMachineAndSavesItsInspection()
         {
             ViewersTests.SampleServer().Dispose();
-            var config = new SignalViewConfig { ConnectionServerName = "localhost", ShopID = 1, MachineNum = 2, AutoRequestPeriodSec = 60, MaxServerSignalCount = 4 };
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            var config = new SignalViewConfig { ConnectionServerName = "localhost", ShopID = 1, MachineNum = 2, AutoRequestPeriodSec = 60, InspectionFilesFolder = folder };
             using (var form = new SignalViewForm(config, ViewersTests.TempStorage()))
             {
                 form.SignalView.Connect();
@@ -81,6 +82,8 @@ namespace Zenledor.Tests
                 Assert.Equal(1024, curves[0].Points.Count);
                 double rms = Math.Sqrt(Enumerable.Range(0, 1024).Average(i => curves[0].Points[i].Y * curves[0].Points[i].Y));
                 Assert.InRange(rms, 1.5, 3.5);
+                Assert.Equal(Path.Combine(folder, "insp-localhost#1_"), form.SignalView.SaveInspection().Substring(0, folder.Length + 18));
+                Assert.NotEmpty(Directory.GetFiles(folder, "insp-localhost#1_*_2.dat"));
                 form.SignalView.Disconnect();
             }
         }
