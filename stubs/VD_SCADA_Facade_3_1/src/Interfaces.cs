@@ -31,6 +31,14 @@ namespace Zenledor.VD_SCADA_Facade_3_1
         IDictionary<string, Sdko2StateRecordDO[]> GetAllHandbooks();
     }
 
+    /// <summary>Trends of a machine's parameters from the source that SetTrendsSource chose.</summary>
+    public interface ITrends
+    {
+        void SetTrendsSource(TrendsSource source);
+        Trends GetTrends(uint shopID, uint machineID, Tag1[] tags, DateTime minTime, DateTime maxTime, int pointCount, int arg1, int arg2);
+        void GetTrendsFile(uint shopID, uint machineID, DateTime minTime, DateTime maxTime, IAsyncOpEvents<IList<byte>> events);
+    }
+
     public interface IDailyRawTrends
     {
         void GetDailyRawTrendsDataAbsInterval(uint shopID, uint machineID, ICollection<long> tags, DateTime minTime,

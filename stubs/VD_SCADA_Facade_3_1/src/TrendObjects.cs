@@ -8,8 +8,12 @@ namespace Zenledor.VD_SCADA_Facade_3_1
     [Serializable]
     public class TrendFileInfo : DataObject { }
 
+    /// <summary>The trends of some tags, by tag ID.</summary>
     [Serializable]
-    public class Trends : DataObject { }
+    public class Trends : DataObject
+    {
+        public IDictionary<long, RawTrendBaseDO> TagTrends { get; set; }
+    }
 
     [Serializable]
     public class ChannelStopways : DataObject { }

@@ -15,20 +15,17 @@ namespace Zenledor.VD_SCADA_Facade_3_1
             return new SCADAFacadeException(member + ": not in the server stand-in yet (issues 5 and 6)");
         }
 
-        public void SetTrendsSource(TrendsSource source) { throw Pending("SetTrendsSource"); }
         public void InitializeTrends(uint shopID, uint machineID, IAsyncOpEvents<object> events) { throw Pending("InitializeTrends"); }
         public void FinalizeTrends() { throw Pending("FinalizeTrends"); }
         public IList<TrendFileInfo> GetTrendStatistics(uint shopID, uint machineID) { throw Pending("GetTrendStatistics"); }
         public IList<Sdko2ParameterDO> GetParameters(uint shopID, uint machineID, Tag1[] tags, DateTime minTime, DateTime maxTime) { throw Pending("GetParameters"); }
         public IList<Sdko2ParameterDO> GetVibroPointParameters(uint shopID, uint machineID, uint pointID, DirectionTypes direction, DateTime minTime, DateTime maxTime) { throw Pending("GetVibroPointParameters"); }
         public IList<Sdko2ParameterDO> GetRegimePointParameters(uint shopID, uint machineID, uint pointID, DateTime minTime, DateTime maxTime) { throw Pending("GetRegimePointParameters"); }
-        public Trends GetTrends(uint shopID, uint machineID, Tag1[] tags, DateTime minTime, DateTime maxTime, int pointCount, int arg1, int arg2) { throw Pending("GetTrends"); }
         public Trends GetVibroPointTrends(uint shopID, uint machineID, uint pointID, DirectionTypes direction, DateTime minTime, DateTime maxTime, int pointCount, int arg1, int arg2) { throw Pending("GetVibroPointTrends"); }
         public Trends GetRegimePointTrends(uint shopID, uint machineID, uint pointID, DateTime minTime, DateTime maxTime, int pointCount, int arg1, int arg2) { throw Pending("GetRegimePointTrends"); }
         public void GetDailyRawTrendsDataAbsInterval(uint shopID, uint machineID, ICollection<long> tags, DateTime minTime, DateTime maxTime, TimeSpan rarPeriod, IAsyncOpEvents<IDictionary<long, RawTrendBaseDO>> events) { throw Pending("GetDailyRawTrendsDataAbsInterval"); }
         public IDictionary<long, RawTrendBaseDO> GetRetrospectiveRawTrendsDataAbsInterval(uint shopID, uint machineID, ICollection<long> tags, DateTime minTime, DateTime maxTime, TimeSpan rarPeriod) { throw Pending("GetRetrospectiveRawTrendsDataAbsInterval"); }
         public void GetTrendsCsvArchive(uint shopID, uint machineID, IList<Tag1> tags, DateTime minTime, DateTime maxTime, IAsyncOpEvents<IList<byte>> events) { throw Pending("GetTrendsCsvArchive"); }
-        public void GetTrendsFile(uint shopID, uint machineID, DateTime minTime, DateTime maxTime, IAsyncOpEvents<IList<byte>> events) { throw Pending("GetTrendsFile"); }
         public IList<DateTime> GetStopwayDates(uint shopID, uint machineID) { throw Pending("GetStopwayDates"); }
         public IList<ChannelStopways> GetVibroPointStopways(uint shopID, uint machineID, uint pointID, DateTime sliceTime) { throw Pending("GetVibroPointStopways"); }
         public ChannelStopways GetRegimePointStopways(uint shopID, uint machineID, uint pointID, DateTime sliceTime) { throw Pending("GetRegimePointStopways"); }

@@ -1,0 +1,142 @@
+// Stand-in for the VD-SCADA server (see README, "Stand-ins"): the trends of the parameters, read from
+// the data folder:
+//   Trends/shop<id>_machine<num>.csv   header "minutes,<tag>,<tag>,...", then one row of values per
+//                                      sample; "minutes" is the sample time relative to now (negative:
+//                                      past), the rows evenly spaced
+// The archive (TrendsSource.Server) holds every sample, the daily trends (UpdateTablesFirebird) only
+// those of the last day. Trend files are ASTD v3 trend files written with Astd3TndFile3.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using Astd3DataFileLib;
+using Zenledor.Astd3DataFiles;
+using Zenledor.DomainObjects;
+
+namespace Zenledor.VD_SCADA_Facade_3_1
+{
+    public abstract partial class VDScadaFacade : ITrends
+    {
+        private const int FILE_CHUNK_SIZE = 65536;
+        private TrendsSource m_TrendsSource;
+
+        public void SetTrendsSource(TrendsSource source)
+        {
+            m_TrendsSource = source;
+        }
+
+        /// <summary>The trends of the tags over [minTime, maxTime] (UTC), at most pointCount samples each.</summary>
+        public Trends GetTrends(uint shopID, uint machineID, Tag1[] tags, DateTime minTime, DateTime maxTime, int pointCount, int arg1, int arg2)
+        {
+            TrendSamples samples = Samples(shopID, machineID, minTime, maxTime);
+            int step = pointCount > 0 ? Math.Max(1, (samples.Times.Count + pointCount - 1) / pointCount) : 1;
+            var trends = new Dictionary<long, RawTrendBaseDO>();
+            foreach (Tag1 tag in tags)
+            {
+                int column = samples.Tags.FindIndex(t => t.TagID == tag.TagID);
+                var indices = Enumerable.Range(0, column < 0 ? 0 : samples.Times.Count).Where(i => i % step == 0).ToList();
+                trends[tag.TagID] = new ContinuousRawTrendDO {
+                    TrendType = TrendType.Continuous, Times = indices.Select(i => samples.Times[i].ToFileTimeUtc()).ToList(),
+                    Values = indices.Select(i => samples.Values[i][column]).ToList(),
+                    Validities = indices.Select(i => (sbyte)ValidityDataTypes.ValidityDataTypeGood).ToList(),
+                    States = indices.Select(i => (sbyte)EventStatusTypes.EventStatusTypePassive).ToList() };
+            }
+            return new Trends { TagTrends = trends };
+        }
+
+        /// <summary>The trend file of the machine's parameters over [minTime, maxTime] (UTC), sent in chunks.</summary>
+        public void GetTrendsFile(uint shopID, uint machineID, DateTime minTime, DateTime maxTime, IAsyncOpEvents<IList<byte>> events)
+        {
+            RunAsync(events, () => {
+                byte[] file = TrendFile(shopID, machineID, Samples(shopID, machineID, minTime, maxTime));
+                for (int offset = 0; offset < file.Length; offset += FILE_CHUNK_SIZE)
+                {
+                    events.Data(new ArraySegment<byte>(file, offset, Math.Min(FILE_CHUNK_SIZE, file.Length - offset)).ToArray());
+                    events.Percent((byte)(100L * Math.Min(file.Length, offset + FILE_CHUNK_SIZE) / file.Length));
+                }
+            });
+        }
+
+        private class TrendSamples
+        {
+            public List<Tag1> Tags = new List<Tag1>();
+            public List<DateTime> Times = new List<DateTime>();
+            public List<float[]> Values = new List<float[]>();
+            public TimeSpan Step;
+        }
+
+        /// <summary>The machine's samples within the range and the trends source; none if it has no trend file.</summary>
+        private TrendSamples Samples(uint shopID, uint machineID, DateTime minTime, DateTime maxTime)
+        {
+            Machine(shopID, machineID);
+            var samples = new TrendSamples();
+            string fileName = ServerPath(Path.Combine("Trends", string.Format("shop{0}_machine{1}.csv", shopID, machineID)));
+            if (!File.Exists(fileName))
+                return samples;
+            DateTime now = DateTime.UtcNow;
+            if (m_TrendsSource == TrendsSource.UpdateTablesFirebird && minTime < now.AddDays(-1))
+                minTime = now.AddDays(-1);
+            string[] lines = Io(() => File.ReadAllLines(fileName));
+            samples.Tags = lines[0].Split(',').Skip(1).Select(t => new Tag1(t.Trim())).ToList();
+            DateTime previous = DateTime.MinValue;
+            foreach (string line in lines.Skip(1).Where(l => l.Trim().Length > 0))
+            {
+                float[] row = line.Split(',').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();
+                DateTime time = now.AddMinutes(row[0]);
+                if (previous != DateTime.MinValue)
+                    samples.Step = time - previous;
+                previous = time;
+                if (time < minTime || time > maxTime)
+                    continue;
+                samples.Times.Add(time);
+                samples.Values.Add(row.Skip(1).ToArray());
+            }
+            return samples;
+        }
+
+        private byte[] TrendFile(uint shopID, uint machineID, TrendSamples samples)
+        {
+            XElement machine = Machine(shopID, machineID);
+            Dictionary<long, Sdko2ParameterDO> parameters = GetParameters(shopID, machineID, samples.Tags.ToArray()).ToDictionary(p => p.Tag.TagID);
+            string fileName = Path.GetTempFileName();
+            try
+            {
+                var file = new Astd3TndFile3(Astd3DataFileTypes.Astd3DataFileTypeTrend64);
+                file.Open(fileName, E_ASTD3_FILE_OPEN_MODE.omCreate);
+                file.SystemID = new ASTD3_SYSTEM_ID { OrganizationCode = (int)U(Config.Element("company"), "id"), PlantCode = (int)U(Config.Element("plant"), "id"), WorkShopCode = (int)shopID };
+                file.SliceID = Guid.NewGuid();
+                file.MachineID = machineID;
+                file.MachineName = A(machine, "description");
+                for (int column = 0; column < samples.Tags.Count; column++)
+                {
+                    IParamTag3 paramTag;
+                    ITrendDescriptor3 descriptor;
+                    ITrendData3 data;
+                    file.CreateTrend(samples.Times.Count, BandTypes.BandTypeUndefined, TrendTypes.TrendTypeParameter, DataTypes.DataTypeFloat, out paramTag, out descriptor, out data);
+                    paramTag.Tag64.TagTextID = samples.Tags[column].TagTextID;
+                    paramTag.BeginTime = samples.Times.Count > 0 ? samples.Times[0].ToLocalTime() : DateTime.Now;
+                    descriptor.TimeStep = samples.Step.Ticks;
+                    Sdko2ParameterDO parameter;
+                    if (parameters.TryGetValue(samples.Tags[column].TagID, out parameter))
+                    {
+                        paramTag.MinValue = parameter.MinValue;
+                        paramTag.MaxValue = parameter.MaxValue;
+                        descriptor.PProperties.Name = parameter.Description;
+                        descriptor.PProperties.UnitType = parameter.UnitType;
+                        descriptor.PProperties.ParameterValueType = parameter.ValueType;
+                    }
+                    int index = column;
+                    data.SetValues(samples.Values.Select(row => row[index]).ToArray());
+                }
+                file.Close();
+                return Io(() => File.ReadAllBytes(fileName));
+            }
+            finally
+            {
+                File.Delete(fileName);
+            }
+        }
+    }
+}
