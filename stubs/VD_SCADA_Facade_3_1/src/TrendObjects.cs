@@ -2,6 +2,7 @@
 // express diagnostics and the message journal. Issues 5 and 6 give them their contents.
 using System;
 using System.Collections.Generic;
+using Zenledor.DomainObjects;
 
 namespace Zenledor.VD_SCADA_Facade_3_1
 {
@@ -21,8 +22,15 @@ namespace Zenledor.VD_SCADA_Facade_3_1
     [Serializable]
     public class TrendRarDO : DataObject { }
 
+    /// <summary>Waves of a vibro point's channels, sampled at SampleFrequency (Hz) from Time (UTC) on.</summary>
     [Serializable]
-    public class Orbit : DataObject { }
+    public class Orbit : DataObject
+    {
+        public uint PointID { get; set; }
+        public DateTime Time { get; set; }
+        public float SampleFrequency { get; set; }
+        public IDictionary<DirectionTypes, IList<float>> Waves { get; set; }
+    }
 
     [Serializable]
     public class ParamDiagViewConfigDO : DataObject { }

@@ -42,7 +42,6 @@ namespace Zenledor.VD_SCADA_Facade_3_1
 
         public IEDRequest RegisterEDRequest(uint shopID, uint machineID, IList<Tag1> tags) { throw Pending("RegisterEDRequest"); }
         public void UnregisterEDRequest(uint requestID) { throw Pending("UnregisterEDRequest"); }
-        public void RequestChannelWave(uint shopID, uint machineID, uint pointID, DirectionTypes direction, IAsyncOpEvents<Orbit> events) { throw Pending("RequestChannelWave"); }
         public void RequestPointOrbit(uint shopID, uint machineID, uint pointID, IAsyncOpEvents<Orbit> events) { throw Pending("RequestPointOrbit"); }
     }
 }
