@@ -66,9 +66,18 @@ namespace Zenledor.VD_SCADA_Facade_3_1
     {
     }
 
-    /// <summary>Current values of the tags of one express-diagnostics request.</summary>
+    /// <summary>Current values of the tags of one express-diagnostics request and of the common time tags.</summary>
     public interface IExpressDiagnostics
     {
+        DataTypes GetValueType(Tag1 tag);
+        bool GetValueAsBoolean(Tag1 tag);
+        byte GetValueAsByte(Tag1 tag);
+        ushort GetValueAsWord(Tag1 tag);
+        uint GetValueAsDword(Tag1 tag);
+        long GetValueAsFileTime(Tag1 tag);
+        float GetValueAsFloat(Tag1 tag);
+        ValidityDataTypes GetValidity(Tag1 tag);
+        EventStatusTypes GetEventStatus(Tag1 tag);
     }
 
     public interface IEDRequest

@@ -2,7 +2,9 @@
 // the data folder:
 //   Trends/shop<id>_machine<num>.csv   header "minutes,<tag>,<tag>,...", then one row of values per
 //                                      sample; "minutes" is the sample time relative to now (negative:
-//                                      past), the rows evenly spaced
+//                                      past; now is rounded down to the step), the rows evenly
+//                                      spaced; a tag of the model's discrete parameters has
+//                                      integer values
 // The archive (TrendsSource.Server) holds every sample, the daily trends (UpdateTablesFirebird) only
 // those of the last day. Trend files are ASTD v3 trend files written with Astd3TndFile3.
 using System;
@@ -32,17 +34,8 @@ namespace Zenledor.VD_SCADA_Facade_3_1
         {
             TrendSamples samples = Samples(shopID, machineID, minTime, maxTime);
             int step = pointCount > 0 ? Math.Max(1, (samples.Times.Count + pointCount - 1) / pointCount) : 1;
-            var trends = new Dictionary<long, RawTrendBaseDO>();
-            foreach (Tag1 tag in tags)
-            {
-                int column = samples.Tags.FindIndex(t => t.TagID == tag.TagID);
-                var indices = Enumerable.Range(0, column < 0 ? 0 : samples.Times.Count).Where(i => i % step == 0).ToList();
-                trends[tag.TagID] = new ContinuousRawTrendDO {
-                    TrendType = TrendType.Continuous, Times = indices.Select(i => samples.Times[i].ToFileTimeUtc()).ToList(),
-                    Values = indices.Select(i => samples.Values[i][column]).ToList(),
-                    Validities = indices.Select(i => (sbyte)ValidityDataTypes.ValidityDataTypeGood).ToList(),
-                    States = indices.Select(i => (sbyte)EventStatusTypes.EventStatusTypePassive).ToList() };
-            }
+            var indices = Enumerable.Range(0, samples.Times.Count).Where(i => i % step == 0).ToList();
+            var trends = RawTrends(shopID, machineID, samples, tags.Select(t => t.TagID), indices);
             return new Trends { TagTrends = trends };
         }
 
@@ -50,13 +43,19 @@ namespace Zenledor.VD_SCADA_Facade_3_1
         public void GetTrendsFile(uint shopID, uint machineID, DateTime minTime, DateTime maxTime, IAsyncOpEvents<IList<byte>> events)
         {
             RunAsync(events, () => {
-                byte[] file = TrendFile(shopID, machineID, Samples(shopID, machineID, minTime, maxTime));
-                for (int offset = 0; offset < file.Length; offset += FILE_CHUNK_SIZE)
-                {
-                    events.Data(new ArraySegment<byte>(file, offset, Math.Min(FILE_CHUNK_SIZE, file.Length - offset)).ToArray());
-                    events.Percent((byte)(100L * Math.Min(file.Length, offset + FILE_CHUNK_SIZE) / file.Length));
-                }
+                SendInChunks(TrendFile(shopID, machineID, Samples(shopID, machineID, minTime, maxTime)), events);
             });
+        }
+
+        /// <summary>Sends the bytes in chunks: 0 %, then each chunk followed by the percentage sent.</summary>
+        private static void SendInChunks(byte[] file, IAsyncOpEvents<IList<byte>> events)
+        {
+            events.Percent(0);
+            for (int offset = 0; offset < file.Length; offset += FILE_CHUNK_SIZE)
+            {
+                events.Data(new ArraySegment<byte>(file, offset, Math.Min(FILE_CHUNK_SIZE, file.Length - offset)).ToArray());
+                events.Percent((byte)(100L * Math.Min(file.Length, offset + FILE_CHUNK_SIZE) / file.Length));
+            }
         }
 
         private class TrendSamples
@@ -70,20 +69,28 @@ namespace Zenledor.VD_SCADA_Facade_3_1
         /// <summary>The machine's samples within the range and the trends source; none if it has no trend file.</summary>
         private TrendSamples Samples(uint shopID, uint machineID, DateTime minTime, DateTime maxTime)
         {
+            return Samples(shopID, machineID, minTime, maxTime, m_TrendsSource);
+        }
+
+        private TrendSamples Samples(uint shopID, uint machineID, DateTime minTime, DateTime maxTime, TrendsSource source)
+        {
             Machine(shopID, machineID);
             var samples = new TrendSamples();
             string fileName = ServerPath(Path.Combine("Trends", string.Format("shop{0}_machine{1}.csv", shopID, machineID)));
             if (!File.Exists(fileName))
                 return samples;
-            DateTime now = DateTime.UtcNow;
-            if (m_TrendsSource == TrendsSource.UpdateTablesFirebird && minTime < now.AddDays(-1))
-                minTime = now.AddDays(-1);
             string[] lines = Io(() => File.ReadAllLines(fileName));
             samples.Tags = lines[0].Split(',').Skip(1).Select(t => new Tag1(t.Trim())).ToList();
+            List<float[]> rows = lines.Skip(1).Where(l => l.Trim().Length > 0)
+                .Select(l => l.Split(',').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray()).ToList();
+            // "Now" is rounded down to the step, so that sample times stay put for a while.
+            long stepTicks = rows.Count > 1 ? TimeSpan.FromMinutes(rows[1][0] - rows[0][0]).Ticks : TimeSpan.TicksPerMinute;
+            DateTime now = new DateTime(DateTime.UtcNow.Ticks / stepTicks * stepTicks, DateTimeKind.Utc);
+            if (source == TrendsSource.UpdateTablesFirebird && minTime < now.AddDays(-1))
+                minTime = now.AddDays(-1);
             DateTime previous = DateTime.MinValue;
-            foreach (string line in lines.Skip(1).Where(l => l.Trim().Length > 0))
+            foreach (float[] row in rows)
             {
-                float[] row = line.Split(',').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();
                 DateTime time = now.AddMinutes(row[0]);
                 if (previous != DateTime.MinValue)
                     samples.Step = time - previous;

@@ -23,18 +23,32 @@ namespace Zenledor.VD_SCADA_Facade_3_1
                 XElement channel = Point(shopID, machineID, "vibro", pointID).Elements("channel").FirstOrDefault(c => Direction(c) == direction);
                 if (channel == null)
                     throw Error("Канал {0} точки {1} не найден", direction, pointID);
-                TrendSamples samples = Samples(shopID, machineID, DateTime.MinValue, DateTime.MaxValue);
-                XElement tacho = ModelOf(shopID, machineID).Elements("tacho").Elements("parameter").FirstOrDefault();
-                float rpm = tacho == null ? 0 : LatestValue(samples, Tag(tacho, "tag"));
-                float frequency = rpm > 0 ? rpm / 60 : 50;
-                float rms = LatestValue(samples, Tag(channel.Element("parameter"), "tag"));
-                double norm = Math.Sqrt(s_HarmonicAmplitudes.Sum(a => a * a) / 2);
-                float[] wave = Enumerable.Range(0, WAVE_LENGTH).Select(i => (float)(rms / norm * s_HarmonicAmplitudes
-                    .Select((a, h) => a * Math.Sin(2 * Math.PI * (h + 1) * frequency * i / WAVE_SAMPLE_FREQUENCY + h)).Sum())).ToArray();
-                events.Data(new Orbit {
-                    PointID = pointID, Time = samples.Times.Count > 0 ? samples.Times.Last() : DateTime.UtcNow,
-                    SampleFrequency = WAVE_SAMPLE_FREQUENCY, Waves = new Dictionary<DirectionTypes, IList<float>> { { direction, wave } } });
+                events.Data(Waves(shopID, machineID, pointID, new[] { channel }));
             });
+        }
+
+        /// <summary>
+        /// Waves of the point's channels. Each one lags by its sensor's angle (Vert and RadY a quarter
+        /// turn after Hor and RadX), so that two radial channels draw the point's orbit.
+        /// </summary>
+        private Orbit Waves(uint shopID, uint machineID, uint pointID, IEnumerable<XElement> channels)
+        {
+            TrendSamples samples = Samples(shopID, machineID, DateTime.MinValue, DateTime.MaxValue);
+            XElement tacho = ModelOf(shopID, machineID).Elements("tacho").Elements("parameter").FirstOrDefault();
+            float rpm = tacho == null ? 0 : LatestValue(samples, Tag(tacho, "tag"));
+            float frequency = rpm > 0 ? rpm / 60 : 50;
+            double norm = Math.Sqrt(s_HarmonicAmplitudes.Sum(a => a * a) / 2);
+            var waves = new Dictionary<DirectionTypes, IList<float>>();
+            foreach (XElement channel in channels)
+            {
+                float rms = LatestValue(samples, Tag(channel.Element("parameter"), "tag"));
+                double lag = Direction(channel) == DirectionTypes.DirectionVert || Direction(channel) == DirectionTypes.DirectionRadY ? Math.PI / 2 : 0;
+                waves[Direction(channel)] = Enumerable.Range(0, WAVE_LENGTH).Select(i => (float)(rms / norm * s_HarmonicAmplitudes
+                    .Select((a, h) => a * Math.Sin(2 * Math.PI * (h + 1) * frequency * i / WAVE_SAMPLE_FREQUENCY + h - lag)).Sum())).ToList();
+            }
+            return new Orbit {
+                PointID = pointID, Time = samples.Times.Count > 0 ? samples.Times.Last() : DateTime.UtcNow,
+                SampleFrequency = WAVE_SAMPLE_FREQUENCY, Waves = waves };
         }
 
         private static float LatestValue(TrendSamples samples, Tag1 tag)
