@@ -3,10 +3,11 @@
 // valid and with its state as in the raw trends; a tag without samples has no data. Every answer
 // also holds the common time tags: the time of the values (last calculation, new data) and the
 // machine's local time, as FILETIMEs. An orbit is the waves of the point's radial channels
-// (VDScadaFacade.Waves.cs).
+// (VDScadaFacade.Waves.cs), X and Y or else horizontal and vertical.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Xml.Linq;
 using Zenledor.DomainObjects;
 using Zenledor.TagConversionUtilsLib;
 
@@ -30,14 +31,16 @@ namespace Zenledor.VD_SCADA_Facade_3_1
             CheckRequest(requestID, true);
         }
 
-        /// <summary>The orbit of a vibro point: the waves of its radial channels.</summary>
+        /// <summary>The orbit of a vibro point: the waves of its radial channels X and Y, else horizontal and vertical.</summary>
         public void RequestPointOrbit(uint shopID, uint machineID, uint pointID, IAsyncOpEvents<Orbit> events)
         {
             RunAsync(events, () => {
-                var channels = Point(shopID, machineID, "vibro", pointID).Elements("channel").Where(c => Direction(c) != DirectionTypes.DirectionAxial).ToList();
-                if (channels.Count == 0)
+                List<XElement> channels = Point(shopID, machineID, "vibro", pointID).Elements("channel").ToList();
+                List<XElement> radial = new[] { new[] { DirectionTypes.DirectionRadX, DirectionTypes.DirectionRadY }, new[] { DirectionTypes.DirectionHor, DirectionTypes.DirectionVert } }
+                    .Select(pair => channels.Where(c => pair.Contains(Direction(c))).ToList()).FirstOrDefault(l => l.Count > 0);
+                if (radial == null)
                     throw Error("Точка {0} без радиальных каналов", pointID);
-                events.Data(Waves(shopID, machineID, pointID, channels));
+                events.Data(Waves(shopID, machineID, pointID, radial));
             });
         }
 
