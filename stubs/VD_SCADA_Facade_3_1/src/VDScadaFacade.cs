@@ -12,8 +12,9 @@
 //   Journal.xml, JournalConfirmations.txt   the message journal (VDScadaFacade.Journal.cs)
 //   Measurements.xml           last parameter values and channel waves of the machines, for the
 //                              inspections (VDScadaFacade.Inspection.cs)
-// A folder of one's own: copy SampleData and edit it. Trend samples (issue 5) are to go beside
-// these, in Trends/.
+//   Trends/shop<id>_machine<num>.csv   trend samples (VDScadaFacade.Trends.cs), also the source of
+//                              raw and short trends, stopways, express diagnostics and waves
+// A folder of one's own: copy SampleData and edit it.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
