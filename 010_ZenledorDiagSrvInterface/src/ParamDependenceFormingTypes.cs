@@ -12,6 +12,8 @@ namespace Zenledor.DiagSrvInterface
         /// <summary>
         /// Формирование матрицы рассеивания по соответствующему y ближайшему x с учетом заданного периода валидности на точку параметра X
         /// </summary>
-        NearestPointsWithValidityTime
+        NearestPointsWithValidityTime,
+        // Requested by 004 ParamDiagReader
+        Gap
     }
 }

@@ -18,6 +18,10 @@ namespace Zenledor.DiagSrvInterface
         /// <summary>
         /// Хорошие и плохие значения
         /// </summary>
-        Both
+        Both,
+
+        // Requested by 004 ParamDiagReader for trends (Average) and dependences (Last)
+        Average,
+        Last
     }
 }

@@ -12,6 +12,8 @@ namespace Zenledor.DiagSrvInterface
         /// <summary>
         /// Исходные данные с учетом заданного периода валидности параметра
         /// </summary>
-        RawDataWithValidityTime
+        RawDataWithValidityTime,
+        // Requested by 004 ParamDiagReader
+        Gap
     }
 }

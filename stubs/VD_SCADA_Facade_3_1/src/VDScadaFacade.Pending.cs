@@ -34,10 +34,6 @@ namespace Zenledor.VD_SCADA_Facade_3_1
         public void GetRarTrendDataAbsInterval(uint shopID, uint machineID, IList<Tag1> tags, DateTime minTime, DateTime maxTime, IAsyncOpEvents<TrendRarDO> events) { throw Pending("GetRarTrendDataAbsInterval"); }
         public void GetRarTrendDataRelTime(uint shopID, uint machineID, IList<Tag1> tags, DateTime requestTime, TimeSpan timeRange, IAsyncOpEvents<TrendRarDO> events) { throw Pending("GetRarTrendDataRelTime"); }
 
-        public ParamTrendBaseDO[] GetParameterTrends(uint shopID, uint machineNum, ICollection<string> tags, DateTime beginTime, DateTime endTime, RequestValdities reqValidities, TrendFormingTypes formingType) { throw Pending("GetParameterTrends"); }
-        public ParamDependenceDO[] GetParameterDependencies(uint shopID, uint machineNum, ICollection<KeyValuePair<string, string>> tagPairs, DateTime beginTime, DateTime endTime, RequestValdities reqValidities, ParamDependenceFormingTypes formingType) { throw Pending("GetParameterDependencies"); }
-        public ParamValueBaseDO[] GetParameterCurrentValues(uint shopID, uint machineNum, ICollection<string> tags) { throw Pending("GetParameterCurrentValues"); }
-        public ParamDependenceCurrentValuesDO[] GetParameterDependenciesCurrentValues(uint shopID, uint machineNum, ICollection<KeyValuePair<string, string>> tagPairs) { throw Pending("GetParameterDependenciesCurrentValues"); }
         public ParamDiagViewConfigDO FillConfigMethodicsDataForMachine(ParamDiagViewConfigDO config) { throw Pending("FillConfigMethodicsDataForMachine"); }
 
         public IEDRequest RegisterEDRequest(uint shopID, uint machineID, IList<Tag1> tags) { throw Pending("RegisterEDRequest"); }
