@@ -83,7 +83,7 @@ namespace Zenledor.VD_SCADA_Facade_3_1
         /// <summary>The samples of a machine over a UTC range, with the configuration of the tags asked for.</summary>
         private ParamSamples SamplesOf(uint shopID, uint machineNum, IEnumerable<string> tags, DateTime minTime, DateTime maxTime)
         {
-            return new ParamSamples(Samples(shopID, machineNum, minTime, maxTime), UtcOffset,
+            return new ParamSamples(Samples(shopID, machineNum, minTime, maxTime, TrendsSource.Server), UtcOffset,
                 GetParameters(shopID, machineNum, tags.Select(t => new Tag1(t)).ToArray()).GroupBy(p => p.Tag.TagID).ToDictionary(g => g.Key, g => g.First()));
         }
 

@@ -104,10 +104,11 @@ namespace Zenledor.VD_SCADA_Facade_3_1
             });
         }
 
-        /// <summary>The archive's raw trends of the tags over [minTime, maxTime] (UTC), rarefied to rarPeriod.</summary>
+        /// <summary>The archive's raw trends of the tags over [minTime, maxTime) (UTC), rarefied to rarPeriod; the end is left
+        /// out, since 004 ReadData reads the archive up to the first daily sample and then adds the daily ones.</summary>
         public IDictionary<long, RawTrendBaseDO> GetRetrospectiveRawTrendsDataAbsInterval(uint shopID, uint machineID, ICollection<long> tags, DateTime minTime, DateTime maxTime, TimeSpan rarPeriod)
         {
-            return RawTrends(shopID, machineID, tags, minTime, maxTime, rarPeriod, TrendsSource.Server);
+            return RawTrends(shopID, machineID, tags, minTime, maxTime.AddTicks(-1), rarPeriod, TrendsSource.Server);
         }
 
         private IDictionary<long, RawTrendBaseDO> RawTrends(uint shopID, uint machineID, IEnumerable<long> tags, DateTime minTime, DateTime maxTime, TimeSpan rarPeriod, TrendsSource source)
