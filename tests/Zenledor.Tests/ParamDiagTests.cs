@@ -17,7 +17,8 @@ namespace Zenledor.Tests
     {
         private static readonly DateTime T0 = new DateTime(2026, 1, 1, 10, 0, 0);
         private readonly string m_Data = Path.Combine(Path.GetTempPath(), "paramdiag-" + Guid.NewGuid().ToString("N"));
-        private readonly DateTime m_ServerNow;
+        /// <summary>The time of the last sample: the server's local time rounded down to the samples' 15-minute step.</summary>
+        private readonly DateTime m_Now;
 
         /// <summary>Server data: the sample configuration and two days of samples of shop 1 machine 1 every
         /// 15 minutes; T1 is the sample's time in minutes, V1V1 its tenth.</summary>
@@ -32,7 +33,8 @@ namespace Zenledor.Tests
             using (var controller = new SCADAController(CultureInfo.InvariantCulture))
             {
                 controller.Connect("localhost", 0);
-                m_ServerNow = controller.GetAstdServerLocalTime();
+                long step = TimeSpan.FromMinutes(15).Ticks;
+                m_Now = new DateTime(controller.GetAstdServerLocalTime().Ticks / step * step);
             }
         }
 
@@ -51,17 +53,37 @@ namespace Zenledor.Tests
         }
 
         [Fact]
+        public void ReadDataAddsTheDailyTrendsToTheArchiveWithoutGapOrRepeat()
+        {
+            // The daily trends hold the last day.
+            DateTime now = m_Now;
+            using (ParamDiagReader reader = Reader())
+            {
+                List<ParamDiagReaderSliceDO> all = reader.ReadData(now.AddHours(-36), now.AddMinutes(5))[new Tag1("T1").TagID];
+                Assert.Equal(Enumerable.Range(-144, 145).Select(i => i * 15f), all.Select(s => s.Value));
+                Assert.Equal(Enumerable.Range(-144, 145).Select(i => now.AddMinutes(i * 15)), all.Select(s => s.Time));
+
+                // Rarefied to an hour: the last sample of each hour; the archive's part hour before the first
+                // daily sample and the last, unfinished hour are left out.
+                DateTime hour = new DateTime(now.Ticks / TimeSpan.TicksPerHour * TimeSpan.TicksPerHour).AddHours(-3);
+                List<ParamDiagReaderSliceDO> hourly = reader.ReadData(hour.AddMinutes(50).AddHours(-36), hour.AddMinutes(50), TimeSpan.FromHours(1))[new Tag1("T1").TagID];
+                Assert.Equal(Enumerable.Range(-35, 35).Select(i => hour.AddHours(i).AddMinutes(45)), hourly.Select(s => s.Time));
+                Assert.Equal(hourly.Select(s => (float)(s.Time - now).TotalMinutes), hourly.Select(s => s.Value));
+            }
+        }
+
+        [Fact]
         public void DiagnosticServerReadsPassTheMachinesTrendsDependenciesAndCurrentValues()
         {
             using (ParamDiagReader reader = Reader())
             {
-                ParamTrendBaseDO[] trends = reader.ReadDiagnosticServerTrends(m_ServerNow.AddMinutes(-100), m_ServerNow.AddMinutes(1));
+                ParamTrendBaseDO[] trends = reader.ReadDiagnosticServerTrends(m_Now.AddMinutes(-100), m_Now.AddMinutes(1));
                 Assert.Equal(new[] { "T1", "V1V1" }, trends.Select(t => t.Tag));
                 Assert.Equal(new float[] { -90, -75, -60, -45, -30, -15, 0 }, ((ContinualParamTrendDO)trends[0]).Values);
                 Assert.Equal(new[] { -9f, -7.5f, -6f, -4.5f, -3f, -1.5f, 0f }, ((ContinualParamTrendDO)trends[1]).Values);
-                Assert.InRange(DateTime.FromFileTimeUtc(trends[0].Times[6]), m_ServerNow.AddSeconds(-1), m_ServerNow.AddSeconds(1));
+                Assert.Equal(m_Now.Ticks, DateTime.FromFileTimeUtc(trends[0].Times[6]).Ticks);
 
-                ParamDependenceDO dependence = reader.ReadDiagnosticServerParamDependencies(m_ServerNow.AddMinutes(-20), m_ServerNow.AddMinutes(1)).Single();
+                ParamDependenceDO dependence = reader.ReadDiagnosticServerParamDependencies(m_Now.AddMinutes(-20), m_Now.AddMinutes(1)).Single();
                 Assert.Equal(new float[] { -15, 0 }, dependence.XValues);
                 Assert.Equal(new[] { -1.5f, 0f }, dependence.YValues);
 
