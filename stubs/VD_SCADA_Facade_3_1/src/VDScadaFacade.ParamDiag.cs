@@ -96,20 +96,19 @@ namespace Zenledor.VD_SCADA_Facade_3_1
             return s;
         }
 
+        /// <summary>The region of the value (EventStatus of the raw trends) under 010's name.</summary>
         private static EventStatuses Status(Sdko2ParameterDO parameter, float value)
         {
-            Sdko2Regions r = parameter.Regions;
             if (float.IsNaN(value))
                 return EventStatuses.Undefined;
-            if (r.HaveHighAlarmLevel && value >= r.HighAlarmLevel)
-                return EventStatuses.HighAlarm;
-            if (r.HaveLowAlarmLevel && value <= r.LowAlarmLevel)
-                return EventStatuses.LowAlarm;
-            if (r.HaveHighWarningLevel && value >= r.HighWarningLevel)
-                return EventStatuses.HighWarning;
-            if (r.HaveLowWarningLevel && value <= r.LowWarningLevel)
-                return EventStatuses.LowWarning;
-            return EventStatuses.Passive;
+            switch (EventStatus(parameter.Regions, value))
+            {
+                case EventStatusTypes.EventStatusTypeHighAlarm: return EventStatuses.HighAlarm;
+                case EventStatusTypes.EventStatusTypeLowAlarm: return EventStatuses.LowAlarm;
+                case EventStatusTypes.EventStatusTypeHighWarning: return EventStatuses.HighWarning;
+                case EventStatusTypes.EventStatusTypeLowWarning: return EventStatuses.LowWarning;
+                default: return EventStatuses.Passive;
+            }
         }
 
         private class ParamSamples
