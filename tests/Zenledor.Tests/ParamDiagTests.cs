@@ -13,23 +13,19 @@ using Zenledor.VD_SCADA_ParamDiag;
 namespace Zenledor.Tests
 {
     /// <summary>004 ParamDiagReader against the server stand-in, 025 pairing and histograms.</summary>
+    [Collection(ServerDataCollection.Name)]
     public class ParamDiagTests : IDisposable
     {
         private static readonly DateTime T0 = new DateTime(2026, 1, 1, 10, 0, 0);
-        private readonly string m_Data = Path.Combine(Path.GetTempPath(), "paramdiag-" + Guid.NewGuid().ToString("N"));
+        private readonly ServerDataFolder m_Folder = new ServerDataFolder();
         /// <summary>The time of the last sample: the server's local time rounded down to the samples' 15-minute step.</summary>
         private readonly DateTime m_Now;
 
-        /// <summary>Server data: the sample configuration and two days of samples of shop 1 machine 1 every
-        /// 15 minutes; T1 is the sample's time in minutes, V1V1 its tenth.</summary>
+        /// <summary>Two days of samples of shop 1 machine 1 every 15 minutes; T1 is the sample's time in minutes, V1V1 its tenth.</summary>
         public ParamDiagTests()
         {
-            string sample = Path.Combine(Path.GetDirectoryName(new Uri(typeof(SCADAController).Assembly.CodeBase).LocalPath), "SampleData");
-            Directory.CreateDirectory(Path.Combine(m_Data, "Trends"));
-            File.Copy(Path.Combine(sample, "Config.xml"), Path.Combine(m_Data, "Config.xml"));
-            File.WriteAllLines(Path.Combine(m_Data, "Trends", "shop1_machine1.csv"), new[] { "minutes,T1,V1V1" }.Concat(
+            File.WriteAllLines(Path.Combine(m_Folder.Folder, "Trends", "shop1_machine1.csv"), new[] { "minutes,T1,V1V1" }.Concat(
                 Enumerable.Range(-192, 193).Select(i => string.Format(CultureInfo.InvariantCulture, "{0},{0},{1}", i * 15, i * 1.5))));
-            Environment.SetEnvironmentVariable(SCADAController.SERVER_DATA_VARIABLE, m_Data);
             using (var controller = new SCADAController(CultureInfo.InvariantCulture))
             {
                 controller.Connect("localhost", 0);
@@ -40,8 +36,7 @@ namespace Zenledor.Tests
 
         public void Dispose()
         {
-            Environment.SetEnvironmentVariable(SCADAController.SERVER_DATA_VARIABLE, null);
-            Directory.Delete(m_Data, true);
+            m_Folder.Dispose();
         }
 
         private static ParamDiagReader Reader()

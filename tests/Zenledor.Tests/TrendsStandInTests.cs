@@ -95,10 +95,10 @@ namespace Zenledor.Tests
             float[] values = { 7.5f, 11.5f, 2f, 2.5f };
             for (int day = 0; day < 4; day++)
                 kept[m_Last.AddDays(day - 3).ToFileTimeUtc() / period.Ticks] = values[day];
-            string output = Run("/function:GetRetrospectiveRawTrendsAbsInterval", "/tags:V1V1", Time("minTime", -3), Time("maxTime", 0), "/rarPeriod:2.00:00:00");
+            string output = Run("/function:GetRetrospectiveRawTrendsAbsInterval", "/tags:V1V1", Time("minTime", -3), Time("maxTime", 0.5), "/rarPeriod:2.00:00:00");
             Assert.Contains("Values = " + Items(kept.Values.Cast<object>().ToArray()), output);
 
-            output = Run("/function:GetRetrospectiveRawTrendsAbsInterval", "/tags:V1V1", Time("minTime", -3), Time("maxTime", -1));
+            output = Run("/function:GetRetrospectiveRawTrendsAbsInterval", "/tags:V1V1", Time("minTime", -3), Time("maxTime", -0.5));
             // Above the warning level (7.1), above the alarm level (11.2), in the normal region.
             Assert.Contains("States = " + Items(4, 6, 2), output);
         }
