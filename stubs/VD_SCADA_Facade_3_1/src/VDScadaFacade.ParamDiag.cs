@@ -49,7 +49,7 @@ namespace Zenledor.VD_SCADA_Facade_3_1
         /// <summary>The last sample of each tag up to now.</summary>
         public ParamValueBaseDO[] GetParameterCurrentValues(uint shopID, uint machineNum, ICollection<string> tags)
         {
-            ParamSamples s = CurrentSamples(shopID, machineNum, tags);
+            ParamSamples s = SamplesOf(shopID, machineNum, tags, DateTime.MinValue, DateTime.UtcNow);
             int last = s.Times.Count - 1;
             return tags.Select(tag => {
                 int column = s.Column(tag);
@@ -64,9 +64,10 @@ namespace Zenledor.VD_SCADA_Facade_3_1
             }).ToArray();
         }
 
+        /// <summary>The last samples of each pair up to now.</summary>
         public ParamDependenceCurrentValuesDO[] GetParameterDependenciesCurrentValues(uint shopID, uint machineNum, ICollection<KeyValuePair<string, string>> tagPairs)
         {
-            ParamSamples s = CurrentSamples(shopID, machineNum, tagPairs.SelectMany(p => new[] { p.Key, p.Value }));
+            ParamSamples s = SamplesOf(shopID, machineNum, tagPairs.SelectMany(p => new[] { p.Key, p.Value }), DateTime.MinValue, DateTime.UtcNow);
             int last = s.Times.Count - 1;
             return tagPairs.Select(pair => {
                 int x = s.Column(pair.Key), y = s.Column(pair.Value);
@@ -85,15 +86,6 @@ namespace Zenledor.VD_SCADA_Facade_3_1
         {
             return new ParamSamples(Samples(shopID, machineNum, minTime, maxTime, TrendsSource.Server), UtcOffset,
                 GetParameters(shopID, machineNum, tags.Select(t => new Tag1(t)).ToArray()).GroupBy(p => p.Tag.TagID).ToDictionary(g => g.Key, g => g.First()));
-        }
-
-        /// <summary>The samples up to now; the last one holds the current values.</summary>
-        private ParamSamples CurrentSamples(uint shopID, uint machineNum, IEnumerable<string> tags)
-        {
-            ParamSamples s = SamplesOf(shopID, machineNum, tags, DateTime.MinValue, DateTime.MaxValue);
-            int count = s.Times.TakeWhile(t => t <= DateTime.UtcNow).Count();
-            s.Times.RemoveRange(count, s.Times.Count - count);
-            return s;
         }
 
         /// <summary>The region of the value (EventStatus of the raw trends) under 010's name.</summary>
