@@ -33,6 +33,9 @@ namespace Zenledor.DiagSrvInterface
         /// <summary>
         /// Верхняя аварийная зона
         /// </summary>
-        HighAlarm = 5
+        HighAlarm = 5,
+
+        // Express-diagnostics statuses, read by 021 (MachineReportGen.Convert)
+        StEdUndefined = 6, StEdIn = 7, StEdBeyond = 8, StEdBefore = 9, StEdAfter = 10
     }
 }

@@ -13,6 +13,8 @@ namespace Zenledor.DiagSrvInterface
         /// <summary>
         /// Граница по абсолютному значению
         /// </summary>
-        AbsVal = 1
+        AbsVal = 1,
+        // The region of the value itself, as 021 reads it
+        Value = AbsVal
     }
 }

@@ -22,6 +22,8 @@ namespace Zenledor.DiagSrvInterface
 
         // Requested by 004 ParamDiagReader for trends (Average) and dependences (Last)
         Average,
-        Last
+        Last,
+        // Requested by 021 MachineParamsReportGen
+        SumCount
     }
 }

@@ -14,6 +14,8 @@ namespace Zenledor.DiagSrvInterface
         /// </summary>
         RawDataWithValidityTime,
         // Requested by 004 ParamDiagReader
-        Gap
+        Gap,
+        // Requested by 021 MachineParamsReportGen
+        MinCount
     }
 }

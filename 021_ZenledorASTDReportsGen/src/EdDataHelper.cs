@@ -42,14 +42,14 @@ namespace Zenledor.ASTDReportsGen
         {
             switch (m_EdData.GetValueType(tag1))
             {
-                case DataTypes.dtBool: return m_EdData.GetValueAsBoolean(tag1).ToString();
-                case DataTypes.dtByte: return m_EdData.GetValueAsByte(tag1).ToString();
-                case DataTypes.dtWord: return m_EdData.GetValueAsWord(tag1).ToString();
-                case DataTypes.dtDWord: return m_EdData.GetValueAsDword(tag1).ToString();
+                case DataTypes.DataTypeBoolean: return m_EdData.GetValueAsBoolean(tag1).ToString();
+                case DataTypes.DataTypeByte: return m_EdData.GetValueAsByte(tag1).ToString();
+                case DataTypes.WordParam: return m_EdData.GetValueAsWord(tag1).ToString();
+                case DataTypes.DataTypeInteger: return m_EdData.GetValueAsDword(tag1).ToString();
                 // File times become local time, formatted as day.month.year with 24-hour time.
-                case DataTypes.dtFileTime: return DateTime.FromFileTime(m_EdData.GetValueAsFileTime(tag1)).ToString("dd.MM.yyyy HH:mm:ss");
-                case DataTypes.dtReal:
-                case DataTypes.dtSingle:
+                case DataTypes.DataTypeFileTime: return DateTime.FromFileTime(m_EdData.GetValueAsFileTime(tag1)).ToString("dd.MM.yyyy HH:mm:ss");
+                case DataTypes.DataTypeDouble:
+                case DataTypes.DataTypeFloat:
                 case DataTypes.dtVar:
                     // Rounded, then formatted with the current culture. For example, 3.14159 with
                     // precision 2 gives "3.14", or "3,14" where the decimal separator is a comma.
@@ -72,8 +72,8 @@ namespace Zenledor.ASTDReportsGen
             // unknown types.
             switch (m_EdData.GetValueType(tag1))
             {
-                case DataTypes.dtReal:
-                case DataTypes.dtSingle:
+                case DataTypes.DataTypeDouble:
+                case DataTypes.DataTypeFloat:
                 case DataTypes.dtVar:
                     return false;
                 default: return true;
@@ -94,12 +94,12 @@ namespace Zenledor.ASTDReportsGen
             // Types not listed below throw InvalidCastException, including the float types.
             switch (m_EdData.GetValueType(tag1))
             {
-                case DataTypes.dtBool: return Convert.ToInt32(m_EdData.GetValueAsBoolean(tag1));
-                case DataTypes.dtByte: return m_EdData.GetValueAsByte(tag1);
-                case DataTypes.dtWord: return m_EdData.GetValueAsWord(tag1);
+                case DataTypes.DataTypeBoolean: return Convert.ToInt32(m_EdData.GetValueAsBoolean(tag1));
+                case DataTypes.DataTypeByte: return m_EdData.GetValueAsByte(tag1);
+                case DataTypes.WordParam: return m_EdData.GetValueAsWord(tag1);
                 // Convert.ToInt32 throws OverflowException for values outside the Int32 range.
-                case DataTypes.dtDWord: return Convert.ToInt32(m_EdData.GetValueAsDword(tag1));
-                case DataTypes.dtFileTime: return Convert.ToInt32(m_EdData.GetValueAsFileTime(tag1));
+                case DataTypes.DataTypeInteger: return Convert.ToInt32(m_EdData.GetValueAsDword(tag1));
+                case DataTypes.DataTypeFileTime: return Convert.ToInt32(m_EdData.GetValueAsFileTime(tag1));
                 default: throw new InvalidCastException("EdDataHelper.GetDiscreteValue");
             }
         }
@@ -112,8 +112,8 @@ namespace Zenledor.ASTDReportsGen
         {
             switch (m_EdData.GetValueType(tag1))
             {
-                case DataTypes.dtReal:
-                case DataTypes.dtSingle:
+                case DataTypes.DataTypeDouble:
+                case DataTypes.DataTypeFloat:
                 case DataTypes.dtVar:
                     return m_EdData.GetValueAsFloat(tag1);
                 default: throw new InvalidCastException("EdDataHelper.GetFloatValue");

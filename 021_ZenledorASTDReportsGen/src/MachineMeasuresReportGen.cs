@@ -10,7 +10,6 @@ using Zenledor.DiagSrvInterface;
 using Zenledor.DomainObjects;
 using Zenledor.TagConversionUtilsLib;
 using Zenledor.VD_SCADA_Facade_3_1;
-using Quatemex.ASTD2.ReportsSCADAService;
 using Quatemex.ASTD2.Sdko2PathesLib;
 
 namespace Zenledor.ASTDReportsGen

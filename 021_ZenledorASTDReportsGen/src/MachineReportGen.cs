@@ -22,7 +22,7 @@ namespace Zenledor.ASTDReportsGen
 
         protected readonly string DateTimeFormat = "dd.MM.yyyy HH:mm:ss";
         public static readonly string UndefinedValue = "---";
-        protected readonly string DiscreteUnknownValFmt = "?({0})";
+        protected static readonly string DiscreteUnknownValFmt = "?({0})";
 
         protected readonly string TagReportParams = "ReportParams";
 

@@ -778,15 +778,15 @@ namespace Zenledor.ASTDReportsGen
                 TimeSpan offset;
                 switch (setings.PrevDataInterval)
                 {
-                    case MachineReportTimeInterval.eDay:
+                    case MachineReportTimeInterval.Days:
                         prevTime = prevTime.AddDays(-setings.PrevDataCount);
                         offset = DayRequestOffset;
                         break;
-                    case MachineReportTimeInterval.eWeek:
+                    case MachineReportTimeInterval.Weeks:
                         prevTime = prevTime.AddDays(-setings.PrevDataCount * 7);
                         offset = WeekRequestOffset;
                         break;
-                    case MachineReportTimeInterval.eMonth:
+                    case MachineReportTimeInterval.Months:
                         prevTime = prevTime.AddMonths(-setings.PrevDataCount);
                         offset = MonthRequestOffset;
                         break;

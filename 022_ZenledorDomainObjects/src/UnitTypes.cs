@@ -101,6 +101,9 @@ namespace Zenledor.DomainObjects
         UnitType_n_m = 0x26a,
         UnitType_MJ_kg = 0x26b,
         UnitType_J_kg_K = 620,
-        UnitType_m2_5_min = 0x26d
+        UnitType_m2_5_min = 0x26d,
+        // Unit classes that 021's reports test (default precision, units not shown)
+        HistClc = 1001, HistEtm, OldHistClc, OldHistEtm, Normalized, Current, Tangage, Voltage, Moving,
+        Temperature, TemperatureF, RotationSpeed, Pressure, ShockPulse, ShockTacho, WaveLength, BD_dB
     }
 }

@@ -269,6 +269,7 @@ namespace Zenledor.DomainObjects {
         DataTypeUnsignedInteger = 9,    // Беззнаковый тип, который соответствует uint в C#
         DataTypeUnsignedInteger16 = 10, // Беззнаковый тип, который соответствует ushort в C#
         DataTypeSByte = 11,             // Знаковый байт, который соответствует sbyte в C#
+        dtVar = 12,                     // Вариант (значение express-диагностики, 021 EdDataHelper)
     }
 
 /// <summary>
@@ -362,6 +363,8 @@ namespace Zenledor.DomainObjects {
         EventStatusTypeHighAlarm = 6, // Нарушение правила высокого порога тревоги
         EventStatusTypeLowDanger = 7, // Нарушение правила низкого порога опасности
         EventStatusTypeHighDanger = 8,// Нарушение правила высокого порога опасности
+        // Statuses of express diagnostics, read by 021 (MachineReportGen.Convert)
+        Undefined = EventStatusTypeUndefined, In = 9, Beyond = 10, Before = 11, After = 12,
     }
 
 /// <summary>
