@@ -2,6 +2,7 @@
 // report shows beside the values of one machine's parameters.
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using Zenledor.DomainObjects;
 
@@ -19,12 +20,19 @@ namespace Zenledor.VD_SCADA_Facade_3_1
         public IDictionary<Tag1, string> IntegerParameterHandbooks { get; set; }
         public IDictionary<string, Sdko2StateRecordDO[]> Handbooks { get; set; }
 
-        /// <summary>A value that is not good gets its validity's item, a good one the item of its region status.</summary>
+        /// <summary>
+        /// A value that is not good gets its validity's item; a good one keeps its number (no description)
+        /// in the colours of its region status, black on white when the status has no item.
+        /// </summary>
         public Sdko2StateRecordDO GetFloatParamValueHandbookItem(long tag, float value, ValidityDataTypes validity, EventStatusTypes status)
         {
             if (!Parameters.Any(p => p.Tag.TagID == tag))
                 return null;
-            return validity != ValidityDataTypes.ValidityDataTypeGood ? Item(PARAMETER_STATES, (int)validity) : Item(REGION_STATES, (int)status);
+            if (validity != ValidityDataTypes.ValidityDataTypeGood)
+                return Item(PARAMETER_STATES, (int)validity);
+            Sdko2StateRecordDO region = Item(REGION_STATES, (int)status);
+            return region == null ? new Sdko2StateRecordDO { ColorRefFont = Color.Black, ColorRefBackground = Color.White }
+                : new Sdko2StateRecordDO { ID = region.ID, ColorRefFont = region.ColorRefFont, ColorRefBackground = region.ColorRefBackground };
         }
 
         public Sdko2StateRecordDO GetFloatParamValueHandbookItem(long tag, float value, sbyte validity, sbyte status)
