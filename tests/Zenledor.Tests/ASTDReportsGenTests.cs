@@ -84,11 +84,12 @@ namespace Zenledor.Tests
         public void AllMachinesOfAllShopsAndColumnsFromTheCommandLine()
         {
             string output;
-            DateTime dayBefore = DateTime.UtcNow.AddHours(3).AddDays(-1);
+            // Noon of the day before, server time (the sample server is 3 h ahead of UTC).
+            DateTime dayBefore = DateTime.UtcNow.AddHours(3).AddDays(-1).Date.AddHours(12);
             Assert.Equal(0, Run(out output, "/FolderKey:params", "/Column1:" + dayBefore.ToString("yyyy-MM-ddTHH:mm:ss")));
             string[] files = Built(output);
             Assert.Equal(new[] { "_1_.pdf", "_2_.pdf", "_3_.pdf" }, files.Select(f => f.Substring(f.Length - 7)));
-            Assert.All(files, f => Assert.Contains("_" + dayBefore.ToString("yyyyMMdd") + "-", f));
+            Assert.All(files, f => Assert.Contains("_" + dayBefore.ToString("yyyyMMdd") + "-120000_", f));
         }
 
         [Fact]
