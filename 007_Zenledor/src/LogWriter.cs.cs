@@ -79,13 +79,9 @@ namespace Zenledor
             // Every exception is swallowed, so callers never learn that a write failed.
             try
             {
-                // Activation uses the CLSID of the interop class on the local machine name with
-                // throwOnError false, so a missing registration gives null and CreateInstance then
-                // throws into the catch.
-                Type logServerType = Type.GetTypeFromCLSID(
-                                        typeof(sdko2_logsrv.Svid2LogSrvClass).GUID,
-                                        Environment.MachineName, false);
-                Object obj = Activator.CreateInstance(logServerType);
+                // Creates the log server class directly (activating a COM class by CLSID aborts
+                // the process under Mono).
+                Object obj = new sdko2_logsrv.Svid2LogSrvClass();
                 // Both interfaces are cast from the same COM object; a failed cast also lands in
                 // the catch.
                 sdko2_logsrv.ISvid2_OleEventSourceList eventSourceList = (sdko2_logsrv.ISvid2_OleEventSourceList)obj;
