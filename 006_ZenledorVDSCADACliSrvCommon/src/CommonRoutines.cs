@@ -19,7 +19,7 @@ namespace Zenledor.VD_SCADA_CliSrvCommon
         /// Validities the is valid.
         /// </summary>
         /// <param name="validity">The validity.</param>
-        public static Boolean ValidityIsValid(ValidityDataTypes validity)
+        public static Boolean ValidityIsValid(this ValidityDataTypes validity)
         {
             // True for Valid and for Invalid alike, so this tells whether the code is one of these
             // two states. Any other value, including casts outside the enum, gives false.

@@ -9,8 +9,6 @@ using Zenledor.DPE_Common;
 using Zenledor.Sdko2FacadeAdapter;
 using Request = Zenledor.Sdko2FacadeAdapter.LpbSrvConnector.Request;
 using ExternalParameter = Zenledor.Sdko2FacadeAdapter.LpbSrvConnector.ExternalParameter;
-using Zenledor.Sdko2FacadeCommon;
-using Zenledor.Sdko2PathesLib;
 using Zenledor.TagConversionUtilsLib;
 using Zenledor.VD_SCADA_CliSrvCommon;
 using Zenledor.VD_SCADA_Facade_3_1;
@@ -508,7 +506,7 @@ namespace Zenledor.DPE_IO_Block
 							RegimeInParameter param = new RegimeInParameter();
 
 							param.Tag = node.SDATag;
-							param.EventStatus = EventStatuses.Regime;
+							param.EventStatus = EventStatuses.Passive;
 							// A negative WarnID or AlaramID means the node has no such register.
 							if (node.WarnID >= 0)
 							{
@@ -518,7 +516,7 @@ namespace Zenledor.DPE_IO_Block
 									byte warnBitVal = GetBitValue(warnReg);
 									if (warnBitVal != 0)
 									{
-										param.EventStatus = EventStatuses.Warning;
+										param.EventStatus = EventStatuses.HighWarning;
 									}
 								}
 							}
@@ -533,7 +531,7 @@ namespace Zenledor.DPE_IO_Block
 									{
 										// Alarm is checked after warning, so when both bits are
 										// set the alarm status wins.
-										param.EventStatus = EventStatuses.Alarm;
+										param.EventStatus = EventStatuses.HighAlarm;
 									}
 								}
 							}
