@@ -1,4 +1,5 @@
 using System;
+using CPE_Lib;
 using Zenledor.DomainObjects;
 
 namespace Zenledor.VD_SCADA_CliSrvCommon
@@ -31,6 +32,15 @@ namespace Zenledor.VD_SCADA_CliSrvCommon
                 default:
                     return false;
             }
+        }
+
+        /// <summary>
+        /// The same test for a methodic's Slice status: true for Valid and bad, the statuses that
+        /// the processing host pairs with ValidityDataTypeGood and ValidityDataTypeError.
+        /// </summary>
+        public static Boolean ValidityIsValid(CPE_ValidityDataTypes validity)
+        {
+            return validity == CPE_ValidityDataTypes.Valid || validity == CPE_ValidityDataTypes.bad;
         }
 
         private const String GAS_PARAMS_FILE_NAME_FORMAT = "ParamGas_{0}.xml";

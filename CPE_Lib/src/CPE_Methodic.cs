@@ -1,4 +1,5 @@
 using Zenledor.ASTDCommonInterfaces;
+using Zenledor.VD_SCADA_Facade_3_1;
 
 namespace CPE_Lib
 {
@@ -14,6 +15,11 @@ namespace CPE_Lib
         public abstract bool Config(string data, CPE_DataBlobAccess data_access);
 
         public abstract void Execute();
+
+        /// <summary>
+        /// Computes the methodic's polynomial points and constants for the server's configuration view.
+        /// </summary>
+        public abstract void FillConfigData(MethodicConfigDataDO methodicConfigData);
 
         public virtual void Init(Slice data)
         {

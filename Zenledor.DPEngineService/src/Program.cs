@@ -12,6 +12,7 @@ using Quatemex.ASTD2.Sdko2PathesLib;
 using Zenledor.DiagSrvInterface;
 using Zenledor.DPE_IO_Block;
 using Zenledor.Sdko2FacadeAdapter;
+using Zenledor.VD_SCADA_Facade_3_1;
 
 namespace Zenledor.DPEngineService
 {
@@ -48,7 +49,7 @@ namespace Zenledor.DPEngineService
             MethodicBlock methodicBlock;
             try
             {
-                engine = CreateEngine(config.DocumentElement, logWriter, terminate, out methodicBlock);
+                engine = CreateEngine(config.DocumentElement, logWriter, CreateDiagSrvWriter(), terminate, out methodicBlock);
             }
             catch (Exception ex)
             {
@@ -77,8 +78,8 @@ namespace Zenledor.DPEngineService
         /// <summary>
         /// Builds the engine, its blocks and the methodic from the configuration root.
         /// </summary>
-        public static DP_Engine.DP_Engine CreateEngine(XmlElement config, LogWriter logWriter, EventWaitHandle terminate,
-            out MethodicBlock methodicBlock)
+        public static DP_Engine.DP_Engine CreateEngine(XmlElement config, LogWriter logWriter,
+            IDiagnosticServerWriteParams2 diagSrvWriter, EventWaitHandle terminate, out MethodicBlock methodicBlock)
         {
             var engine = new DP_Engine.DP_Engine(logWriter)
             {
@@ -111,15 +112,24 @@ namespace Zenledor.DPEngineService
                 DpeInOutsFactory.CreateInputBlocks(config.SelectNodes("Inputs/Block"), terminate, logSrvConnector),
                 companyID, plantID, shopID, machineID));
             engine.Outputs.AddRange(DpeInOutsFactory.CloneIOBlocks(
-                DpeInOutsFactory.CreateOutputBlocks(CreateDiagSrvWriter(), logWriter, DIAG_SRV_WRITE_SUCCESS,
+                DpeInOutsFactory.CreateOutputBlocks(diagSrvWriter, logWriter, DIAG_SRV_WRITE_SUCCESS,
                     DIAG_SRV_WRITE_ERROR_FORMAT, config.SelectNodes("Outputs/Block"), methodicType.Name, terminate, logSrvConnector),
                 companyID, plantID, shopID, machineID));
             return engine;
         }
 
+        /// <summary>
+        /// Connects to the diagnostic server on this machine.
+        /// </summary>
         private static IDiagnosticServerWriteParams2 CreateDiagSrvWriter()
         {
-            return null;
+            var controller = new SCADAController(CultureInfo.CurrentCulture);
+            Exception error = controller.Connect("localhost", 0);
+            if (error != null)
+            {
+                throw error;
+            }
+            return (IDiagnosticServerWriteParams2)(object)controller;
         }
 
         private static string Attribute(XmlElement element, string name, string defaultValue)

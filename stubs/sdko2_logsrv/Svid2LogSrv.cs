@@ -1,6 +1,7 @@
 // Stand-in for the COM event-log server (sdko2_logsrv) that 007 LogWriter writes to: a plain
-// managed class that appends each event as one tab-separated line to EventLog.txt in the server
-// data folder (env var ZENLEDOR_SERVER_DATA; the temp folder when it is not set).
+// managed class that appends each event as one line "time, type, category, source, text"
+// (tab-separated) to EventLog.log in the server data folder (env var ZENLEDOR_SERVER_DATA; the
+// temp folder when it is not set), the event log that the SCADA server stand-in also writes.
 namespace sdko2_logsrv
 {
     using System;
@@ -28,13 +29,14 @@ namespace sdko2_logsrv
         private static readonly object s_FileLock = new object();
         private readonly List<string> m_Sources = new List<string>();
         private readonly Dictionary<int, string> m_Connections = new Dictionary<int, string>();
+        private int m_LastHandle;
 
         public static string LogFilePath
         {
             get
             {
                 string folder = Environment.GetEnvironmentVariable("ZENLEDOR_SERVER_DATA");
-                return Path.Combine(string.IsNullOrEmpty(folder) ? Path.GetTempPath() : folder, "EventLog.txt");
+                return Path.Combine(string.IsNullOrEmpty(folder) ? Path.GetTempPath() : folder, "EventLog.log");
             }
         }
 
@@ -53,20 +55,20 @@ namespace sdko2_logsrv
             {
                 throw new ArgumentException("Unknown event source handle " + sourceHandle);
             }
-            logHandle = m_Connections.Count + 1;
-            m_Connections.Add(logHandle, m_Sources[sourceHandle - 1] + "\t" + machineName);
+            logHandle = ++m_LastHandle;
+            m_Connections.Add(logHandle, m_Sources[sourceHandle - 1]);
         }
 
         public void OleWriteEvent(int logHandle, EVLOG_EV_TYPE type, EVLOG_EV_CATEGORY category, string message)
         {
-            string connection;
-            if (!m_Connections.TryGetValue(logHandle, out connection))
+            string source;
+            if (!m_Connections.TryGetValue(logHandle, out source))
             {
                 throw new ArgumentException("Not connected: " + logHandle);
             }
             string line = string.Join("\t", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
                 type.ToString().Substring("EVLOGType_".Length),
-                category.ToString().Substring("EVLOGCategory_".Length), connection,
+                category.ToString().Substring("EVLOGCategory_".Length), source,
                 message.Replace("\r", " ").Replace("\n", " "));
             lock (s_FileLock)
             {
