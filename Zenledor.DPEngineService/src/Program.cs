@@ -31,7 +31,7 @@ namespace Zenledor.DPEngineService
         public static int Main(string[] args)
         {
             string cyclesArg = args.FirstOrDefault(a => a.StartsWith("/cycles:", StringComparison.OrdinalIgnoreCase));
-            string configFile = args.FirstOrDefault(a => !a.StartsWith("/"));
+            string configFile = args.FirstOrDefault(a => a != cyclesArg);
             if (configFile == null)
             {
                 Console.WriteLine("Usage: Zenledor.DPEngineService.exe <config.xml> [/cycles:N]");
@@ -129,7 +129,7 @@ namespace Zenledor.DPEngineService
             {
                 throw error;
             }
-            return (IDiagnosticServerWriteParams2)(object)controller;
+            return controller;
         }
 
         private static string Attribute(XmlElement element, string name, string defaultValue)
