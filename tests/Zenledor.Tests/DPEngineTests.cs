@@ -59,7 +59,7 @@ namespace Zenledor.Tests
             var writer = new RecordingWriter();
             MethodicBlock block;
             var engine = Program.CreateEngine(Xml(
-                "<DPEngine UpdateRate='100' MaxRegisters='20' ShopID='3'>" +
+                "<DPEngine UpdateRate='200' MaxRegisters='20' ShopID='3'>" +
                 "<Inputs><Block TypeOfBlock='FileParamGas'><Registers><Register Index='0' Num='0'/><Register Index='1' Num='1'/><Register Index='2' Num='2'/></Registers></Block></Inputs>" +
                 "<Methodic Type='Zenledor.DPEMethodicTests.TestMethodic2, Zenledor.DPEMethodicTests' Inputs='0 1 2' Outputs='10 11 12'><MethodicConfig/></Methodic>" +
                 "<Outputs><Block TypeOfBlock='DiagSrv'><Registers><Register Tag='R1' Num='10'/><Register Tag='R2' Num='11'/><Register Tag='R3' Num='12' HiAlarmNum='2'/></Registers></Block></Outputs>" +
@@ -84,6 +84,7 @@ namespace Zenledor.Tests
                 engine.DeActivate();
                 engine.DeInit();
             }
+            Assert.Equal(block.Cycles, writer.Writes.Count); // each cycle's outputs follow its processing
         }
         [Fact]
         public void ParamWriteThroughForwardsOnChangeAndOnWritePeriod()
