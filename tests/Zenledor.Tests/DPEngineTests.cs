@@ -14,8 +14,16 @@ using Zenledor.VD_SCADA_Facade_3_1;
 
 namespace Zenledor.Tests
 {
-    public class DPEngineTests
+    [Collection(ServerDataCollection.Name)]
+    public class DPEngineTests : IDisposable
     {
+        private readonly ServerDataFolder m_Data = new ServerDataFolder();
+
+        public void Dispose()
+        {
+            m_Data.Dispose();
+        }
+
         private class RecordingWriter : IDiagnosticServerWriteParams2
         {
             public readonly List<RegimeInParameter[]> Writes = new List<RegimeInParameter[]>();
@@ -54,8 +62,6 @@ namespace Zenledor.Tests
             string root = Path.Combine(Path.GetTempPath(), "dpe_" + Guid.NewGuid().ToString("N"));
             WriteParamGas(root, 10.4, 20, 30);
             Environment.SetEnvironmentVariable("ZENLEDOR_ROOT", root);
-            if (Environment.GetEnvironmentVariable("ZENLEDOR_SERVER_DATA") == null)
-                Environment.SetEnvironmentVariable("ZENLEDOR_SERVER_DATA", Path.GetTempPath());
             var writer = new RecordingWriter();
             MethodicBlock block;
             var engine = Program.CreateEngine(Xml(
@@ -83,6 +89,7 @@ namespace Zenledor.Tests
             {
                 engine.DeActivate();
                 engine.DeInit();
+                Directory.Delete(root, true);
             }
             Assert.Equal(block.Cycles, writer.Writes.Count); // each cycle's outputs follow its processing
         }
