@@ -1,42 +1,89 @@
 // Stand-in for the connectors to the data-access, configuration and log services that 014's I/O
-// blocks use. Connecting checks that the server data folder (env var ZENLEDOR_SERVER_DATA) exists,
-// so that blocks derived from DpeIOSdaBlockBase (the diagnostic-server output among them) can
-// start. The data-access requests and writes of the SCADA blocks are not served yet (issue 15):
-// they throw NotSupportedException.
+// blocks use. In-process; every answer is computed from the server data folder (env var
+// ZENLEDOR_SERVER_DATA, read when a connector connects) that the SCADA server stand-in
+// (stubs/VD_SCADA_Facade_3_1) serves too:
+//   Config.xml              read only: shop[@id]/machine[@num][@model], model[@id] with its
+//                           parameter[@tag][@min][@max] elements (the float parameters)
+//   Current/<shop>_<machine>.xml   current values of a machine, one element a tag:
+//                           <current><value tag="R1" value="5.4" validity="ValidityDataTypeGood"/></current>;
+//                           the data-access writes update it, and its last write time is the
+//                           common time (CT) of the values
 namespace Zenledor.Sdko2FacadeAdapter
 {
     using System;
     using System.Collections.Generic;
+    using System.Globalization;
     using System.IO;
+    using System.Linq;
+    using System.Xml.Linq;
     using Zenledor.DomainObjects;
+    using Zenledor.TagConversionUtilsLib;
 
     /// <summary>Connection to the log service; the blocks only pass it on.</summary>
     public class LogSrvConnector
     {
     }
 
-    /// <summary>Base of the service connectors: connected while the server data folder exists.</summary>
+    /// <summary>Base of the service connectors: connected once the server configuration loads.</summary>
     public abstract class ServiceConnector : IDisposable
     {
+        private XElement m_Config;
+
         protected ServiceConnector(LogSrvConnector logSrvConnector)
         {
         }
 
-        protected static string ServerDataFolder
-        {
-            get { return Environment.GetEnvironmentVariable("ZENLEDOR_SERVER_DATA"); }
-        }
+        /// <summary>The server data folder that Init connected to.</summary>
+        protected string ServerDataFolder { get; private set; }
 
+        /// <summary>Throws when the server data folder or its Config.xml can't be read.</summary>
         public void Init()
         {
-            if (string.IsNullOrEmpty(ServerDataFolder) || !Directory.Exists(ServerDataFolder))
-            {
-                throw new InvalidOperationException("Server data folder not found (ZENLEDOR_SERVER_DATA): " + ServerDataFolder);
-            }
+            ServerDataFolder = Environment.GetEnvironmentVariable("ZENLEDOR_SERVER_DATA") ?? string.Empty;
+            m_Config = XElement.Load(Path.Combine(ServerDataFolder, "Config.xml"));
         }
 
         public void Dispose()
         {
+            m_Config = null;
+        }
+
+        /// <summary>The machine's float parameters by tag; throws for an unknown shop or machine.</summary>
+        internal Dictionary<long, XElement> Parameters(uint shopID, uint machineID)
+        {
+            if (m_Config == null)
+            {
+                throw new InvalidOperationException("Not connected");
+            }
+            XElement machine = m_Config.Elements("shop").Where(s => (uint)s.Attribute("id") == shopID)
+                .Elements("machine").FirstOrDefault(m => (uint)m.Attribute("num") == machineID);
+            if (machine == null)
+            {
+                throw new ArgumentException(string.Format("Агрегат {0} цеха {1} не найден", machineID, shopID));
+            }
+            return m_Config.Elements("model").First(m => (string)m.Attribute("id") == (string)machine.Attribute("model"))
+                .Descendants("parameter").GroupBy(p => new Tag1((string)p.Attribute("tag")).TagID)
+                .ToDictionary(g => g.Key, g => g.First());
+        }
+
+        /// <summary>The word scaling of each tag, in the order of the tags.</summary>
+        internal UInt16ToSingleConverter[] Converters(uint shopID, uint machineID, IEnumerable<long> tags)
+        {
+            Dictionary<long, XElement> parameters = Parameters(shopID, machineID);
+            return tags.Select(tag =>
+            {
+                XElement parameter;
+                if (!parameters.TryGetValue(tag, out parameter))
+                {
+                    throw new ArgumentException(string.Format("Параметр {0} агрегата {1} цеха {2} не найден",
+                        new Tag1(tag).TagTextID, machineID, shopID));
+                }
+                return new UInt16ToSingleConverter
+                {
+                    MinWord = ushort.MinValue, MaxWord = ushort.MaxValue,
+                    MinSingle = (float)parameter.Attribute("min"), MaxSingle = (float)parameter.Attribute("max")
+                };
+            }).ToArray();
         }
     }
 
@@ -47,49 +94,146 @@ namespace Zenledor.Sdko2FacadeAdapter
         {
         }
 
+        /// <summary>The server works while its configuration is in the data folder.</summary>
         public bool IsServerInWorkState()
         {
-            return Directory.Exists(ServerDataFolder);
+            return File.Exists(Path.Combine(ServerDataFolder, "Config.xml"));
         }
 
         public UInt16ToSingleConverter[] GetParamConverters(uint shopID, uint machineID, List<long> tags)
         {
-            throw new NotSupportedException("Sdko2ConfigConnector.GetParamConverters");
+            return Converters(shopID, machineID, tags);
         }
     }
 
-    /// <summary>Data-access service.</summary>
+    /// <summary>Data-access service: express-diagnostics requests and writes of current values.</summary>
     public class LpbSrvConnector : ServiceConnector
     {
+        private static readonly object s_FileLock = new object();
+
         public LpbSrvConnector(LogSrvConnector logSrvConnector) : base(logSrvConnector)
         {
         }
 
         public Request RegisterEDRequest(uint shopID, uint machineID, List<Tag1> tags)
         {
-            throw new NotSupportedException("LpbSrvConnector.RegisterEDRequest");
+            Parameters(shopID, machineID);
+            return new Request(CurrentFile(shopID, machineID), shopID, machineID, tags.Select(t => t.TagID).ToList());
         }
 
+        /// <summary>Regime parameters come as words and are stored as the floats they scale to.</summary>
         public void WriteData(uint shopID, uint machineID, uint timeoutMs, List<ExternalParameter> parameters)
         {
-            throw new NotSupportedException("LpbSrvConnector.WriteData");
+            UInt16ToSingleConverter[] converters = Converters(shopID, machineID, parameters.Select(p => p.TagID));
+            Store(shopID, machineID, parameters, i => converters[i].Convert(parameters[i].Value));
         }
 
+        /// <summary>Diagnosis and recommendation bits are stored as they come.</summary>
         public void WriteRecomDiag(uint shopID, uint machineID, uint timeoutMs, List<ExternalParameter> parameters)
         {
-            throw new NotSupportedException("LpbSrvConnector.WriteRecomDiag");
+            Parameters(shopID, machineID);
+            Store(shopID, machineID, parameters, i => parameters[i].Value);
         }
 
+        private void Store(uint shopID, uint machineID, List<ExternalParameter> parameters, Func<int, float> value)
+        {
+            lock (s_FileLock)
+            {
+                string file = CurrentFile(shopID, machineID);
+                XElement current = File.Exists(file) ? XElement.Load(file) : new XElement("current");
+                for (int i = 0; i < parameters.Count; i++)
+                {
+                    string tag = new Tag1(parameters[i].TagID).TagTextID;
+                    current.Elements("value").Where(v => (string)v.Attribute("tag") == tag).Remove();
+                    current.Add(new XElement("value", new XAttribute("tag", tag),
+                        new XAttribute("value", value(i).ToString("R", CultureInfo.InvariantCulture)),
+                        new XAttribute("validity", parameters[i].Validity)));
+                }
+                Directory.CreateDirectory(Path.GetDirectoryName(file));
+                current.Save(file);
+            }
+        }
+
+        private string CurrentFile(uint shopID, uint machineID)
+        {
+            return Path.Combine(ServerDataFolder, "Current", string.Format("{0}_{1}.xml", shopID, machineID));
+        }
+
+        /// <summary>A registered request for the current values of a machine's tags.</summary>
         public class Request
         {
-            public EDConfig GetEDConfig(Sdko2ConfigConnector cfgConnector)
+            private readonly string m_File;
+            private readonly uint m_ShopID;
+            private readonly uint m_MachineID;
+            private readonly List<long> m_Tags;
+            private EDConfig m_EDConfig;
+
+            internal Request(string file, uint shopID, uint machineID, List<long> tags)
             {
-                throw new NotSupportedException("Request.GetEDConfig");
+                m_File = file;
+                m_ShopID = shopID;
+                m_MachineID = machineID;
+                m_Tags = tags;
             }
 
+            /// <summary>
+            /// Every requested tag has a validity, the machine's parameters among them a float value,
+            /// and the common time (CT) is the one file time.
+            /// </summary>
+            public EDConfig GetEDConfig(Sdko2ConfigConnector cfgConnector)
+            {
+                Dictionary<long, XElement> parameters = cfgConnector.Parameters(m_ShopID, m_MachineID);
+                var config = new EDConfig();
+                config.FileTimeTags.Add(TagConverter.MakeCommonIntTag(CommonTagIDs.Time), 0);
+                foreach (long tag in m_Tags.Distinct())
+                {
+                    config.ValidityTags.Add(tag, config.ValidityTags.Count);
+                    if (parameters.ContainsKey(tag))
+                    {
+                        config.FloatTags.Add(tag, config.FloatTags.Count);
+                    }
+                }
+                m_EDConfig = config;
+                return config;
+            }
+
+            /// <summary>Current values; a tag that has none reads as 0 with validity Nodata.</summary>
             public EDData GetEDData()
             {
-                throw new NotSupportedException("Request.GetEDData");
+                if (m_EDConfig == null)
+                {
+                    throw new InvalidOperationException("GetEDConfig was not called for this request");
+                }
+                string file = m_File;
+                XElement current;
+                DateTime time;
+                lock (s_FileLock)
+                {
+                    current = File.Exists(file) ? XElement.Load(file) : new XElement("current");
+                    time = File.Exists(file) ? File.GetLastWriteTimeUtc(file) : DateTime.UtcNow;
+                }
+                Dictionary<string, XElement> values = current.Elements("value")
+                    .GroupBy(v => (string)v.Attribute("tag")).ToDictionary(g => g.Key, g => g.Last());
+                var data = new EDData
+                {
+                    FileTimeValues = new[] { time.ToFileTimeUtc() },
+                    FloatValues = new double[m_EDConfig.FloatTags.Count],
+                    Validities = new ValidityDataTypes[m_EDConfig.ValidityTags.Count]
+                };
+                foreach (KeyValuePair<long, int> tag in m_EDConfig.ValidityTags)
+                {
+                    XElement value;
+                    bool found = values.TryGetValue(new Tag1(tag.Key).TagTextID, out value);
+                    data.Validities[tag.Value] = found
+                        ? (ValidityDataTypes)Enum.Parse(typeof(ValidityDataTypes), (string)value.Attribute("validity"))
+                        : ValidityDataTypes.ValidityDataTypeNodata;
+                    int floatIndex;
+                    if (found && m_EDConfig.FloatTags.TryGetValue(tag.Key, out floatIndex))
+                    {
+                        data.FloatValues[floatIndex] = double.Parse((string)value.Attribute("value"), CultureInfo.InvariantCulture);
+                    }
+                }
+                return data;
             }
         }
 
@@ -131,6 +275,11 @@ namespace Zenledor.Sdko2FacadeAdapter
         public ushort MaxWord;
         public float MinSingle;
         public float MaxSingle;
+
+        public float Convert(ushort word)
+        {
+            return MinSingle + (word - MinWord) * (MaxSingle - MinSingle) / (MaxWord - MinWord);
+        }
 
         public ushort InverseConvert(float value)
         {
