@@ -3,7 +3,8 @@
 // ZENLEDOR_SERVER_DATA, read when a connector connects) that the SCADA server stand-in
 // (stubs/VD_SCADA_Facade_3_1) serves too:
 //   Config.xml              read only: shop[@id]/machine[@num][@model], model[@id] with its
-//                           parameter[@tag][@min][@max] elements (the float parameters)
+//                           parameter[@tag][@min][@max] elements (those outside <discrete> are the
+//                           float parameters)
 //   Current/<shop>_<machine>.xml   current values of a machine, one element a tag:
 //                           <current><value tag="R1" value="5.4" validity="ValidityDataTypeGood"/></current>;
 //                           the data-access writes update it, and its last write time is the
@@ -62,7 +63,7 @@ namespace Zenledor.Sdko2FacadeAdapter
                 throw new ArgumentException(string.Format("Агрегат {0} цеха {1} не найден", machineID, shopID));
             }
             return m_Config.Elements("model").First(m => (string)m.Attribute("id") == (string)machine.Attribute("model"))
-                .Descendants("parameter").GroupBy(p => new Tag1((string)p.Attribute("tag")).TagID)
+                .Descendants("parameter").Where(p => p.Parent.Name != "discrete").GroupBy(p => new Tag1((string)p.Attribute("tag")).TagID)
                 .ToDictionary(g => g.Key, g => g.First());
         }
 
@@ -81,7 +82,7 @@ namespace Zenledor.Sdko2FacadeAdapter
                 return new UInt16ToSingleConverter
                 {
                     MinWord = ushort.MinValue, MaxWord = ushort.MaxValue,
-                    MinSingle = (float)parameter.Attribute("min"), MaxSingle = (float)parameter.Attribute("max")
+                    MinSingle = (float?)parameter.Attribute("min") ?? 0, MaxSingle = (float?)parameter.Attribute("max") ?? 0
                 };
             }).ToArray();
         }

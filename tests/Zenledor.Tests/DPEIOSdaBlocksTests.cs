@@ -1,0 +1,169 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Xml;
+using System.Xml.Linq;
+using Xunit;
+using Zenledor.DomainObjects;
+using Zenledor.DPE_Common;
+using Zenledor.DPE_IO_Block;
+using Zenledor.Sdko2FacadeAdapter;
+
+namespace Zenledor.Tests
+{
+    /// <summary>
+    /// 014's SCADA input and output blocks, built by DpeInOutsFactory and run by DP_Engine against a
+    /// server data folder of the data-access and configuration service stand-ins.
+    /// </summary>
+    [Collection("ServerData")]
+    public class DPEIOSdaBlocksTests : IDisposable
+    {
+        private const string CONFIG =
+            "<server><shop id='1'><machine num='1' model='7'/><machine num='2' model='7'/></shop>" +
+            "<model id='7'><regime num='1'><parameter tag='R1' min='0' max='10'/></regime>" +
+            "<regime num='2'><parameter tag='R2' min='-50' max='150'/></regime>" +
+            "<regime num='3'><parameter tag='R3' min='0' max='1'/></regime></model></server>";
+
+        private readonly string m_Folder = Path.Combine(Path.GetTempPath(), "sda-" + Guid.NewGuid().ToString("N"));
+        private readonly ManualResetEvent m_Terminate = new ManualResetEvent(false);
+
+        public DPEIOSdaBlocksTests()
+        {
+            Environment.SetEnvironmentVariable("ZENLEDOR_SERVER_DATA", m_Folder);
+        }
+
+        public void Dispose()
+        {
+            if (Directory.Exists(m_Folder))
+            {
+                Directory.Delete(m_Folder, true);
+            }
+        }
+
+        [Fact]
+        public void InputBlock_TurnsCurrentValuesIntoRegisters()
+        {
+            WriteConfig();
+            Directory.CreateDirectory(Path.Combine(m_Folder, "Current"));
+            string current = Path.Combine(m_Folder, "Current", "1_1.xml");
+            File.WriteAllText(current, "<current><value tag='R1' value='5.5' validity='ValidityDataTypeGood'/>" +
+                "<value tag='R2' value='-20' validity='ValidityDataTypeDoubtful'/>" +
+                "<value tag='E1D1' value='1' validity='ValidityDataTypeGood'/></current>");
+            var engine = Engine(Blocks("<Block TypeOfBlock='scada'>", "R1:0 R2:1 R3:2 E1D1:3", true), new List<IOBlockBase>());
+
+            Run(engine, () => engine.GetRegister(2).Data != null);
+
+            DataRegister[] registers = Enumerable.Range(0, 4).Select(engine.GetRegister).ToArray();
+            Assert.Equal(new[] { 5.5, -20, 0 }, registers.Take(3).Select(r => r.Data.Data));
+            Assert.Equal(new[] { ValidityDataTypes.ValidityDataTypeGood, ValidityDataTypes.ValidityDataTypeDoubtful,
+                ValidityDataTypes.ValidityDataTypeNodata }, registers.Take(3).Select(r => r.Data.State).ToArray());
+            Assert.Equal(File.GetLastWriteTimeUtc(current).ToLocalTime(), registers[0].Data.Time);
+            // E1D1 is no float parameter of the machine: the block drops it.
+            Assert.Null(registers[3].Data);
+        }
+
+        [Fact]
+        public void OutputBlock_WritesRegimeWordsAndBits_ForEachClonedMachine()
+        {
+            WriteConfig();
+            var engine = Engine(new List<IOBlockBase>(),
+                Blocks("<Block TypeOfBlock='SCADA'>", "R1:0 R2:1 E1D1:2 MC2:3 MC3:4 R3:5", false));
+            Assert.Equal(2, engine.Outputs.Count);
+            Assert.Equal(new uint[] { 1, 2 }, engine.Outputs.Cast<IOBlockBase>().Select(b => b.MachineID));
+            engine.Init();
+            DateTime now = DateTime.Now;
+            var data = new[] { Tuple.Create(7.5, ValidityDataTypes.ValidityDataTypeGood), Tuple.Create(200.0, ValidityDataTypes.ValidityDataTypeGood),
+                Tuple.Create(1.0, ValidityDataTypes.ValidityDataTypeGood), Tuple.Create(0.5, ValidityDataTypes.ValidityDataTypeGood),
+                Tuple.Create(1.0, ValidityDataTypes.ValidityDataTypeDoubtful) };
+            for (int i = 0; i < data.Length; i++)
+            {
+                engine.GetRegister(i).Data = DataNodeDouble.CreateDataNodeDouble(i, data[i].Item1, data[i].Item2, now);
+            }
+
+            Run(engine, () => File.Exists(CurrentFile(1)) && File.Exists(CurrentFile(2)), false);
+
+            foreach (uint machine in new uint[] { 1, 2 })
+            {
+                Dictionary<string, XElement> values = XElement.Load(CurrentFile(machine)).Elements("value")
+                    .ToDictionary(v => (string)v.Attribute("tag"));
+                // 7.5 of 0..10 goes out as word 49151 and comes back within one word step.
+                Assert.InRange((double)values["R1"].Attribute("value"), 7.5 - 10.0 / 65535, 7.5 + 10.0 / 65535);
+                Assert.Equal(150, (double)values["R2"].Attribute("value"));
+                Assert.Equal(new[] { 1.0, 0, 0 }, new[] { "E1D1", "MC2", "MC3" }.Select(t => (double)values[t].Attribute("value")));
+                Assert.Equal("ValidityDataTypeDoubtful", (string)values["MC3"].Attribute("validity"));
+                Assert.False(values.ContainsKey("R3"));
+            }
+        }
+
+        [Fact]
+        public void ConnectLoop_RetriesUntilConnected_AndStopsOnTerminate()
+        {
+            bool initialized = false;
+            var engine = Engine(Blocks("<Block TypeOfBlock='SCADA'>", "R1:0", true), new List<IOBlockBase>());
+            var init = new Thread(() => initialized = engine.Init());
+            init.Start();
+            Assert.False(init.Join(1000));
+            WriteConfig();
+            Assert.True(init.Join(7000));
+            Assert.True(initialized);
+            engine.DeInit();
+
+            Directory.Delete(m_Folder, true);
+            engine = Engine(Blocks("<Block TypeOfBlock='SCADA'>", "R1:0", true), new List<IOBlockBase>());
+            init = new Thread(() => engine.Init());
+            init.Start();
+            Assert.False(init.Join(1000));
+            m_Terminate.Set();
+            Assert.True(init.Join(1000));
+            engine.DeInit();
+        }
+
+        private void WriteConfig()
+        {
+            Directory.CreateDirectory(m_Folder);
+            File.WriteAllText(Path.Combine(m_Folder, "Config.xml"), CONFIG);
+        }
+
+        private string CurrentFile(uint machine)
+        {
+            return Path.Combine(m_Folder, "Current", "1_" + machine + ".xml");
+        }
+
+        /// <summary>Blocks from the factory for a block element with "tag:register" pairs.</summary>
+        private List<IOBlockBase> Blocks(string block, string registers, bool input)
+        {
+            var config = new XmlDocument();
+            config.LoadXml("<Blocks>" + block + "<Registers>" + string.Concat(registers.Split(' ').Select(r =>
+                string.Format("<Register Tag='{0}' Num='{1}'/>", r.Split(':')[0], r.Split(':')[1]))) + "</Registers></Block></Blocks>");
+            XmlNodeList nodes = config.DocumentElement.ChildNodes;
+            var logSrvConnector = new LogSrvConnector();
+            if (input)
+            {
+                return DpeInOutsFactory.CloneIOBlocks(DpeInOutsFactory.CreateInputBlocks(nodes, m_Terminate, logSrvConnector), 1, 1, 1, 1);
+            }
+            ICollection<IOBlockBase> outputs = DpeInOutsFactory.CreateOutputBlocks(null, new LogWriter("DPEIOSdaBlocksTests"),
+                "", "", nodes, "test", m_Terminate, logSrvConnector);
+            return DpeInOutsFactory.CloneIOBlocks(outputs, 1, 1, 1, 1).Concat(DpeInOutsFactory.CloneIOBlocks(outputs, 1, 1, 1, 2)).ToList();
+        }
+
+        private static DP_Engine.DP_Engine Engine(List<IOBlockBase> inputs, List<IOBlockBase> outputs)
+        {
+            var engine = new DP_Engine.DP_Engine(new LogWriter("DPEIOSdaBlocksTests")) { MaxRegisters = 10, UpdateRate = 100 };
+            engine.Inputs.AddRange(inputs);
+            engine.Outputs.AddRange(outputs);
+            return engine;
+        }
+
+        /// <summary>Runs the engine until the condition holds (at most 10 s), then stops it.</summary>
+        private static void Run(DP_Engine.DP_Engine engine, Func<bool> done, bool init = true)
+        {
+            Assert.True(!init || engine.Init());
+            Assert.True(engine.Activate());
+            SpinWait.SpinUntil(done, 10000);
+            engine.DeActivate();
+            engine.DeInit();
+        }
+    }
+}
