@@ -1,8 +1,8 @@
 // Stand-in for the connectors to the data-access, configuration and log services that 014's I/O
 // blocks use. In-process; every answer is computed from the server data folder (env var
-// ZENLEDOR_SERVER_DATA, read when a connector connects) that the SCADA server stand-in
-// (stubs/VD_SCADA_Facade_3_1) serves too:
-//   Config.xml              read only: shop[@id]/machine[@num][@model], model[@id] with its
+// ZENLEDOR_SERVER_DATA, read when a connector connects; it connects while the folder exists) that
+// the SCADA server stand-in (stubs/VD_SCADA_Facade_3_1) serves too:
+//   Config.xml              read at each call: shop[@id]/machine[@num][@model], model[@id] with its
 //                           parameter[@tag][@min][@max] elements (those outside <discrete> are the
 //                           float parameters)
 //   Current/<shop>_<machine>.xml   current values of a machine, one element a tag:
@@ -25,11 +25,9 @@ namespace Zenledor.Sdko2FacadeAdapter
     {
     }
 
-    /// <summary>Base of the service connectors: connected once the server configuration loads.</summary>
+    /// <summary>Base of the service connectors: connected while the server data folder exists.</summary>
     public abstract class ServiceConnector : IDisposable
     {
-        private XElement m_Config;
-
         protected ServiceConnector(LogSrvConnector logSrvConnector)
         {
         }
@@ -37,32 +35,31 @@ namespace Zenledor.Sdko2FacadeAdapter
         /// <summary>The server data folder that Init connected to.</summary>
         protected string ServerDataFolder { get; private set; }
 
-        /// <summary>Throws when the server data folder or its Config.xml can't be read.</summary>
+        /// <summary>Throws when the server data folder does not exist.</summary>
         public void Init()
         {
             ServerDataFolder = Environment.GetEnvironmentVariable("ZENLEDOR_SERVER_DATA") ?? string.Empty;
-            m_Config = XElement.Load(Path.Combine(ServerDataFolder, "Config.xml"));
+            if (!Directory.Exists(ServerDataFolder))
+            {
+                throw new DirectoryNotFoundException("Server data folder not found (ZENLEDOR_SERVER_DATA): " + ServerDataFolder);
+            }
         }
 
         public void Dispose()
         {
-            m_Config = null;
         }
 
         /// <summary>The machine's float parameters by tag; throws for an unknown shop or machine.</summary>
         internal Dictionary<long, XElement> Parameters(uint shopID, uint machineID)
         {
-            if (m_Config == null)
-            {
-                throw new InvalidOperationException("Not connected");
-            }
-            XElement machine = m_Config.Elements("shop").Where(s => (uint)s.Attribute("id") == shopID)
+            XElement config = XElement.Load(Path.Combine(ServerDataFolder, "Config.xml"));
+            XElement machine = config.Elements("shop").Where(s => (uint)s.Attribute("id") == shopID)
                 .Elements("machine").FirstOrDefault(m => (uint)m.Attribute("num") == machineID);
             if (machine == null)
             {
                 throw new ArgumentException(string.Format("Агрегат {0} цеха {1} не найден", machineID, shopID));
             }
-            return m_Config.Elements("model").First(m => (string)m.Attribute("id") == (string)machine.Attribute("model"))
+            return config.Elements("model").First(m => (string)m.Attribute("id") == (string)machine.Attribute("model"))
                 .Descendants("parameter").Where(p => p.Parent.Name != "discrete").GroupBy(p => new Tag1((string)p.Attribute("tag")).TagID)
                 .ToDictionary(g => g.Key, g => g.First());
         }
@@ -95,10 +92,9 @@ namespace Zenledor.Sdko2FacadeAdapter
         {
         }
 
-        /// <summary>The server works while its configuration is in the data folder.</summary>
         public bool IsServerInWorkState()
         {
-            return File.Exists(Path.Combine(ServerDataFolder, "Config.xml"));
+            return Directory.Exists(ServerDataFolder);
         }
 
         public UInt16ToSingleConverter[] GetParamConverters(uint shopID, uint machineID, List<long> tags)

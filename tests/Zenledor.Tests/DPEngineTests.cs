@@ -14,6 +14,7 @@ using Zenledor.VD_SCADA_Facade_3_1;
 
 namespace Zenledor.Tests
 {
+    [Collection("ServerData")]
     public class DPEngineTests
     {
         private class RecordingWriter : IDiagnosticServerWriteParams2
