@@ -14,52 +14,36 @@ using Zenledor.Sdko2FacadeAdapter;
 namespace Zenledor.Tests
 {
     /// <summary>
-    /// 014's SCADA input and output blocks, built by DpeInOutsFactory and run by DP_Engine against a
-    /// server data folder of the data-access and configuration service stand-ins.
+    /// 014's SCADA input and output blocks, built by DpeInOutsFactory and run by DP_Engine through the
+    /// data-access and configuration service stand-ins, on a copy of the sample server data.
     /// </summary>
-    [Collection("ServerData")]
+    [Collection(ServerDataCollection.Name)]
     public class DPEIOSdaBlocksTests : IDisposable
     {
-        private const string CONFIG =
-            "<server><shop id='1'><machine num='1' model='7'/><machine num='2' model='7'/></shop>" +
-            "<model id='7'><regime num='1'><parameter tag='R1' min='0' max='10'/></regime>" +
-            "<regime num='2'><parameter tag='R2' min='-50' max='150'/></regime>" +
-            "<regime num='3'><parameter tag='R3' min='0' max='1'/></regime></model></server>";
-
-        private readonly string m_Folder = Path.Combine(Path.GetTempPath(), "sda-" + Guid.NewGuid().ToString("N"));
+        private readonly ServerDataFolder m_Data = new ServerDataFolder();
         private readonly ManualResetEvent m_Terminate = new ManualResetEvent(false);
-
-        public DPEIOSdaBlocksTests()
-        {
-            Environment.SetEnvironmentVariable("ZENLEDOR_SERVER_DATA", m_Folder);
-        }
 
         public void Dispose()
         {
-            if (Directory.Exists(m_Folder))
-            {
-                Directory.Delete(m_Folder, true);
-            }
+            m_Data.Dispose();
         }
 
         [Fact]
         public void InputBlock_TurnsCurrentValuesIntoRegisters()
         {
-            WriteConfig();
-            Directory.CreateDirectory(Path.Combine(m_Folder, "Current"));
-            string current = Path.Combine(m_Folder, "Current", "1_1.xml");
-            File.WriteAllText(current, "<current><value tag='R1' value='5.5' validity='ValidityDataTypeGood'/>" +
-                "<value tag='R2' value='-20' validity='ValidityDataTypeDoubtful'/>" +
+            Directory.CreateDirectory(Path.Combine(m_Data.Folder, "Current"));
+            File.WriteAllText(CurrentFile(1), "<current><value tag='R1' value='55.5' validity='ValidityDataTypeGood'/>" +
+                "<value tag='R2' value='3.25' validity='ValidityDataTypeDoubtful'/>" +
                 "<value tag='E1D1' value='1' validity='ValidityDataTypeGood'/></current>");
-            var engine = Engine(Blocks("<Block TypeOfBlock='scada'>", "R1:0 R2:1 R3:2 E1D1:3", true), new List<IOBlockBase>());
+            var engine = Engine(Blocks("<Block TypeOfBlock='scada'>", "R1:0 R2:1 T1:2 E1D1:3", true), new List<IOBlockBase>());
 
             Run(engine, () => engine.GetRegister(2).Data != null);
 
             DataRegister[] registers = Enumerable.Range(0, 4).Select(engine.GetRegister).ToArray();
-            Assert.Equal(new[] { 5.5, -20, 0 }, registers.Take(3).Select(r => r.Data.Data));
+            Assert.Equal(new[] { 55.5, 3.25, 0 }, registers.Take(3).Select(r => r.Data.Data));
             Assert.Equal(new[] { ValidityDataTypes.ValidityDataTypeGood, ValidityDataTypes.ValidityDataTypeDoubtful,
                 ValidityDataTypes.ValidityDataTypeNodata }, registers.Take(3).Select(r => r.Data.State).ToArray());
-            Assert.Equal(File.GetLastWriteTimeUtc(current).ToLocalTime(), registers[0].Data.Time);
+            Assert.Equal(File.GetLastWriteTimeUtc(CurrentFile(1)).ToLocalTime(), registers[0].Data.Time);
             // E1D1 is no float parameter of the machine: the block drops it.
             Assert.Null(registers[3].Data);
         }
@@ -67,14 +51,12 @@ namespace Zenledor.Tests
         [Fact]
         public void OutputBlock_WritesRegimeWordsAndBits_ForEachClonedMachine()
         {
-            WriteConfig();
             var engine = Engine(new List<IOBlockBase>(),
-                Blocks("<Block TypeOfBlock='SCADA'>", "R1:0 R2:1 E1D1:2 MC2:3 MC3:4 R3:5", false));
-            Assert.Equal(2, engine.Outputs.Count);
+                Blocks("<Block TypeOfBlock='SCADA'>", "R1:0 R2:1 E1D1:2 MC2:3 MC3:4 T1:5", false));
             Assert.Equal(new uint[] { 1, 2 }, engine.Outputs.Cast<IOBlockBase>().Select(b => b.MachineID));
             engine.Init();
             DateTime now = DateTime.Now;
-            var data = new[] { Tuple.Create(7.5, ValidityDataTypes.ValidityDataTypeGood), Tuple.Create(200.0, ValidityDataTypes.ValidityDataTypeGood),
+            var data = new[] { Tuple.Create(60.0, ValidityDataTypes.ValidityDataTypeGood), Tuple.Create(200.0, ValidityDataTypes.ValidityDataTypeGood),
                 Tuple.Create(1.0, ValidityDataTypes.ValidityDataTypeGood), Tuple.Create(0.5, ValidityDataTypes.ValidityDataTypeGood),
                 Tuple.Create(1.0, ValidityDataTypes.ValidityDataTypeDoubtful) };
             for (int i = 0; i < data.Length; i++)
@@ -88,29 +70,32 @@ namespace Zenledor.Tests
             {
                 Dictionary<string, XElement> values = XElement.Load(CurrentFile(machine)).Elements("value")
                     .ToDictionary(v => (string)v.Attribute("tag"));
-                // 7.5 of 0..10 goes out as word 49151 and comes back within one word step.
-                Assert.InRange((double)values["R1"].Attribute("value"), 7.5 - 10.0 / 65535, 7.5 + 10.0 / 65535);
-                Assert.Equal(150, (double)values["R2"].Attribute("value"));
+                // 60 of R1's 0..120 goes out as a word and comes back within one word step; 200 is
+                // above R2's 0..10 and goes out as the top word.
+                Assert.InRange((double)values["R1"].Attribute("value"), 60 - 120.0 / 65535, 60 + 120.0 / 65535);
+                Assert.Equal(10, (double)values["R2"].Attribute("value"));
                 Assert.Equal(new[] { 1.0, 0, 0 }, new[] { "E1D1", "MC2", "MC3" }.Select(t => (double)values[t].Attribute("value")));
                 Assert.Equal("ValidityDataTypeDoubtful", (string)values["MC3"].Attribute("validity"));
-                Assert.False(values.ContainsKey("R3"));
+                Assert.False(values.ContainsKey("T1"));
             }
         }
 
         [Fact]
         public void ConnectLoop_RetriesUntilConnected_AndStopsOnTerminate()
         {
+            string away = m_Data.Folder + "-away";
+            Directory.Move(m_Data.Folder, away);
             bool initialized = false;
             var engine = Engine(Blocks("<Block TypeOfBlock='SCADA'>", "R1:0", true), new List<IOBlockBase>());
             var init = new Thread(() => initialized = engine.Init());
             init.Start();
             Assert.False(init.Join(1000));
-            WriteConfig();
+            Directory.Move(away, m_Data.Folder);
             Assert.True(init.Join(7000));
             Assert.True(initialized);
             engine.DeInit();
 
-            Directory.Delete(m_Folder, true);
+            Directory.Move(m_Data.Folder, away);
             engine = Engine(Blocks("<Block TypeOfBlock='SCADA'>", "R1:0", true), new List<IOBlockBase>());
             init = new Thread(() => engine.Init());
             init.Start();
@@ -118,17 +103,12 @@ namespace Zenledor.Tests
             m_Terminate.Set();
             Assert.True(init.Join(1000));
             engine.DeInit();
-        }
-
-        private void WriteConfig()
-        {
-            Directory.CreateDirectory(m_Folder);
-            File.WriteAllText(Path.Combine(m_Folder, "Config.xml"), CONFIG);
+            Directory.Move(away, m_Data.Folder);
         }
 
         private string CurrentFile(uint machine)
         {
-            return Path.Combine(m_Folder, "Current", "1_" + machine + ".xml");
+            return Path.Combine(m_Data.Folder, "Current", "1_" + machine + ".xml");
         }
 
         /// <summary>Blocks from the factory for a block element with "tag:register" pairs.</summary>

@@ -14,9 +14,16 @@ using Zenledor.VD_SCADA_Facade_3_1;
 
 namespace Zenledor.Tests
 {
-    [Collection("ServerData")]
-    public class DPEngineTests
+    [Collection(ServerDataCollection.Name)]
+    public class DPEngineTests : IDisposable
     {
+        private readonly ServerDataFolder m_Data = new ServerDataFolder();
+
+        public void Dispose()
+        {
+            m_Data.Dispose();
+        }
+
         private class RecordingWriter : IDiagnosticServerWriteParams2
         {
             public readonly List<RegimeInParameter[]> Writes = new List<RegimeInParameter[]>();
@@ -55,12 +62,10 @@ namespace Zenledor.Tests
             string root = Path.Combine(Path.GetTempPath(), "dpe_" + Guid.NewGuid().ToString("N"));
             WriteParamGas(root, 10.4, 20, 30);
             Environment.SetEnvironmentVariable("ZENLEDOR_ROOT", root);
-            if (Environment.GetEnvironmentVariable("ZENLEDOR_SERVER_DATA") == null)
-                Environment.SetEnvironmentVariable("ZENLEDOR_SERVER_DATA", Path.GetTempPath());
             var writer = new RecordingWriter();
             MethodicBlock block;
             var engine = Program.CreateEngine(Xml(
-                "<DPEngine UpdateRate='100' MaxRegisters='20' ShopID='3'>" +
+                "<DPEngine UpdateRate='200' MaxRegisters='20' ShopID='3'>" +
                 "<Inputs><Block TypeOfBlock='FileParamGas'><Registers><Register Index='0' Num='0'/><Register Index='1' Num='1'/><Register Index='2' Num='2'/></Registers></Block></Inputs>" +
                 "<Methodic Type='Zenledor.DPEMethodicTests.TestMethodic2, Zenledor.DPEMethodicTests' Inputs='0 1 2' Outputs='10 11 12'><MethodicConfig/></Methodic>" +
                 "<Outputs><Block TypeOfBlock='DiagSrv'><Registers><Register Tag='R1' Num='10'/><Register Tag='R2' Num='11'/><Register Tag='R3' Num='12' HiAlarmNum='2'/></Registers></Block></Outputs>" +
@@ -84,7 +89,9 @@ namespace Zenledor.Tests
             {
                 engine.DeActivate();
                 engine.DeInit();
+                Directory.Delete(root, true);
             }
+            Assert.Equal(block.Cycles, writer.Writes.Count); // each cycle's outputs follow its processing
         }
         [Fact]
         public void ParamWriteThroughForwardsOnChangeAndOnWritePeriod()
