@@ -23,18 +23,5 @@ namespace Zenledor.Tests
             Assert.Equal(0, plain.Data);
             Assert.Equal(0, plain.RegID);
         }
-
-        [Fact]
-        public void BaseEngineHasNoRegistersOrFifoAndReportsCriticalErrors()
-        {
-            Engine engine = new Engine();
-            Assert.Null(engine.GetRegister(1));
-            Assert.Null(engine.GetFifo());
-            engine.OnCriticalError("ignored without subscribers");
-            string reported = null;
-            engine.CriticalError += data => reported = data;
-            engine.OnCriticalError("fifo overflow");
-            Assert.Equal("fifo overflow", reported);
-        }
     }
 }

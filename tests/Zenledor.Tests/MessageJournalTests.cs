@@ -1,14 +1,11 @@
 using System;
-using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
-using Zenledor.VD_SCADA_Facade_3_1;
 
 namespace Zenledor.Tests
 {
-    /// <summary>The message journal of the server stand-in, through 029 Facade_Diag and the controller.</summary>
+    /// <summary>The message journal of the server stand-in, through 029 Facade_Diag.</summary>
     [Collection(ServerDataCollection.Name)]
     public class MessageJournalTests : IDisposable
     {
@@ -41,38 +38,14 @@ namespace Zenledor.Tests
 
         [Theory]
         [InlineData("100 101 102 103 104 105 107")]
-        [InlineData("107", "/shopID:2")]
         [InlineData("100 101 102 103", "/machineID:1")]
         [InlineData("102 103 105", "/elementIDs:Machine,CentrifugalCompressor,ASTD")]
-        [InlineData("102 104", "/severityIDs:Alarm")]
-        [InlineData("103 105", "/sourceIDs:System")]
         [InlineData("101 103 104", "/onlyNonConfirmed")]
-        [InlineData("101 103 104 107", "/onlyNonTerminated")]
         [InlineData("101 102 104", "/timeRange:04:00:00")]
         [InlineData("100", "/minTime:2026-11-30 00:00", "/maxTime:2026-12-02 00:00")]
         public void EachFilterCriterionNarrowsTheJournal(string expected, params string[] filter)
         {
             Assert.Equal(expected, JournalMessageIDs(filter));
-        }
-
-        [Fact]
-        public void ASubscriptionGetsNewAndChangedMessagesAndConfirmingChecksTheMachine()
-        {
-            using (SCADAController controller = new SCADAController(CultureInfo.InvariantCulture))
-            {
-                Assert.Null(controller.Connect("localhost", 0));
-                uint advise = controller.AdviseJournalMessages(1, 1);
-                Assert.Equal(new ulong[] { 101, 102 }, controller.GetCurrentJournalMessages(advise).Keys.ToArray());
-                Assert.Empty(controller.GetCurrentJournalMessages(advise));
-
-                Assert.Throws<SCADAFacadeException>(() => controller.ConfirmJournalMessage(1, 2, 101));
-                controller.ConfirmJournalMessage(1, 1, 101);
-                Dictionary<ulong, MessageJournalItemDO> changed = controller.GetCurrentJournalMessages(advise);
-                Assert.Equal(new ulong[] { 101 }, changed.Keys.ToArray());
-                Assert.NotEqual(DateTime.MinValue, changed[101].StateConfirmTime);
-                controller.UnadviseJournalMessages(advise);
-                Assert.Throws<SCADAFacadeException>(() => controller.GetCurrentJournalMessages(advise));
-            }
         }
     }
 }

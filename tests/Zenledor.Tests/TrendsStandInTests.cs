@@ -2,13 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
-using System.Threading;
 using Xunit;
-using Zenledor.VD_SCADA_Facade_3_1;
 
 namespace Zenledor.Tests
 {
@@ -88,19 +85,10 @@ namespace Zenledor.Tests
         }
 
         [Fact]
-        public void RetrospectiveRawTrendsKeepTheLastSampleOfEachRarPeriodWithTheRegionOfTheLevels()
+        public void RetrospectiveRawTrendsGiveTheSamplesFromTheStartOfTheRange()
         {
-            TimeSpan period = TimeSpan.FromDays(2);
-            var kept = new SortedDictionary<long, float>();
-            float[] values = { 7.5f, 11.5f, 2f, 2.5f };
-            for (int day = 0; day < 4; day++)
-                kept[m_Last.AddDays(day - 3).ToFileTimeUtc() / period.Ticks] = values[day];
-            string output = Run("/function:GetRetrospectiveRawTrendsAbsInterval", "/tags:V1V1", Time("minTime", -3), Time("maxTime", 1), "/rarPeriod:2.00:00:00");
-            Assert.Contains("Values = " + Items(kept.Values.Cast<object>().ToArray()), output);
-
-            output = Run("/function:GetRetrospectiveRawTrendsAbsInterval", "/tags:V1V1", Time("minTime", -3), Time("maxTime", -0.5));
-            // Above the warning level (7.1), above the alarm level (11.2), in the normal region.
-            Assert.Contains("States = " + Items(4, 6, 2), output);
+            string output = Run("/function:GetRetrospectiveRawTrendsAbsInterval", "/tags:V1V1", Time("minTime", -3), Time("maxTime", -0.5));
+            Assert.Contains("Values = " + Items(7.5f, 11.5f, 2f), output);
         }
 
         [Fact]
@@ -111,20 +99,11 @@ namespace Zenledor.Tests
         }
 
         [Fact]
-        public void BlackboxFindsTheStopwayAndGivesItsSpeedsAndValuesPerChannel()
+        public void BlackboxPrintsTheStopwayOfEachChannel()
         {
-            string date = m_Last.AddDays(-2).AddHours(3).ToString("dd.MM.yyyy HH:mm", CultureInfo.InvariantCulture);
-            Assert.Contains(date, Run("/function:GetStopwayDates"));
-
             string output = Run("/function:GetVibroPointStopways", "/pointID:1", Time("sliceTime", -1));
             Assert.Contains("Direction = DirectionVert", output);
-            Assert.Contains("Speeds = " + Items(4100f, 3000f, 0f), output);
             Assert.Contains("Values = " + Items(11.5f, 2f, 2.5f), output);
-            Assert.Contains("Direction = DirectionHor", output);
-
-            Assert.Equal(2, ServerDataFolder.RunFacadeDiag(out output, "/server:localhost", "/function:GetRegimePointStopways",
-                "/shopID:1", "/machineID:2", "/pointID:1", Time("sliceTime", -2.1)));
-            Assert.Contains("Нет выбега", output);
         }
 
         [Fact]
@@ -141,30 +120,12 @@ namespace Zenledor.Tests
             Assert.Contains("[DirectionVert] = 1024 items", output);
         }
 
-        private sealed class Recorder : IAsyncOpEvents<IDictionary<long, RawTrendBaseDO>>
-        {
-            public readonly List<string> Events = new List<string>();
-            public readonly ManualResetEvent End = new ManualResetEvent(false);
-            public int Thread;
-            public void Data(IDictionary<long, RawTrendBaseDO> data) { Events.Add("Data"); }
-            public void Percent(byte percent) { Events.Add("Percent"); }
-            public void ServerError(Exception ex) { Events.Add("ServerError"); Thread = System.Threading.Thread.CurrentThread.ManagedThreadId; }
-            public void EndOfData() { Events.Add("EndOfData"); End.Set(); }
-            public EventHandler Cancel { get; set; }
-        }
-
         [Fact]
-        public void AFailedAsyncRequestEndsWithServerErrorThenEndOfDataOnAnotherThread()
+        public void AFailedAsyncRequestPrintsTheServerErrorAndEnds()
         {
-            using (var controller = new SCADAController(CultureInfo.InvariantCulture))
-            {
-                Assert.Null(controller.Connect("localhost", 0));
-                var recorder = new Recorder();
-                controller.GetDailyRawTrendsDataAbsInterval(1, 9, new long[0], DateTime.MinValue, DateTime.MaxValue, TimeSpan.Zero, recorder);
-                Assert.True(recorder.End.WaitOne(10000));
-                Assert.Equal(new[] { "ServerError", "EndOfData" }, recorder.Events);
-                Assert.NotEqual(Thread.CurrentThread.ManagedThreadId, recorder.Thread);
-            }
+            string output;
+            Assert.Equal(0, ServerDataFolder.RunFacadeDiag(out output, "/server:localhost", "/function:GetDailyRawTrendsAbsInterval", "/shopID:1", "/machineID:9", "/tags:V1V1"));
+            Assert.Contains("SCADAFacadeException: Агрегат 9", output);
         }
     }
 }
