@@ -1,5 +1,5 @@
 // Stand-in for the VD-SCADA client facade (see README, "Stand-ins"): the data objects of trends,
-// express diagnostics and the message journal. Issues 5 and 6 give them their contents.
+// express diagnostics and the message journal.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -218,6 +218,12 @@ namespace Zenledor.VD_SCADA_Facade_3_1
                 IntegerParameterHandbooks = valueHandbooks,
                 Handbooks = used.ToDictionary(n => n, Handbook) };
         }
+
+        /// <summary>The data folder holds no methodics configuration: this fails, and 004's ParamDiagReader catches it.</summary>
+        public ParamDiagViewConfigDO FillConfigMethodicsDataForMachine(ParamDiagViewConfigDO config)
+        {
+            throw new SCADAFacadeException("FillConfigMethodicsDataForMachine: no methodics configuration in the server stand-in");
+        }
         #endregion
 
         #region 010 server interfaces
