@@ -59,7 +59,7 @@ namespace Zenledor.VD_SCADA_Facade_3_1
             try
             {
                 // Only this computer serves the stand-in; no connection to another host is tried.
-                if (!IsLocalAddress(server) && !Dns.GetHostAddresses(server).Any(a => IsLocalAddress(a.ToString())))
+                if (!IsLocalAddress(server))
                     throw new SocketException((int)SocketError.ConnectionRefused);
                 string folder = Environment.GetEnvironmentVariable(SERVER_DATA_VARIABLE);
                 if (string.IsNullOrEmpty(folder))
