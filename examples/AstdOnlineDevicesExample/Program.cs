@@ -4,6 +4,7 @@ using System;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using AstdOnlineDevice;
 using Zenledor.AstdOnlineDevices;
 using Zenledor.AstdOnlineDevPort;
 

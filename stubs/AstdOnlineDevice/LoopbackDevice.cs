@@ -3,9 +3,9 @@
 using System.Net.Sockets;
 using System.Threading;
 
-namespace AstdOnlineDevicesExample
+namespace AstdOnlineDevice
 {
-    static class LoopbackDevice
+    public static class LoopbackDevice
     {
         public static void Serve(TcpListener listener)
         {
