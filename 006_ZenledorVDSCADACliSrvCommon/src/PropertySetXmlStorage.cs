@@ -50,9 +50,10 @@ namespace Zenledor.VD_SCADA_CliSrvCommon
                     // No external resources such as DTDs are fetched while reading.
                     reader.XmlResolver = null;
                     reader.WhitespaceHandling = WhitespaceHandling.None;
-                    while (reader.Read())
-                        if (reader.NodeType == XmlNodeType.Element && reader.Depth == 1)
-                            ReadSubStorage(this, reader);
+                    if (reader.MoveToContent() == XmlNodeType.Element && reader.Name == m_DocumentElementName)
+                        while (reader.Read())
+                            if (reader.NodeType == XmlNodeType.Element && reader.Depth == 1)
+                                ReadSubStorage(this, reader);
                 }
             }
             catch (Exception e)
