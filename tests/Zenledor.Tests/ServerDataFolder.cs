@@ -16,7 +16,7 @@ namespace Zenledor.Tests
 
     /// <summary>
     /// A copy of the server stand-in's sample data in the temp folder, named by ZENLEDOR_SERVER_DATA,
-    /// and 028's sample install root named by ZENLEDOR_ROOT, while it lives.
+    /// and the sample install root (SampleRoot) named by ZENLEDOR_ROOT, while it lives.
     /// </summary>
     public sealed class ServerDataFolder : IDisposable
     {
