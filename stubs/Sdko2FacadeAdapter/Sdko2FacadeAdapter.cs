@@ -1,76 +1,67 @@
 // Stand-in for the connectors to the data-access, configuration and log services that 014's I/O
-// blocks use. In-process; every answer is computed from the server data folder (env var
-// ZENLEDOR_SERVER_DATA, read when a connector connects; it connects while the folder exists) that
-// the SCADA server stand-in (stubs/VD_SCADA_Facade_3_1) serves too:
-//   Config.xml              read at each call: shop[@id]/machine[@num][@model], model[@id] with its
-//                           parameter[@tag][@min][@max] elements (those outside <discrete> are the
-//                           float parameters)
-//   Current/<shop>_<machine>.xml   current values of a machine, one element a tag:
-//                           <current><value tag="R1" value="5.4" validity="ValidityDataTypeGood"/></current>;
-//                           the data-access writes update it, and its last write time is the
-//                           common time (CT) of the values
+// blocks use. In-process: each connector hands on to its own connection to the SCADA server stand-in
+// on this machine (stubs/VD_SCADA_Facade_3_1) for a machine's float parameters (outside its discrete
+// ones) with their min and max, express-diagnostics reads of the current values and writes of them.
 namespace Zenledor.Sdko2FacadeAdapter
 {
     using System;
     using System.Collections.Generic;
     using System.Globalization;
-    using System.IO;
     using System.Linq;
-    using System.Xml.Linq;
     using Zenledor.DomainObjects;
     using Zenledor.TagConversionUtilsLib;
+    using Zenledor.VD_SCADA_Facade_3_1;
 
     /// <summary>Connection to the log service; the blocks only pass it on.</summary>
     public class LogSrvConnector
     {
     }
 
-    /// <summary>Base of the service connectors: connected while the server data folder exists.</summary>
+    /// <summary>Base of the service connectors: connected while the server stand-in accepts a connection.</summary>
     public abstract class ServiceConnector : IDisposable
     {
         protected ServiceConnector(LogSrvConnector logSrvConnector)
         {
         }
 
-        /// <summary>The server data folder that Init connected to.</summary>
-        protected string ServerDataFolder { get; private set; }
+        /// <summary>The server that Init connected to.</summary>
+        protected SCADAController Server { get; private set; }
 
-        /// <summary>Throws when the server data folder does not exist.</summary>
+        /// <summary>Throws when the server refuses the connection (its data folder does not exist).</summary>
         public void Init()
         {
-            ServerDataFolder = Environment.GetEnvironmentVariable("ZENLEDOR_SERVER_DATA") ?? string.Empty;
-            if (!Directory.Exists(ServerDataFolder))
+            var server = new SCADAController(CultureInfo.InvariantCulture);
+            Exception error = server.Connect("localhost", 0);
+            if (error != null)
             {
-                throw new DirectoryNotFoundException("Server data folder not found (ZENLEDOR_SERVER_DATA): " + ServerDataFolder);
+                throw error;
             }
+            Server = server;
         }
 
         public void Dispose()
         {
+            if (Server != null)
+            {
+                Server.Dispose();
+            }
         }
 
-        /// <summary>The machine's float parameters by tag; throws for an unknown shop or machine.</summary>
-        internal Dictionary<long, XElement> Parameters(uint shopID, uint machineID)
+        /// <summary>The machine's float parameters among the tags, by tag; throws for an unknown shop or machine.</summary>
+        internal Dictionary<long, Sdko2ParameterDO> Parameters(uint shopID, uint machineID, IEnumerable<long> tags)
         {
-            XElement config = XElement.Load(Path.Combine(ServerDataFolder, "Config.xml"));
-            XElement machine = config.Elements("shop").Where(s => (uint)s.Attribute("id") == shopID)
-                .Elements("machine").FirstOrDefault(m => (uint)m.Attribute("num") == machineID);
-            if (machine == null)
-            {
-                throw new ArgumentException(string.Format("Агрегат {0} цеха {1} не найден", machineID, shopID));
-            }
-            return config.Elements("model").First(m => (string)m.Attribute("id") == (string)machine.Attribute("model"))
-                .Descendants("parameter").Where(p => p.Parent.Name != "discrete").GroupBy(p => new Tag1((string)p.Attribute("tag")).TagID)
-                .ToDictionary(g => g.Key, g => g.First());
+            var discrete = new HashSet<long>(Server.GetMachineDiscreteTags(shopID, machineID).Select(t => t.TagID));
+            return Server.GetParameters(shopID, machineID, tags.Distinct().Select(t => new Tag1(t)).ToArray())
+                .Where(p => !discrete.Contains(p.Tag.TagID)).ToDictionary(p => p.Tag.TagID);
         }
 
         /// <summary>The word scaling of each tag, in the order of the tags.</summary>
         internal UInt16ToSingleConverter[] Converters(uint shopID, uint machineID, IEnumerable<long> tags)
         {
-            Dictionary<long, XElement> parameters = Parameters(shopID, machineID);
+            Dictionary<long, Sdko2ParameterDO> parameters = Parameters(shopID, machineID, tags);
             return tags.Select(tag =>
             {
-                XElement parameter;
+                Sdko2ParameterDO parameter;
                 if (!parameters.TryGetValue(tag, out parameter))
                 {
                     throw new ArgumentException(string.Format("Параметр {0} агрегата {1} цеха {2} не найден",
@@ -79,7 +70,7 @@ namespace Zenledor.Sdko2FacadeAdapter
                 return new UInt16ToSingleConverter
                 {
                     MinWord = ushort.MinValue, MaxWord = ushort.MaxValue,
-                    MinSingle = (float?)parameter.Attribute("min") ?? 0, MaxSingle = (float?)parameter.Attribute("max") ?? 0
+                    MinSingle = parameter.MinValue, MaxSingle = parameter.MaxValue
                 };
             }).ToArray();
         }
@@ -92,9 +83,10 @@ namespace Zenledor.Sdko2FacadeAdapter
         {
         }
 
+        /// <summary>Whether the server answers; throws when the connection is gone.</summary>
         public bool IsServerInWorkState()
         {
-            return Directory.Exists(ServerDataFolder);
+            return Server.GetSystemInfo() != null;
         }
 
         public UInt16ToSingleConverter[] GetParamConverters(uint shopID, uint machineID, List<long> tags)
@@ -106,80 +98,54 @@ namespace Zenledor.Sdko2FacadeAdapter
     /// <summary>Data-access service: express-diagnostics requests and writes of current values.</summary>
     public class LpbSrvConnector : ServiceConnector
     {
-        private static readonly object s_FileLock = new object();
-
         public LpbSrvConnector(LogSrvConnector logSrvConnector) : base(logSrvConnector)
         {
         }
 
         public Request RegisterEDRequest(uint shopID, uint machineID, List<Tag1> tags)
         {
-            Parameters(shopID, machineID);
-            return new Request(CurrentFile(shopID, machineID), shopID, machineID, tags.Select(t => t.TagID).ToList());
+            return new Request(Server.RegisterEDRequest(shopID, machineID, tags), shopID, machineID, tags.Select(t => t.TagID).ToList());
         }
 
-        /// <summary>Regime parameters come as words and are stored as the floats they scale to.</summary>
+        /// <summary>Regime parameters come as words and are written as the floats they scale to.</summary>
         public void WriteData(uint shopID, uint machineID, uint timeoutMs, List<ExternalParameter> parameters)
         {
             UInt16ToSingleConverter[] converters = Converters(shopID, machineID, parameters.Select(p => p.TagID));
-            Store(shopID, machineID, parameters, i => converters[i].Convert(parameters[i].Value));
+            Server.WriteCurrentValues(shopID, machineID, parameters.Select((p, i) =>
+                new EDValueDO { Tag = new Tag1(p.TagID), Value = converters[i].Convert(p.Value), Validity = p.Validity }).ToList());
         }
 
-        /// <summary>Diagnosis and recommendation bits are stored as they come.</summary>
+        /// <summary>Diagnosis and recommendation bits are written as they come.</summary>
         public void WriteRecomDiag(uint shopID, uint machineID, uint timeoutMs, List<ExternalParameter> parameters)
         {
-            Parameters(shopID, machineID);
-            Store(shopID, machineID, parameters, i => parameters[i].Value);
-        }
-
-        private void Store(uint shopID, uint machineID, List<ExternalParameter> parameters, Func<int, float> value)
-        {
-            lock (s_FileLock)
-            {
-                string file = CurrentFile(shopID, machineID);
-                XElement current = File.Exists(file) ? XElement.Load(file) : new XElement("current");
-                for (int i = 0; i < parameters.Count; i++)
-                {
-                    string tag = new Tag1(parameters[i].TagID).TagTextID;
-                    current.Elements("value").Where(v => (string)v.Attribute("tag") == tag).Remove();
-                    current.Add(new XElement("value", new XAttribute("tag", tag),
-                        new XAttribute("value", value(i).ToString("R", CultureInfo.InvariantCulture)),
-                        new XAttribute("validity", parameters[i].Validity)));
-                }
-                Directory.CreateDirectory(Path.GetDirectoryName(file));
-                current.Save(file);
-            }
-        }
-
-        private string CurrentFile(uint shopID, uint machineID)
-        {
-            return Path.Combine(ServerDataFolder, "Current", string.Format("{0}_{1}.xml", shopID, machineID));
+            Server.WriteCurrentValues(shopID, machineID, parameters.Select(p =>
+                new EDValueDO { Tag = new Tag1(p.TagID), Value = (float)p.Value, Validity = p.Validity }).ToList());
         }
 
         /// <summary>A registered request for the current values of a machine's tags.</summary>
         public class Request
         {
-            private readonly string m_File;
+            private readonly IEDRequest m_Request;
             private readonly uint m_ShopID;
             private readonly uint m_MachineID;
             private readonly List<long> m_Tags;
             private EDConfig m_EDConfig;
 
-            internal Request(string file, uint shopID, uint machineID, List<long> tags)
+            internal Request(IEDRequest request, uint shopID, uint machineID, List<long> tags)
             {
-                m_File = file;
+                m_Request = request;
                 m_ShopID = shopID;
                 m_MachineID = machineID;
                 m_Tags = tags;
             }
 
             /// <summary>
-            /// Every requested tag has a validity, the machine's parameters among them a float value,
+            /// Every requested tag has a validity, the machine's float parameters among them a value,
             /// and the common time (CT) is the one file time.
             /// </summary>
             public EDConfig GetEDConfig(Sdko2ConfigConnector cfgConnector)
             {
-                Dictionary<long, XElement> parameters = cfgConnector.Parameters(m_ShopID, m_MachineID);
+                Dictionary<long, Sdko2ParameterDO> parameters = cfgConnector.Parameters(m_ShopID, m_MachineID, m_Tags);
                 var config = new EDConfig();
                 config.FileTimeTags.Add(TagConverter.MakeCommonIntTag(CommonTagIDs.Time), 0);
                 foreach (long tag in m_Tags.Distinct())
@@ -194,43 +160,20 @@ namespace Zenledor.Sdko2FacadeAdapter
                 return config;
             }
 
-            /// <summary>Current values; a tag that has none reads as 0 with validity Nodata.</summary>
+            /// <summary>The server's current values at the time of their newest data; a tag that has none reads as 0 with validity Nodata.</summary>
             public EDData GetEDData()
             {
                 if (m_EDConfig == null)
                 {
                     throw new InvalidOperationException("GetEDConfig was not called for this request");
                 }
-                string file = m_File;
-                XElement current;
-                DateTime time;
-                lock (s_FileLock)
+                IExpressDiagnostics values = m_Request.GetEDData();
+                return new EDData
                 {
-                    current = File.Exists(file) ? XElement.Load(file) : new XElement("current");
-                    time = File.Exists(file) ? File.GetLastWriteTimeUtc(file) : DateTime.UtcNow;
-                }
-                Dictionary<string, XElement> values = current.Elements("value")
-                    .GroupBy(v => (string)v.Attribute("tag")).ToDictionary(g => g.Key, g => g.Last());
-                var data = new EDData
-                {
-                    FileTimeValues = new[] { time.ToFileTimeUtc() },
-                    FloatValues = new double[m_EDConfig.FloatTags.Count],
-                    Validities = new ValidityDataTypes[m_EDConfig.ValidityTags.Count]
+                    FileTimeValues = new[] { values.GetValueAsFileTime(new Tag1(TagConverter.MakeCommonIntTag(CommonTagIDs.NEW_DATA_TIME))) },
+                    FloatValues = m_EDConfig.FloatTags.OrderBy(t => t.Value).Select(t => (double)values.GetValueAsFloat(new Tag1(t.Key))).ToArray(),
+                    Validities = m_EDConfig.ValidityTags.OrderBy(t => t.Value).Select(t => values.GetValidity(new Tag1(t.Key))).ToArray()
                 };
-                foreach (KeyValuePair<long, int> tag in m_EDConfig.ValidityTags)
-                {
-                    XElement value;
-                    bool found = values.TryGetValue(new Tag1(tag.Key).TagTextID, out value);
-                    data.Validities[tag.Value] = found
-                        ? (ValidityDataTypes)Enum.Parse(typeof(ValidityDataTypes), (string)value.Attribute("validity"))
-                        : ValidityDataTypes.ValidityDataTypeNodata;
-                    int floatIndex;
-                    if (found && m_EDConfig.FloatTags.TryGetValue(tag.Key, out floatIndex))
-                    {
-                        data.FloatValues[floatIndex] = double.Parse((string)value.Attribute("value"), CultureInfo.InvariantCulture);
-                    }
-                }
-                return data;
             }
         }
 

@@ -1,15 +1,16 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Xml;
-using System.Xml.Linq;
 using Xunit;
 using Zenledor.DomainObjects;
 using Zenledor.DPE_Common;
 using Zenledor.DPE_IO_Block;
 using Zenledor.Sdko2FacadeAdapter;
+using Zenledor.VD_SCADA_Facade_3_1;
 
 namespace Zenledor.Tests
 {
@@ -31,6 +32,8 @@ namespace Zenledor.Tests
         [Fact]
         public void InputBlock_TurnsCurrentValuesIntoRegisters()
         {
+            // Without trend samples, the written values are the machine's only current values.
+            File.Delete(Path.Combine(m_Data.Folder, "Trends", "shop1_machine1.csv"));
             Directory.CreateDirectory(Path.Combine(m_Data.Folder, "Current"));
             File.WriteAllText(CurrentFile(1), "<current><value tag='R1' value='55.5' validity='ValidityDataTypeGood'/>" +
                 "<value tag='R2' value='3.25' validity='ValidityDataTypeDoubtful'/>" +
@@ -64,19 +67,21 @@ namespace Zenledor.Tests
                 engine.GetRegister(i).Data = DataNodeDouble.CreateDataNodeDouble(i, data[i].Item1, data[i].Item2, now);
             }
 
-            Run(engine, () => File.Exists(CurrentFile(1)) && File.Exists(CurrentFile(2)), false);
+            float[] t1 = new uint[] { 1, 2 }.Select(m => Current(m).GetValueAsFloat(new Tag1("T1"))).ToArray();
+
+            Run(engine, () => new uint[] { 1, 2 }.All(m => Current(m).GetValidity(new Tag1("MC3")) == ValidityDataTypes.ValidityDataTypeDoubtful), false);
 
             foreach (uint machine in new uint[] { 1, 2 })
             {
-                Dictionary<string, XElement> values = XElement.Load(CurrentFile(machine)).Elements("value")
-                    .ToDictionary(v => (string)v.Attribute("tag"));
+                IExpressDiagnostics values = Current(machine);
                 // 60 of R1's 0..120 goes out as a word and comes back within one word step; 200 is
                 // above R2's 0..10 and goes out as the top word.
-                Assert.InRange((double)values["R1"].Attribute("value"), 60 - 120.0 / 65535, 60 + 120.0 / 65535);
-                Assert.Equal(10, (double)values["R2"].Attribute("value"));
-                Assert.Equal(new[] { 1.0, 0, 0 }, new[] { "E1D1", "MC2", "MC3" }.Select(t => (double)values[t].Attribute("value")));
-                Assert.Equal("ValidityDataTypeDoubtful", (string)values["MC3"].Attribute("validity"));
-                Assert.False(values.ContainsKey("T1"));
+                Assert.InRange(values.GetValueAsFloat(new Tag1("R1")), 60 - 120.0 / 65535, 60 + 120.0 / 65535);
+                Assert.Equal(10, values.GetValueAsFloat(new Tag1("R2")));
+                Assert.Equal(new[] { 1f, 0, 0 }, new[] { "E1D1", "MC2", "MC3" }.Select(t => values.GetValueAsFloat(new Tag1(t))));
+                Assert.Equal(ValidityDataTypes.ValidityDataTypeDoubtful, values.GetValidity(new Tag1("MC3")));
+                // T1 has no data in the engine: it keeps its latest trend sample.
+                Assert.Equal(t1[machine - 1], values.GetValueAsFloat(new Tag1("T1")));
             }
         }
 
@@ -104,6 +109,16 @@ namespace Zenledor.Tests
             Assert.True(init.Join(1000));
             engine.DeInit();
             Directory.Move(away, m_Data.Folder);
+        }
+
+        /// <summary>The server's current values of machine 1.machine, as 029 GetED reads them.</summary>
+        private static IExpressDiagnostics Current(uint machine)
+        {
+            using (var server = new SCADAController(CultureInfo.InvariantCulture))
+            {
+                Assert.Null(server.Connect("localhost", 0));
+                return server.RegisterEDRequest(1, machine, "R1 R2 E1D1 MC2 MC3 T1".Split(' ').Select(t => new Tag1(t)).ToList()).GetEDData();
+            }
         }
 
         private string CurrentFile(uint machine)

@@ -130,7 +130,7 @@ namespace Zenledor.VD_SCADA_Facade_3_1
                 int column = samples.Tags.FindIndex(t => t.TagID == tag);
                 IList<int> rows = column < 0 ? new int[0] : indices;
                 List<long> times = rows.Select(i => samples.Times[i].ToFileTimeUtc()).ToList();
-                List<sbyte> validities = rows.Select(i => (sbyte)ValidityDataTypes.ValidityDataTypeGood).ToList();
+                List<sbyte> validities = rows.Select(i => (sbyte)(samples.Validities.ContainsKey(tag) ? samples.Validities[tag] : ValidityDataTypes.ValidityDataTypeGood)).ToList();
                 XElement parameter = model.Descendants("parameter").FirstOrDefault(p => Tag(p, "tag").TagID == tag);
                 if (parameter != null && parameter.Parent.Name == "discrete")
                     trends[tag] = new DiscreteRawTrendDO {

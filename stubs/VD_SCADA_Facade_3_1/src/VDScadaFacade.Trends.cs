@@ -63,6 +63,8 @@ namespace Zenledor.VD_SCADA_Facade_3_1
             public List<Tag1> Tags = new List<Tag1>();
             public List<DateTime> Times = new List<DateTime>();
             public List<float[]> Values = new List<float[]>();
+            /// <summary>Validities of the written current values (VDScadaFacade.Lpb.cs); every other value is valid.</summary>
+            public Dictionary<long, ValidityDataTypes> Validities = new Dictionary<long, ValidityDataTypes>();
             public TimeSpan Step;
         }
 

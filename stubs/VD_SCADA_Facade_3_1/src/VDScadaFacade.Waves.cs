@@ -1,8 +1,7 @@
 // Stand-in for the VD-SCADA server (see README, "Stand-ins"): the waves of vibro channels. The
 // server computes them from the data folder: a channel's wave is the sum of the first three
 // harmonics of the machine's rotation frequency (its first tacho parameter, else 50 Hz), scaled so
-// that its RMS is the latest trend value of the channel's first parameter (Trends/, see
-// VDScadaFacade.Trends.cs).
+// that its RMS is the current value of the channel's first parameter (see VDScadaFacade.Lpb.cs).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -23,17 +22,17 @@ namespace Zenledor.VD_SCADA_Facade_3_1
                 XElement channel = Point(shopID, machineID, "vibro", pointID).Elements("channel").FirstOrDefault(c => Direction(c) == direction);
                 if (channel == null)
                     throw Error("Канал {0} точки {1} не найден", direction, pointID);
-                events.Data(Waves(shopID, machineID, pointID, new[] { channel }));
+                events.Data(Waves(Current(shopID, machineID), shopID, machineID, pointID, new[] { channel }));
             });
         }
 
         /// <summary>
         /// Waves of the point's channels. Each one lags by its sensor's angle (Vert and RadY a quarter
-        /// turn after Hor and RadX), so that two radial channels draw the point's orbit.
+        /// turn after Hor and RadX), so that two radial channels draw the point's orbit. The samples
+        /// are the machine's current values.
         /// </summary>
-        private Orbit Waves(uint shopID, uint machineID, uint pointID, IEnumerable<XElement> channels)
+        private Orbit Waves(TrendSamples samples, uint shopID, uint machineID, uint pointID, IEnumerable<XElement> channels)
         {
-            TrendSamples samples = Samples(shopID, machineID, DateTime.MinValue, DateTime.MaxValue);
             XElement tacho = ModelOf(shopID, machineID).Elements("tacho").Elements("parameter").FirstOrDefault();
             float rpm = tacho == null ? 0 : LatestValue(samples, Tag(tacho, "tag"));
             float frequency = rpm > 0 ? rpm / 60 : 50;
@@ -55,7 +54,7 @@ namespace Zenledor.VD_SCADA_Facade_3_1
         {
             int column = samples.Tags.FindIndex(t => t.TagID == tag.TagID);
             if (column < 0 || samples.Values.Count == 0)
-                throw Error("Нет трендов параметра {0}", tag.TagTextID);
+                throw Error("Нет значения параметра {0}", tag.TagTextID);
             return samples.Values.Last()[column];
         }
     }

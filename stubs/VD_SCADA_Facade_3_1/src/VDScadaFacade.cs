@@ -13,7 +13,10 @@
 //   Measurements.xml           last parameter values and channel waves of the machines, for the
 //                              inspections (VDScadaFacade.Inspection.cs)
 //   Trends/shop<id>_machine<num>.csv   trend samples (VDScadaFacade.Trends.cs), also the source of
-//                              raw and short trends, stopways, express diagnostics and waves
+//                              raw and short trends, stopways and the current values
+//   Current/<shop>_<machine>.xml   values written through the data-access service, over the latest
+//                              samples (VDScadaFacade.Lpb.cs): the current values of express
+//                              diagnostics and waves
 // A folder of one's own: copy SampleData and edit it.
 using System;
 using System.Collections.Generic;
