@@ -64,8 +64,8 @@ namespace Zenledor.Tests
             Assert.Contains("; Name = ГПА №1; Comments = ГПА-16 Волна;", regular);
             Assert.Contains("Name = Опора 1, вертикаль; Comments = ; Angle = 0; Direction = DirectionVert;", regular);
             Assert.Contains("Name = V1V1; Comments = СКЗ виброскорости, опора 1 В; IsCalculated = False; ParameterValueType = ValueTypeRms;", regular);
-            Assert.Contains("Values (1): 3.1" + Environment.NewLine, regular);
-            Assert.Contains("Values (64): 0 1.45 2.76 ", regular);
+            Assert.Contains("Values (1): 4.94" + Environment.NewLine, regular);
+            Assert.Contains("Values (1024): -7.138609 -5.16330147 ", regular);
             string strict = DumpText("/s");
             Assert.Contains("Direction = 10;", strict);
             Assert.Contains("ParameterValueType = 1;", strict);
@@ -73,7 +73,7 @@ namespace Zenledor.Tests
             Assert.Equal(0, RunDumpProgram(m_File, "/xml", "/xml"));
             XElement inspection = XElement.Load(Path.ChangeExtension(m_File, ".xml")).Element("inspection");
             Assert.Equal(m_Inspection.Key.ToString("s"), (string)inspection.Attribute("time"));
-            Assert.Equal("3.1", (string)inspection.Element("measurement").Element("values"));
+            Assert.Equal("4.94", (string)inspection.Element("measurement").Element("values"));
         }
 
         [Fact]

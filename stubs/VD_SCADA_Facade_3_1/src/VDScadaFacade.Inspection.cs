@@ -1,11 +1,11 @@
 // Stand-in for the VD-SCADA server (see README, "Stand-ins"): machine inspections. An inspection is
 // made at the server's current time from the data folder: the machine with its vibro points and
-// channels, tacho and regime points and their parameters from Config.xml, with the parameter values
-// and channel waves of Measurements.xml (no values where it has none). It is written as a VD-Expert
+// channels, tacho and regime points and their parameters from Config.xml, with the current values
+// of the parameters (VDScadaFacade.Lpb.cs; none where a parameter has none) and the wave of each
+// channel whose first parameter has one (VDScadaFacade.Waves.cs). It is written as a VD-Expert
 // inspection file by 001's Astd3VDInspectionFile.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -52,10 +52,8 @@ namespace Zenledor.VD_SCADA_Facade_3_1
         private void WriteInspection(uint shopID, uint machineID, DateTime time, string path)
         {
             XElement model = ModelOf(shopID, machineID);
-            string measurements = ServerPath("Measurements.xml");
-            XElement measured = File.Exists(measurements) ? XElement.Load(measurements).Elements("machine")
-                .FirstOrDefault(m => U(m, "shop") == shopID && U(m, "num") == machineID) : null;
-            Dictionary<string, float> values = Children(measured, "value").ToDictionary(v => A(v, "tag"), v => F(v, "value"));
+            TrendSamples current = Current(shopID, machineID);
+            Dictionary<long, float> values = Enumerable.Range(0, current.Tags.Count).ToDictionary(i => current.Tags[i].TagID, i => current.Values[0][i]);
 
             VDEInspection inspection = new VDEInspection { Time = time };
             inspection.Machine.Name = A(Machine(shopID, machineID), "description");
@@ -77,19 +75,17 @@ namespace Zenledor.VD_SCADA_Facade_3_1
                                 Parameter = new SignalProperties {
                                     Name = parameter.Tag.TagTextID, Comments = parameter.Description, SignalType = parameter.SignalType,
                                     UnitType = parameter.UnitType, ParameterValueType = parameter.ValueType },
-                                Values = values.TryGetValue(parameter.Tag.TagTextID, out value) ? new[] { value } : new float[0] });
+                                Values = values.TryGetValue(parameter.Tag.TagID, out value) ? new[] { value } : new float[0] });
                         }
-                        XElement wave = channel == null ? null : Children(measured, "wave")
-                            .FirstOrDefault(w => U(w, "point") == U(p, "num") && Direction(w) == channel.Direction);
-                        if (wave == null)
+                        if (channel == null || !values.ContainsKey(Tag(c.Element("parameter"), "tag").TagID))
                             continue;
-                        float[] samples = wave.Value.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)
-                            .Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
+                        Orbit orbit = Waves(current, shopID, machineID, U(p, "num"), new[] { c });
+                        float[] samples = orbit.Waves[channel.Direction].ToArray();
                         inspection.Measurements.Add(new VDEInspectionMeasurement {
                             Point = point, Channel = channel, Values = samples,
                             Parameter = new WaveProperties {
                                 Name = "Wave", Comments = A(c, "description"), SignalType = SignalTypes.SignalTypeWave,
-                                UnitType = En(c, "unit", UnitTypes.UnitType_Undefined), HighFrequency = F(wave, "highFrequency"),
+                                UnitType = En(c, "unit", UnitTypes.UnitType_Undefined), HighFrequency = orbit.SampleFrequency / 2.56f,
                                 Samples = samples.Length } });
                     }
                 }

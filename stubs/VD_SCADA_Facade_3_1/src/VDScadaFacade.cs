@@ -10,13 +10,11 @@
 //   Schemes/model_<id>.*, Schemes/shop_<id>.*        mnemonic schemes
 //   EventLog.log               events written through WriteLogEvent
 //   Journal.xml, JournalConfirmations.txt   the message journal (VDScadaFacade.Journal.cs)
-//   Measurements.xml           last parameter values and channel waves of the machines, for the
-//                              inspections (VDScadaFacade.Inspection.cs)
 //   Trends/shop<id>_machine<num>.csv   trend samples (VDScadaFacade.Trends.cs), also the source of
 //                              raw and short trends, stopways and the current values
 //   Current/<shop>_<machine>.xml   values written through the data-access service, over the latest
 //                              samples (VDScadaFacade.Lpb.cs): the current values of express
-//                              diagnostics and waves
+//                              diagnostics, waves and inspections
 // A folder of one's own: copy SampleData and edit it.
 using System;
 using System.Collections.Generic;
