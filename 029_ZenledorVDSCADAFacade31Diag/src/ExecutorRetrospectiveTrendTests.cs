@@ -44,7 +44,7 @@ namespace Zenledor.VD_SCADA_Facade_3_1_Diag
         private const string MACHINE_CSV_FILE_NAME_FORMAT = @".\tnd24-{0}#{1}_{2:yyyyMMdd_HHmmss}_{3}.csv";
 
         /// <summary>
-        /// Holds the last byte list delivered through Data(IList&lt;byte&gt;), and the CSV test
+        /// Holds every chunk delivered through Data(IList&lt;byte&gt;), in order, and the CSV test
         /// writes the file from it. It stays null if no data arrived, and the write loop then
         /// throws.
         /// </summary>
@@ -95,12 +95,14 @@ namespace Zenledor.VD_SCADA_Facade_3_1_Diag
         }
 
         /// <summary>
-        /// Each call replaces the previous list instead of appending to it, so only the most recent
-        /// delivery reaches the CSV file.
+        /// Each call appends its chunk to the received bytes.
         /// </summary>
         public void Data(IList<byte> dataObject)
         {
-            m_ReceivedFileData = dataObject;
+            if (m_ReceivedFileData == null)
+                m_ReceivedFileData = new List<byte>();
+            foreach (byte b in dataObject)
+                m_ReceivedFileData.Add(b);
         }
 
         public void EndOfData()
@@ -291,8 +293,8 @@ namespace Zenledor.VD_SCADA_Facade_3_1_Diag
             // The name follows MACHINE_CSV_FILE_NAME_FORMAT with local time to the second. For
             // example, Server "S", ShopID 2 and MachineID 7 give
             // .\tnd24-S#2_<yyyyMMdd_HHmmss>_7.csv in the current directory. File.Create overwrites
-            // a file made in the same second. Bytes are written one at a time from the last
-            // received list.
+            // a file made in the same second. Bytes are written one at a time from the
+            // received chunks.
             using (Stream fileStream = File.Create(machineCsvFileName))
             {
                 foreach(byte b in m_ReceivedFileData)

@@ -106,7 +106,7 @@ namespace Zenledor.VD_SCADA_Facade_3_1_Diag {
    GetMachineDiscreteTags - Получение дискретных тегов агрегата [shopID, machineID]
    GetVibroPointTags - Получение тегов параметров виброточки [shopID, machineID, pointID]
    GetRegimePointTags - Получение тегов параметров режимной точки [shopID, machineID, pointID]
-   GetReportParameterHandbooks - Получение словарей для параметров в отчёте [shopID, machineID]
+   GetReportParameterAdditionalProperties - Получение словарей для параметров в отчёте [shopID, machineID]
 
 Тестирование работы с СДД
    GetED - Получение текущего значения ЭД [shopID, machineID, tags]

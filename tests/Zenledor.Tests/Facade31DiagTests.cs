@@ -41,6 +41,16 @@ namespace Zenledor.Tests
         }
 
         [Fact]
+        public void TheHelpNamesTheReportParameterFunctionThatRuns()
+        {
+            string output;
+            Run(out output);
+            Assert.Contains("GetReportParameterAdditionalProperties - ", output);
+            Assert.Equal(0, Run(out output, "/server:localhost", "/function:GetReportParameterAdditionalProperties", "/shopID:1", "/machineID:1"));
+            Assert.Contains("ParameterViewHandbooks", output);
+        }
+
+        [Fact]
         public void ServerFilesSavesADataFileThatTheFolderListThenShows()
         {
             string client = Path.Combine(m_Data, "client.txt");

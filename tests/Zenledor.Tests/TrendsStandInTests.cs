@@ -23,7 +23,7 @@ namespace Zenledor.Tests
         public TrendsStandInTests()
         {
             File.WriteAllText(Path.Combine(m_Folder.Folder, "Trends", "shop1_machine2.csv"),
-                "minutes,V1V1,V1H1,T1,MS\n-4320,7.5,1,4000,0\n-2880,11.5,1,4100,0\n-1440,2,1,3000,1\n0,2.5,1,0,2\n");
+                "minutes,V1V1,V1H1,T1,MS\n-4320,7.5,1,4000,0\n-2880,11.5,1,4100,0\n-1440,2,1,3000,1\n0,2.5,9.99,0,2\n");
         }
 
         public void Dispose()
@@ -81,7 +81,25 @@ namespace Zenledor.Tests
             File.Delete(file);
             File.Delete(Path.ChangeExtension(file, ".txt"));
             Assert.Contains("Trends Count: 4", dump);
-            Assert.Contains(" 2.5 (V:Good", dump);
+            Assert.Contains(" 2.5 (V:Good, S:Passive", dump);
+            Assert.Contains(" 9.99 (V:Good, S:HighWarning", dump);
+            Assert.Contains("Have high warning: True\tHigh warning level: 7.1", dump);
+        }
+
+        [Fact]
+        public void RetrospectiveCsvArchiveSavesEveryChunkOfALongArchive()
+        {
+            var csv = new StringBuilder("minutes,V1V1,V1V2,V1H1,V2V1,V3V1,V3A2,T1,R1,R2\n");
+            for (int minutes = -5760; minutes <= 0; minutes += 5)
+                csv.Append(minutes).Append(",3.02,33.28,3.27,1.87,4.44,113.23,4822.02,54.57,5.17\n");
+            File.WriteAllText(Path.Combine(m_Folder.Folder, "Trends", "shop1_machine2.csv"), csv.ToString());
+
+            string output = Run("/function:GetRetrospectiveTrendsCsvArchive", Time("minTime", -5), Time("maxTime", 1));
+            string file = Regex.Match(output, "Файл (.*) сохранен").Groups[1].Value;
+            string[] lines = File.ReadAllLines(file);
+            File.Delete(file);
+            Assert.StartsWith("time,V1V1,", lines[0]);
+            Assert.Equal(1 + 5760 / 5 + 1, lines.Length);
         }
 
         [Fact]

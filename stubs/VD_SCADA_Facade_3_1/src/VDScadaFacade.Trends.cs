@@ -6,7 +6,8 @@
 //                                      spaced; a tag of the model's discrete parameters has
 //                                      integer values
 // The archive (TrendsSource.Server) holds every sample, the daily trends (UpdateTablesFirebird) only
-// those of the last day. Trend files are ASTD v3 trend files written with Astd3TndFile3.
+// those of the last day. Trend files are ASTD v3 trend files written with Astd3TndFile3, with the
+// parameters' levels and the samples' states.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -128,6 +129,7 @@ namespace Zenledor.VD_SCADA_Facade_3_1
                     paramTag.BeginTime = samples.Times.Count > 0 ? samples.Times[0].ToLocalTime() : DateTime.Now;
                     descriptor.TimeStep = samples.Step.Ticks;
                     Sdko2ParameterDO parameter;
+                    Sdko2Regions regions = new Sdko2Regions();
                     if (parameters.TryGetValue(samples.Tags[column].TagID, out parameter))
                     {
                         paramTag.MinValue = parameter.MinValue;
@@ -135,9 +137,19 @@ namespace Zenledor.VD_SCADA_Facade_3_1
                         descriptor.PProperties.Name = parameter.Description;
                         descriptor.PProperties.UnitType = parameter.UnitType;
                         descriptor.PProperties.ParameterValueType = parameter.ValueType;
+                        regions = parameter.Regions;
+                        descriptor.Region.HaveHighWarningLevel = regions.HaveHighWarningLevel;
+                        descriptor.Region.HighWarningLevel = regions.HighWarningLevel;
+                        descriptor.Region.HaveHighAlarmLevel = regions.HaveHighAlarmLevel;
+                        descriptor.Region.HighAlarmLevel = regions.HighAlarmLevel;
+                        descriptor.Region.HaveLowWarningLevel = regions.HaveLowWarningLevel;
+                        descriptor.Region.LowWarningLevel = regions.LowWarningLevel;
+                        descriptor.Region.HaveLowAlarmLevel = regions.HaveLowAlarmLevel;
+                        descriptor.Region.LowAlarmLevel = regions.LowAlarmLevel;
                     }
                     int index = column;
                     data.SetValues(samples.Values.Select(row => row[index]).ToArray());
+                    data.SetStates(samples.Values.Select(row => (sbyte)EventStatus(regions, row[index])).ToArray());
                 }
                 file.Close();
                 return Io(() => File.ReadAllBytes(fileName));
