@@ -241,6 +241,8 @@ namespace Zenledor.Astd3DataFiles
 			m_CurrentTrendData=new TrendData3( m_File, (ParamTag3)paramTag, trendDescriptor );
 			trendData=m_CurrentTrendData;
 			m_TrendCreated=true;
+			m_CurrentTrendDescriptorIndex=-1;
+			m_CurrentTrendDataIndex=-1;
 		}
 
 		public ITrendDescriptor3 GetTrendDescriptor( int trendIndex )
@@ -315,6 +317,7 @@ namespace Zenledor.Astd3DataFiles
 			}			
 			m_CurrentTrendData=new TrendData3(  m_File, pd, trendDescriptor3 );
 			m_CurrentTrendData.ReadUncompressedDataFromFile( startIndex, endIndex );
+			m_CurrentTrendDataIndex=-1;
 			m_CurrentTrendData.SetModifyFags( m_CanModify );
 			return m_CurrentTrendData;
 		}
