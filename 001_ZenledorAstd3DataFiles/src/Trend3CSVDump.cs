@@ -85,7 +85,7 @@ namespace Zenledor.Astd3DataFiles
     {
       // A row left blank, for example because every item was filtered out by date, is not written.
       // The buffer is cleared either way.
-      if (!String.IsNullOrEmpty(m_Row.Trim())) dumpTextWriter.WriteLine(m_Row);
+      if (!String.IsNullOrEmpty(m_Row.Trim().Trim(';'))) dumpTextWriter.WriteLine(m_Row);
       m_Row = string.Empty;
     }
 
@@ -99,10 +99,11 @@ namespace Zenledor.Astd3DataFiles
       date = DateTime.SpecifyKind(date, DateTimeKind.Local);
 
       // DateTime.MinValue and DateTime.MaxValue switch off the matching bound. An item outside the
-      // range adds no cells to the row.
+      // range adds three empty cells to the row.
       if (((m_DateFrom != DateTime.MinValue) && (date < m_DateFrom)) ||
           ((m_DateTo != DateTime.MaxValue) && (date > m_DateTo)))
       {
+        m_Row += ";;;";
         return;
       }
       // OLE Automation date, which spreadsheets read as a date and time.
