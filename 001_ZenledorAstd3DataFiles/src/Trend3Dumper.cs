@@ -87,11 +87,14 @@ namespace Zenledor.Astd3DataFiles
         m_DateFrom = dateFrom;
         m_DateTo = dateTo;
 
-        // A null list keeps whatever m_TagsList already holds. On a new instance that is the empty
-        // list, which means every trend is exported.
+        // A null list resets m_TagsList to the empty list, which means every trend is exported.
         if (tagsList != null)
         {
           m_TagsList = new List<string>(tagsList);
+        }
+        else
+        {
+          m_TagsList = new List<string>(0);
         }
 
         trendFile = new Astd3TndFile3(new CheckFileType().GetFileType(trendFileName));
@@ -742,8 +745,8 @@ namespace Zenledor.Astd3DataFiles
       Trend3CSVDump Trend3CSVDump = new Trend3CSVDump(m_DateFrom, m_DateTo);
 
       Dictionary<int, ITrendData3> indexItemMap = new Dictionary<int, ITrendData3>(trendFile.TrendCount);
-      // Every exported trend must share the time step of trend 0, even when trend 0 is filtered
-      // out. A mismatch aborts the whole CSV with Astd3DataFileException. With no trends the step
+      // Every exported trend must share the time step of the first exported trend. A mismatch
+      // aborts the whole CSV with Astd3DataFileException. With no trends the step
       // stays -1 and the loop below never runs.
       long trendsStep = -1;
       if (trendFile.TrendCount > 0)
@@ -772,7 +775,11 @@ namespace Zenledor.Astd3DataFiles
         if (m_TagsList.Count != 0 || !IsTimeTag(paramTag.TagID))
         {
           ITrendDescriptor3 trendDesc = trendFile.GetTrendDescriptor(i);
-          if (trendsStep != trendDesc.TimeStep)
+          if (indexItemMap.Count == 0)
+          {
+            trendsStep = trendDesc.TimeStep;
+          }
+          else if (trendsStep != trendDesc.TimeStep)
           {
             throw new Astd3DataFileException("Time steps not equal.");
           }
