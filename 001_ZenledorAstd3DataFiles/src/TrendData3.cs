@@ -822,6 +822,9 @@ namespace Zenledor.Astd3DataFiles
 
             overallSize = dataSize;
 
+            sbyte[] validities = m_Validities;
+            sbyte[] states = m_States;
+
             if (m_Validities != null)
             {
                 if (m_UseDataCompression)
@@ -829,10 +832,10 @@ namespace Zenledor.Astd3DataFiles
                     compression |= 0x02;
                     sbyte[] validitiesPacked;
                     PackByteBuffer(m_Validities, out validitiesPacked);
-                    m_Validities = validitiesPacked;
+                    validities = validitiesPacked;
                 }
 
-                validitySize = (uint)m_Validities.Length;
+                validitySize = (uint)validities.Length;
                 overallSize += validitySize;
             }
 
@@ -843,10 +846,10 @@ namespace Zenledor.Astd3DataFiles
                     compression |= 0x04;
                     sbyte[] statesPacked;
                     PackByteBuffer(m_States, out statesPacked);
-                    m_States = statesPacked;
+                    states = statesPacked;
                 }
 
-                stateSize = (uint)m_States.Length;
+                stateSize = (uint)states.Length;
                 overallSize += stateSize;
             }
 
@@ -861,11 +864,11 @@ namespace Zenledor.Astd3DataFiles
             
             if (m_Validities != null)
             {
-                stream.Write(m_Validities);
+                stream.Write(validities);
             }
             if (m_States != null)
             {
-                stream.Write(m_States);
+                stream.Write(states);
             }            
         }
 
@@ -938,6 +941,8 @@ namespace Zenledor.Astd3DataFiles
                     if (m_Int32Values == null)
                     {
                         m_Int32Values = new int[m_MaxValuesCount];
+                        if (m_UInt32Values != null)
+                            Buffer.BlockCopy(m_UInt32Values, 0, m_Int32Values, 0, 4 * Math.Min(m_UInt32Values.Length, m_MaxValuesCount));
                     }
                     buf = new byte[GetBufferSize(m_Int32Values.Length)];
                     if (buf.Length > 0)
@@ -1006,7 +1011,7 @@ namespace Zenledor.Astd3DataFiles
                     if (m_UInt16Values != null)
                     {
                         buf = new byte[GetBufferSize(m_UInt16Values.Length)];
-                        Buffer.BlockCopy(m_UInt16Values, 0, buf, 0, buf.Length);
+                        Buffer.BlockCopy(ConvertUInt16ToFloat(m_UInt16Values, m_TrendDescriptor.IntBoundaries, m_TrendDescriptor.FloatBoundaries), 0, buf, 0, buf.Length);
                         return  buf;
                     }
                  
