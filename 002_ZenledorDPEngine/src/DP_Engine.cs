@@ -643,6 +643,11 @@ namespace Zenledor.DP_Engine
                             sem_process.WaitOne(ms_wait);
                         }
 					}
+					else
+					{
+						// take back the release of this cycle, if any, without waiting
+						sem_process.WaitOne(0);
+					}
 			    }
 			    catch (Exception e)
 			    {
