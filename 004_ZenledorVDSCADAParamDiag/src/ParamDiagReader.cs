@@ -283,6 +283,7 @@ namespace Zenledor.VD_SCADA_ParamDiag {
 
         public Dictionary<long, List<ParamDiagReaderSliceDO>> ReadData(DateTime from, DateTime to, TimeSpan rarPeriod) {
             try {
+                lock (m_OperationLock) {
                 // Stored in the instance because the async handler reads it through
                 // RemoveLastDataSlicesOfParameters. Zero disables all period trimming.
                 m_RarPeriod = rarPeriod.Ticks;
@@ -354,6 +355,7 @@ namespace Zenledor.VD_SCADA_ParamDiag {
                     targetListOfSlices.AddRange(paramData.Value);
                 }
                 return ret;
+                }
             }
             catch (SCADAFacadeException ex) {
                 m_Logger.Error(ex);
