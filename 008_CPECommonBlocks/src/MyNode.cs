@@ -166,9 +166,9 @@ namespace CPE_CommonBlocks
                 // means calls 3, 6, 9 while each succeeds. The counter resets only when Node.Exe
                 // succeeds.
                 node_decimation_count++;
-                if (node_decimation_count == cfg.node_decimation_count_cfg)
+                MadeClsInpFrmDbl(time, x, y, ref cluster_input);
+                if (node_decimation_count >= cfg.node_decimation_count_cfg)
                 {
-                    MadeClsInpFrmDbl(time, x, y, ref cluster_input);
                     this.ClsStateExe = this.Node.Exe(cluster_input, ref cluster_result, ref output);
                     if (this.ClsStateExe)
                     {
@@ -241,7 +241,8 @@ namespace CPE_CommonBlocks
             List<double> in_x = new List<double>();
             List<double> out_y = new List<double>();
             ClsStateCalc = MadeListDblFrmNames(input, inp_x_names, ref in_x);
-            this.Calc(input.Timestamp, ref in_x, ref out_y);
+            if (ClsStateCalc)
+                this.Calc(input.Timestamp, ref in_x, ref out_y);
             CPE_ValidityDataTypes status;
             if (this.ClsStateCalc)
             {
