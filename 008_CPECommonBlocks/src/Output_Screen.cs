@@ -135,10 +135,16 @@ namespace CPE_CommonBlocks
 
                 DateTime time_current_step = inp.Timestamp;
 
-                inp.OutputStatus[tag_out_error] = CPE_ValidityDataTypes.Valid;
-                inp.OutputData[tag_out_error] = 0.0;
-                inp.OutputStatus[tag_out_min] = CPE_ValidityDataTypes.Valid;
-                inp.OutputData[tag_out_min] = 0.0;
+                if (this.tag_out_error > 0)
+                {
+                    inp.OutputStatus[tag_out_error] = CPE_ValidityDataTypes.Valid;
+                    inp.OutputData[tag_out_error] = 0.0;
+                }
+                if (this.tag_out_min > 0)
+                {
+                    inp.OutputStatus[tag_out_min] = CPE_ValidityDataTypes.Valid;
+                    inp.OutputData[tag_out_min] = 0.0;
+                }
 
                 bool out_spec_max, out_spec_min;
                 // Valid and Questionable readings are checked against [Min, Max]. Any other status
