@@ -99,12 +99,15 @@ namespace Zenledor.SCADA.ScadaCfgConverter
                 int tagIndex = m.Value.IndexOf('-');
                 if (tagIndex >= 0)
                 {
-                    // UInt16.Parse throws OverflowException for five-digit values above 65535.
-                    UInt16 tag_1 = UInt16.Parse(m.Value.Substring(0, tagIndex));
-                    UInt16 tag_2 = UInt16.Parse(m.Value.Substring(tagIndex + 1, m.Value.Length - tagIndex - 1));
-
-                    // An empty result means none of the range's tags are mapped for this model.
-                    string tagInterval = m_TagIntervalExpressionMakers[machineModelID].MakeExpression(tag_1, tag_2).Trim();
+                    // Five-digit values above 65535 do not parse and leave the interval empty.
+                    UInt16 tag_1, tag_2;
+                    string tagInterval = "";
+                    if (UInt16.TryParse(m.Value.Substring(0, tagIndex), out tag_1) &&
+                        UInt16.TryParse(m.Value.Substring(tagIndex + 1, m.Value.Length - tagIndex - 1), out tag_2))
+                    {
+                        // An empty result means none of the range's tags are mapped for this model.
+                        tagInterval = m_TagIntervalExpressionMakers[machineModelID].MakeExpression(tag_1, tag_2).Trim();
+                    }
                     if (tagInterval.Length != 0)
                     {
                         convertedTags.Add(tagInterval);
@@ -117,10 +120,10 @@ namespace Zenledor.SCADA.ScadaCfgConverter
                 }
                 else
                 {
-                    UInt16 tag = UInt16.Parse(m.Value);
+                    UInt16 tag;
 
                     long srcTag = 0;
-                    if (m_Tags[machineModelID].TryGetValue(tag, out srcTag))
+                    if (UInt16.TryParse(m.Value, out tag) && m_Tags[machineModelID].TryGetValue(tag, out srcTag))
                     {
                         convertedTags.Add(TagConverter.IntTag2StrTag(srcTag));
                     }
