@@ -145,6 +145,7 @@ namespace Zenledor.DPE_IO_Block
         public override void DeInit()
         {
             m_Initialized = false;
+            m_DataRegisters.Clear();
 
             m_Logger.InfoFormat("DeInit()[{0}], Tag={1}", this.ID, this.Tag);
         }
