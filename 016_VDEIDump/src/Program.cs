@@ -77,9 +77,19 @@ namespace VDEIDump
                 else
                 {
                     String param;
-                    // Switches are read only from positions 2 to 4, in any order, so args[1] is
-                    // always taken as the output name. A later switch overrides an earlier one,
-                    // and unknown switches are ignored.
+                    // Switches are read from positions 2 to 4, in any order, and from args[1] when
+                    // it starts with "/" in place of the output name. A later switch overrides an
+                    // earlier one, and unknown switches are ignored.
+                    if (args.Length > 1 && args[1].StartsWith("/"))
+                    {
+                        param = args[1];
+                        if (param.ToLower() == "/txt") { kind = DUMP_KIND.TXT; ext = "txt"; }
+                        else if (param.ToLower() == "/xml") { kind = DUMP_KIND.XML; ext = "xml"; }
+                        else if (param.ToLower() == "/s") mode = DUMP_MODE.STRICT;
+                        else if (param.ToLower() == "/r") mode = DUMP_MODE.REGULAR;
+                        else if (param.ToLower() == "/multi") target = DUMP_TARGET.ONE_INSP_TO_ONE_FILE;
+                    }
+
                     if (args.Length > 2)
                     {
                         param = args[2];
@@ -121,7 +131,7 @@ namespace VDEIDump
                     String dumpFile;
                     if (target == DUMP_TARGET.ONE_INSP_TO_ONE_FILE)
                     {
-                        if (kind == DUMP_KIND.XML || kind == DUMP_KIND.TXT) throw new ApplicationException(
+                        if (kind == DUMP_KIND.TXT) throw new ApplicationException(
                             String.Format("Содержимое - '{0}', может выводиться только в файл.", ext));
 
                         // A name starting with a separator is not used as the target; the folder
@@ -137,9 +147,8 @@ namespace VDEIDump
                                 {
                                     // Only the folder and base name are kept, e.g. "out\dump.xml"
                                     // becomes "out\dump".
-                                    dumpFile = String.Format("{0}{1}{2}",
+                                    dumpFile = Path.Combine(
                                     Path.GetDirectoryName(args[1]),
-                                    Path.DirectorySeparatorChar,
                                     Path.GetFileNameWithoutExtension(args[1])
                                     );
                                 }
