@@ -129,6 +129,8 @@ namespace Zenledor.ASTDReports.MachineMeasuresReport
                 highest.Add(DateTime.MinValue);
             }
 
+            if (m_MachineReportDO.Measure != null)
+            {
             foreach (MachineMeasuresReportGroupDO group in m_MachineReportDO.Measure.VibroGroups)
             {
                 foreach (MachineMeasuresReportColumnDO column in group.Columns)
@@ -173,6 +175,7 @@ namespace Zenledor.ASTDReports.MachineMeasuresReport
                         }
                     }
                 }
+            }
             }
             m_Dates = new string[m_MachineReportDO.RowDataCount];
             m_Times = new string[m_MachineReportDO.RowDataCount];
