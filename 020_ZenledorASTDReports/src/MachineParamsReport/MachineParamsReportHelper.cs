@@ -430,6 +430,10 @@ namespace Zenledor.ASTDReports.MachineParamsReport
                     table[col++, row].Text = GetVal(prameterDO.Unit);
                     foreach (MachineParamsReportValueDO valueDO in prameterDO.Values)
                     {
+                        if (col >= table.ColumnCount - 1)
+                        {
+                            break;
+                        }
                         // Colours are set on every value cell because the template row still
                         // carries the previous parameter's colours. Empty colours fall back to the
                         // first header cell's colours.
@@ -451,8 +455,13 @@ namespace Zenledor.ASTDReports.MachineParamsReport
                         }
                         table[col++, row].Text = GetVal(valueDO.Value);
                     }
-                    // Requirements go in the column right after the values, which is the last
-                    // column only when Values.Count equals ColDataCount.
+                    for (; col < table.ColumnCount - 1; col++)
+                    {
+                        table[col, row].FillColor = table[0, 0].FillColor;
+                        table[col, row].TextColor = table[0, 0].TextColor;
+                        table[col, row].Text = GetVal(null);
+                    }
+                    // Requirements always go in the last column.
                     table[col++, row].Text = GetVal(prameterDO.Requirements);
 
                     table.PrintRow(row);
