@@ -449,8 +449,16 @@ namespace Zenledor.ASTDReports.MachineVibroStateReport
                     dataSource[col++, rows].Text = GetVal(parameter.Unit);
 
                     //Data
-                    foreach (MachineVibroStateReportValueDO pValue in parameter.Values)
+                    for (int v = 0; v < m_MachineReportDO.ColDataCount; ++v)
                     {
+                        if (v >= parameter.Values.Count)
+                        {
+                            dataSource[col, rows].FillColor = dataSource[0, 0].FillColor; //Auto
+                            dataSource[col, rows].TextColor = dataSource[0, 0].TextColor; //Auto
+                            dataSource[col++, rows].Text = GetVal(null);
+                            continue;
+                        }
+                        MachineVibroStateReportValueDO pValue = parameter.Values[v];
                         // Template cells keep their colours between printed rows. An empty colour
                         // therefore resets to that of cell (0,0) instead of inheriting the
                         // previous row's.
