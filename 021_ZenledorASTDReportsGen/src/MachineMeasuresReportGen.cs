@@ -196,13 +196,15 @@ namespace Zenledor.ASTDReportsGen
 			m_MachineReportDO.Measure.VibroState = ReadParameterFromXML(tagParameter);
 
 			var vibroGroups = configNode.SelectSingleNode(TagVibroGroups);
-			if (vibroGroups == null) return;
-			foreach (XmlNode groupNode in vibroGroups.SelectNodes(TagGroup))
+			if (vibroGroups != null)
 			{
-				MachineMeasuresReportGroupDO group = ReadGroupFromXML(groupNode);
-				if (null != group && group.Columns.Count > 0)
+				foreach (XmlNode groupNode in vibroGroups.SelectNodes(TagGroup))
 				{
-					m_MachineReportDO.Measure.VibroGroups.Add(group);
+					MachineMeasuresReportGroupDO group = ReadGroupFromXML(groupNode);
+					if (null != group && group.Columns.Count > 0)
+					{
+						m_MachineReportDO.Measure.VibroGroups.Add(group);
+					}
 				}
 			}
 
