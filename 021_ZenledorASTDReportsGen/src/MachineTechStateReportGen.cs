@@ -157,6 +157,10 @@ namespace Zenledor.ASTDReportsGen
             groupDO.Name = attr.Value;
 
             XmlNode parametersNode = configNode.SelectSingleNode(TagParameters);
+            if (parametersNode == null)
+            {
+                return groupDO;
+            }
             MachineTechStateReportSubgroupDO subgroupDO = null;
             // NewSubgroup="true" closes the current subgroup. The first parameter always opens
             // one, so a subgroup is only created when it has at least one parameter.
