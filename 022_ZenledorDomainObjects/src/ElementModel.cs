@@ -29,9 +29,10 @@ namespace Zenledor.DomainObjects
         [OnSerializing]
         internal void OnSerializingMethod(StreamingContext context)
         {
-            // For an empty picture nothing is copied into m_PictBuffer.
+            // For an empty picture m_PictBuffer is cleared and nothing is copied into it.
             if (m_Picture.Length == 0)
             {
+                m_PictBuffer = null;
                 return;
             }
 
@@ -169,7 +170,10 @@ namespace Zenledor.DomainObjects
 
             // Копируем поля этого класса
             clone.m_Manufacturer = m_Manufacturer;
-            clone.m_Picture = m_Picture;
+            byte[] pict = ((MemoryStream)m_Picture).ToArray();
+            clone.m_Picture = new MemoryStream();
+            clone.m_Picture.Write(pict, 0, pict.Length);
+            clone.m_Picture.Position = m_Picture.Position;
 
             // Возвращаем результат
             return clone;
