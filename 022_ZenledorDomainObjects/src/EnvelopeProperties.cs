@@ -260,6 +260,8 @@ namespace Zenledor.DomainObjects {
             m_AverageSyncType = endEP.m_AverageSyncType;
             m_AverageNumber = endEP.m_AverageNumber;
             m_AverageAttenuation = endEP.m_AverageAttenuation;
+            if (endEP.m_EnvelopeSpectrum != null && m_EnvelopeSpectrum != null)
+                m_EnvelopeSpectrum.CopyDomainProperties(endEP.m_EnvelopeSpectrum);
             // Each band is cloned so the two objects never share PassBand instances.
             m_FilterSettings.Clear();
             PassBand endPB;
