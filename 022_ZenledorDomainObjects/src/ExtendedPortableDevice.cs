@@ -189,8 +189,8 @@ namespace Zenledor.DomainObjects
         public override object Clone()
         {
             ExtendedPortableDevice target = new ExtendedPortableDevice();
-            // Base fields and the shared transducer array come from PortableDeviceClone. The
-            // physical channels below are copied deeply.
+            // Base fields and a deep copy of the transducer array come from PortableDeviceClone.
+            // The physical channels below are copied deeply.
             this.PortableDeviceClone(target);
             // The counts must be set before the loop, so the target arrays exist with matching
             // lengths. The fresh channels created here are then replaced by copies. A key whose

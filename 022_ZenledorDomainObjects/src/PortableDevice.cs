@@ -277,7 +277,14 @@ namespace Zenledor.DomainObjects
 
 			//Копируем преобразователи
 			if(m_RegularTransducers!= null)
-				target.m_RegularTransducers = (Transducer[])m_RegularTransducers.Clone();
+			{
+				target.m_RegularTransducers = new Transducer[m_RegularTransducers.Length];
+				for(int i = 0; i < m_RegularTransducers.Length; i++)
+				{
+					if(m_RegularTransducers[i] != null)
+						target.m_RegularTransducers[i] = (Transducer)((ICloneable)m_RegularTransducers[i]).Clone();
+				}
+			}
 		}
 		#endregion
 
