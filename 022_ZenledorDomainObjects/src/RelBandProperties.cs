@@ -128,6 +128,8 @@ public class RelBandProperties : BandProperties
 
         RelBandProperties srcProps = (RelBandProperties) srcObject;
         m_Multiplier = srcProps.Multiplier;
+        m_PhaseGuid = srcProps.m_PhaseGuid;
+        m_PhaseId = srcProps.m_PhaseId;
         m_RotationNumber = srcProps.m_RotationNumber;
     }
     /// <summary>
