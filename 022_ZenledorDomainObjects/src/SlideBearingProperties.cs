@@ -59,7 +59,7 @@ namespace Zenledor.DomainObjects
         public bool TheNearerShaftTheGreaterTrnsValue
         {
             get { return m_TheNearerShaftTheGreaterTrnsValue; }
-            set { m_TheNearerShaftTheGreaterTrnsValue = value; }
+            set { CheckReadOnly(); m_TheNearerShaftTheGreaterTrnsValue = value; SetChanged(); }
         }
         #endregion
 
