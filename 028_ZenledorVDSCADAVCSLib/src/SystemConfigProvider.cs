@@ -486,7 +486,9 @@ namespace Zenledor.VD_SCADA_VCSLib
 							// Reading TachoPoints loads the model's tacho points from the server
 							// on first use. A point counts as visible on the shop view when
 							// vcs_servers.xml has a matching node under this shop and machine.
-							foreach(uint tachoPointNum in TachoPoints.Ids) 
+							ISystemItemCollection<uint, ITachoPointConfig> tachoPoints = TachoPoints;
+							if (tachoPoints != null)
+							foreach(uint tachoPointNum in tachoPoints.Ids) 
 							{
 								// Example: shop 3, machine 5 and point 1 give root/Plant/Shop[@id
 								// = 3]/Machine[@num = 5]/tacho_points/point[@num = 1]. XPath
@@ -1432,9 +1434,17 @@ namespace Zenledor.VD_SCADA_VCSLib
 									TagConverter.SplitVibroParameterTag(tag, ref pointNumber, ref type, ref channelDirection, ref harmonicNum); 
 
 									IList<Sdko2MachineElementDO> machineElements = m_SystemController.GetMachineElements(m_ShopId, m_MachineId);
+									if (machineElements == null)
+									{
+										break;
+									}
 									foreach (Sdko2MachineElementDO machineElement in machineElements)
 									{
 										IList<Sdko2VibroPointDO> pointsVib = m_SystemController.GetElementVibroPoints(m_ShopId, m_MachineId, machineElement.LogicNumber);
+										if (pointsVib == null)
+										{
+											continue;
+										}
 										foreach (Sdko2VibroPointDO pointVib in pointsVib)
 										{
 											// The search within an element stops at the first
@@ -1474,6 +1484,10 @@ namespace Zenledor.VD_SCADA_VCSLib
 									TagConverter.SplitTachoParameterTag(tag, ref pointNumber, ref type); 
                             
 									IList<Sdko2TachoPointDO> pointsTacho = m_SystemController.GetMachineTachoPoints(m_ShopId, m_MachineId);
+									if (pointsTacho == null)
+									{
+										break;
+									}
 									foreach (Sdko2TachoPointDO pointTacho in pointsTacho)
 									{
 										if (pointTacho.LogicNumber == pointNumber)
@@ -1499,6 +1513,10 @@ namespace Zenledor.VD_SCADA_VCSLib
 									TagConverter.SplitRegimeParameterTag(tag, ref pointNumber, ref type); 
                             
 									IList<Sdko2RegimePointDO> pointsRegime = m_SystemController.GetMachineRegimePoints(m_ShopId, m_MachineId);
+									if (pointsRegime == null)
+									{
+										break;
+									}
 									foreach (Sdko2RegimePointDO pointRegime in pointsRegime)
 									{
 										if (pointRegime.LogicNumber == pointNumber)
@@ -2323,18 +2341,17 @@ namespace Zenledor.VD_SCADA_VCSLib
 								Sdko2MachineDO machineDO = result[i];
 
 								MachineModelConfigProvider model = null;
-								// Machines of the same model in this shop share one model
-								// provider, keyed by model ID. It is built for the first machine
-								// of that model met here, and its machineId and ParametersCache
-								// belong to that machine.
-								if (!m_MachineModelsConfig.TryGetValue(machineDO.MachineModel.ID, out model))
+								// Each machine in this shop gets its own model provider, keyed by
+								// machine number, so its machineId and ParametersCache belong to
+								// that machine.
+								if (!m_MachineModelsConfig.TryGetValue(machineDO.LogicNumber, out model))
 								{
 									model = new MachineModelConfigProvider(this, machineDO.MachineModel, machineDO.LogicNumber, m_SystemController);
-									m_MachineModelsConfig.Add(model.Id, model);
+									m_MachineModelsConfig.Add(machineDO.LogicNumber, model);
 								}
 
 								// The MachineConfigProvider constructor reads the model's
-								// TachoPoints, so each newly met model costs a tacho-point request
+								// TachoPoints, so each newly met machine costs a tacho-point request
 								// to the server here.
 								machines.Add(new MachineConfigProvider(this, machineDO, model, m_SystemController, m_XmlConfigNode));
 							}
