@@ -233,7 +233,7 @@ namespace Zenledor.VD_SCADA_VCSLib
 
 		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
 		{
-			return m_Collection.GetEnumerator();
+			return m_Collection.Values.GetEnumerator();
 		}
 
 		#endregion
