@@ -561,7 +561,7 @@ namespace Zenledor.DomainObjects
 		}
 
 		/// <summary>
-		/// Copies only scalar settings; the nested spectrum stays this object's own instance.
+		/// Copies the settings, the nested spectrum's into this object's own instance.
 		/// </summary>
 		public override void CopyDomainProperties(object srcObject)
 		{
@@ -574,6 +574,8 @@ namespace Zenledor.DomainObjects
 			m_AverageSyncType = source.m_AverageSyncType;
 			m_AverageNumber = source.m_AverageNumber;
 			m_AverageAttenuation = source.m_AverageAttenuation;
+			if (source.m_Spectrum != null && m_Spectrum != null)
+				m_Spectrum.CopyDomainProperties(source.m_Spectrum);
 		}
 		
 		#region IASTDStreamSerializer Members
@@ -694,6 +696,7 @@ namespace Zenledor.DomainObjects
 			m_HighFrequency = source.m_HighFrequency;
 			m_LowFrequency = source.m_LowFrequency;
 			m_Lines = source.m_Lines;
+			m_WindowType = source.m_WindowType;
 			m_OverlapValue = source.m_OverlapValue;
 			m_AverageType = source.m_AverageType;
 			m_AverageSyncType = source.m_AverageSyncType;
