@@ -26,6 +26,7 @@ namespace Zenledor.DomainObjects
 		{
 			if (m_Picture.Length == 0)
 			{
+				m_PictBuffer = null;
 				return;
 			}
 			m_PictBuffer = new byte[(int)m_Picture.Length];
