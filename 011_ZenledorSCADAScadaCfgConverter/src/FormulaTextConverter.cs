@@ -37,11 +37,12 @@ namespace Zenledor.SCADA.ScadaCfgConverter
         {
             string res = "";
 
-            // Drops the leading T, so T2501 gives 2501. Five digits above 65535 throw
-            // OverflowException.
-            UInt16 srcTag = System.Convert.ToUInt16(match.Value.Substring(1, match.Value.Length - 1));
+            // Drops the leading T, so T2501 gives 2501. Five digits above 65535 do not parse and
+            // are reported as an invalid tag.
+            string srcTag = match.Value.Substring(1, match.Value.Length - 1);
+            UInt16 tag;
             long dstTag = 0;
-            if (m_TagMap.TryGetValue(srcTag, out dstTag))
+            if (UInt16.TryParse(srcTag, out tag) && m_TagMap.TryGetValue(tag, out dstTag))
             {
                 res = TagConverter.IntTag2StrTag(dstTag);
             }
