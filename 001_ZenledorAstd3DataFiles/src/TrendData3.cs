@@ -979,6 +979,10 @@ namespace Zenledor.Astd3DataFiles
                     Buffer.BlockCopy(m_Int16Values, 0, buf, 0, 2 * m_Int16Values.Length);
                     break;
                 case DataTypes.DataTypeUnsignedInteger16:
+                    if (m_UInt16Values == null && m_SingleValues != null)
+                    {
+                        m_UInt16Values = ConvertSingleToUInt16Values();
+                    }
                     if (m_UInt16Values == null)
                     {
                         return new byte[GetBufferSize(m_MaxValuesCount)];
