@@ -34,8 +34,13 @@ namespace Zenledor.Tests
 
         static ITrendData3 CreateTrend(ITndFile3 file, string tag, DataTypes dataType)
         {
-            IParamTag3 paramTag;
             ITrendDescriptor3 desc;
+            return CreateTrend(file, tag, dataType, out desc);
+        }
+
+        static ITrendData3 CreateTrend(ITndFile3 file, string tag, DataTypes dataType, out ITrendDescriptor3 desc)
+        {
+            IParamTag3 paramTag;
             ITrendData3 data;
             file.CreateTrend(4, BandTypes.BandTypeUndefined, TrendTypes.TrendTypeParameter, dataType, out paramTag, out desc, out data);
             paramTag.Tag64.TagTextID = tag;
@@ -96,6 +101,57 @@ namespace Zenledor.Tests
             AssertSameValues(copy, true);
         }
 
+        [Fact]
+        public void TrendReadAfterARangedReadOrANewTrendIsTheAskedOne()
+        {
+            Astd3TndFile3 file = OpenRead(m_File);
+            file.GetTrendData(0);
+            Assert.Equal(new[] { 3000, 3010 }, file.GetTrendData(1, 0, 2).GetInt32Values());
+            Assert.Equal(new[] { 2.5f, 2.75f, 3f, 3.25f }, file.GetTrendData(0).GetFloatValues());
+            file.Close();
+
+            file = new Astd3TndFile3(Astd3DataFileTypes.Astd3DataFileTypeTrend64);
+            file.Open(Path.Combine(m_Dir, "new.tnd"), E_ASTD3_FILE_OPEN_MODE.omCreate);
+            CreateTrend(file, "T1", DataTypes.DataTypeInteger).SetValues(new[] { 1, 2, 3, 4 });
+            Assert.Equal("Параметр T1", file.GetTrendDescriptor(0).PProperties.Name);
+            CreateTrend(file, "T2", DataTypes.DataTypeInteger).SetValues(new[] { 5, 6, 7, 8 });
+            Assert.Equal("Параметр T1", file.GetTrendDescriptor(0).PProperties.Name);
+            file.Close();
+        }
+
+        [Fact]
+        public void ValuesSetAsAnotherAcceptedTypeAreWritten()
+        {
+            string fileName = Path.Combine(m_Dir, "types.tnd");
+            Astd3TndFile3 file = new Astd3TndFile3(Astd3DataFileTypes.Astd3DataFileTypeTrend64);
+            file.Open(fileName, E_ASTD3_FILE_OPEN_MODE.omCreate);
+            CreateTrend(file, "B", DataTypes.DataTypeBoolean).SetValues(new uint[] { 1, 0, 1, 1 });
+            ITrendDescriptor3 desc;
+            ITrendData3 data = CreateTrend(file, "F", DataTypes.DataTypeFloat, out desc);
+            SetBoundaries(desc);
+            data.SetValues(new ushort[] { 0, 10, 50, 100 });
+            data = CreateTrend(file, "U", DataTypes.DataTypeUnsignedInteger16, out desc);
+            SetBoundaries(desc);
+            data.SetValues(new[] { 0f, 1f, 5f, 10f });
+            file.Close();
+
+            file = OpenRead(fileName);
+            Assert.Equal(new[] { 1, 0, 1, 1 }, file.GetTrendData(0).GetInt32Values());
+            Assert.Equal(new[] { 0f, 1f, 5f, 10f }, file.GetTrendData(1).GetFloatValues());
+            Assert.Equal(new ushort[] { 0, 10, 50, 100 }, file.GetTrendData(2).GetUInt16Values());
+            file.Close();
+        }
+
+        static void SetBoundaries(ITrendDescriptor3 desc)
+        {
+            desc.CreateIntBoundaries();
+            desc.IntBoundaries.MinInt = 0;
+            desc.IntBoundaries.MaxInt = 100;
+            desc.CreateFloatBoundaries();
+            desc.FloatBoundaries.MinFloat = 0;
+            desc.FloatBoundaries.MaxFloat = 10;
+        }
+
         static string Dump(string fileName, DumpType type, params string[] tags)
         {
             StringWriter writer = new StringWriter();
@@ -121,6 +177,49 @@ namespace Zenledor.Tests
             string filtered = Dump(m_File, DumpType.FullDump, "t");
             Assert.Contains("Tag: 'T2'", filtered);
             Assert.DoesNotContain("V1H2'", filtered);
+        }
+
+        [Fact]
+        public void ACsvDumpKeepsColumnsAlignedUnderADateFilter()
+        {
+            string fileName = Path.Combine(m_Dir, "timed.tnd");
+            Astd3TndFile3 file = new Astd3TndFile3(Astd3DataFileTypes.Astd3DataFileTypeTrend64);
+            file.Open(fileName, E_ASTD3_FILE_OPEN_MODE.omCreate);
+            CreateTrend(file, "V1H2", DataTypes.DataTypeFloat).SetValues(new[] { 2.5f, 2.75f, 3f, 3.25f });
+            CreateTrend(file, "T2", DataTypes.DataTypeInteger).SetValues(new[] { 3000, 3010, 3020, 3030 });
+            file.ParamTags[1].TimeTag.TagTextID = "T2T";
+            CreateTrend(file, "T2T", DataTypes.DataTypeFileTime).SetValues(Enumerable.Range(0, 4).Select(i => Begin.AddSeconds(100 + i).ToFileTime()).ToArray());
+            file.Close();
+
+            StringWriter writer = new StringWriter();
+            new Trend3Dumper().DumpFile(fileName, writer, DumpType.CSVDump, null, Begin.AddSeconds(50), DateTime.MaxValue);
+            string[] csv = writer.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.None);
+            Assert.Contains(";;;" + Begin.AddSeconds(101).ToOADate() + ";3010;0;", csv);
+        }
+
+        [Fact]
+        public void DumperExportsTheSelectedTrendsAndAllTrendsWhenTheFilterIsDropped()
+        {
+            string fileName = Path.Combine(m_Dir, "steps.tnd");
+            Astd3TndFile3 file = new Astd3TndFile3(Astd3DataFileTypes.Astd3DataFileTypeTrend64);
+            file.Open(fileName, E_ASTD3_FILE_OPEN_MODE.omCreate);
+            ITrendDescriptor3 desc;
+            CreateTrend(file, "V1H2", DataTypes.DataTypeFloat, out desc).SetValues(new[] { 2.5f, 2.75f, 3f, 3.25f });
+            desc.TimeStep = TimeSpan.FromSeconds(2).Ticks;
+            CreateTrend(file, "T2", DataTypes.DataTypeInteger).SetValues(new[] { 3000, 3010, 3020, 3030 });
+            CreateTrend(file, "T3", DataTypes.DataTypeInteger).SetValues(new[] { 4000, 4010, 4020, 4030 });
+            file.Close();
+
+            Trend3Dumper dumper = new Trend3Dumper();
+            StringWriter writer = new StringWriter();
+            dumper.DumpFile(fileName, writer, DumpType.CSVDump, new[] { "T" }, DateTime.MinValue, DateTime.MaxValue);
+            string[] csv = writer.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.None);
+            Assert.Contains(Begin.AddSeconds(1).ToOADate() + ";3010;0;" + Begin.AddSeconds(1).ToOADate() + ";4010;0;", csv);
+
+            writer = new StringWriter();
+            dumper.DumpFile(fileName, writer, DumpType.MetaOnly, null, DateTime.MinValue, DateTime.MaxValue);
+            Assert.Contains("Tag: 'V1H2'", writer.ToString());
+            Assert.Contains("Tag: 'T3'", writer.ToString());
         }
 
         static int RunDumpProgram(params string[] args)

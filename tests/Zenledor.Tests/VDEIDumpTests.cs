@@ -77,6 +77,30 @@ namespace Zenledor.Tests
         }
 
         [Fact]
+        public void XmlDumpGoesBesideTheInputOrOneFilePerInspectionIntoAFolder()
+        {
+            Assert.Equal(0, RunDumpProgram(m_File, "/xml"));
+            Assert.Equal("4.94", (string)XElement.Load(Path.ChangeExtension(m_File, ".xml")).Element("inspection").Element("measurement").Element("values"));
+
+            string folder = Path.Combine(m_Dir, "out");
+            Directory.CreateDirectory(folder);
+            string oldDir = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = m_Dir;
+            try
+            {
+                Assert.Equal(0, RunDumpProgram(m_File, "out", "/xml", "/multi"));
+                Assert.Equal("4.94", (string)XElement.Load(Path.Combine(folder, "insp_1.xml")).Element("inspection").Element("measurement").Element("values"));
+                File.Delete(Path.Combine(folder, "insp_1.xml"));
+                Assert.Equal(0, RunDumpProgram(m_File, "out.xml", "/xml", "/multi"));
+            }
+            finally
+            {
+                Environment.CurrentDirectory = oldDir;
+            }
+            Assert.True(File.Exists(Path.Combine(folder, "insp_1.xml")));
+        }
+
+        [Fact]
         public void MissingInputExitsWith2()
         {
             Assert.Equal(2, RunDumpProgram(Path.Combine(m_Dir, "missing.dat"), "/txt"));
