@@ -93,6 +93,49 @@ namespace Zenledor.Tests
             }
             Assert.Equal(block.Cycles, writer.Writes.Count); // each cycle's outputs follow its processing
         }
+
+        [Fact]
+        public void SyncEngineWithoutUpdateRateKeepsRunningCycles()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "dpe_" + Guid.NewGuid().ToString("N"));
+            WriteParamGas(root, 1, 2, 3);
+            Environment.SetEnvironmentVariable("ZENLEDOR_ROOT", root);
+            MethodicBlock block;
+            var engine = Program.CreateEngine(Xml(
+                "<DPEngine SyncProcess='true' UpdateRate='0' MaxRegisters='20' ShopID='3'>" +
+                "<Inputs><Block TypeOfBlock='FileParamGas'><Registers><Register Index='0' Num='0'/></Registers></Block></Inputs>" +
+                "<Methodic Type='Zenledor.DPEMethodicTests.TestMethodic2, Zenledor.DPEMethodicTests' Inputs='0' Outputs='10'><MethodicConfig/></Methodic>" +
+                "</DPEngine>"), new LogWriter("DPEngineTests"), new RecordingWriter(), new ManualResetEvent(false), out block);
+
+            Assert.True(engine.Init());
+            Assert.True(engine.Activate());
+            try
+            {
+                Assert.True(SpinWait.SpinUntil(() => block.Cycles >= 150, 10000));
+            }
+            finally
+            {
+                engine.DeActivate();
+                engine.DeInit();
+                Directory.Delete(root, true);
+            }
+        }
+
+        [Fact]
+        public void FileInputBlockInitsAgainAfterDeInit()
+        {
+            MethodicBlock block;
+            var engine = Program.CreateEngine(Xml(
+                "<DPEngine MaxRegisters='5' ShopID='3'>" +
+                "<Inputs><Block TypeOfBlock='FileParamGas'><Registers><Register Index='0' Num='0'/></Registers></Block></Inputs>" +
+                "<Methodic Type='Zenledor.DPEMethodicTests.TestMethodic2, Zenledor.DPEMethodicTests' Inputs='0' Outputs='1'><MethodicConfig/></Methodic>" +
+                "</DPEngine>"), new LogWriter("DPEngineTests"), new RecordingWriter(), new ManualResetEvent(false), out block);
+
+            Assert.True(engine.Init());
+            Assert.True(engine.DeInit());
+            Assert.True(engine.Inputs[0].Init());
+        }
+
         [Fact]
         public void ParamWriteThroughForwardsOnChangeAndOnWritePeriod()
         {

@@ -100,6 +100,25 @@ namespace Zenledor.Tests
         }
 
         [Fact]
+        public void TagAbove65535IsMarkedNotConvertedAndTheFilesStillConvert()
+        {
+            string inspFile = Path.Combine(m_Src, "svid2_inspection.xml");
+            File.WriteAllText(inspFile, File.ReadAllText(inspFile).Replace("[205] &gt; 500", "[70000] &gt; 500"));
+            string fcalcFile = Path.Combine(m_Src, "sdko2_fcalculator.xml");
+            File.WriteAllText(fcalcFile, File.ReadAllText(fcalcFile).Replace("T401", "T70000"));
+            Dictionary<string, IFileConversionInfo> results;
+            Dictionary<string, FileConversionResult> byName = Convert(out results);
+
+            Assert.Equal(FileConversionResult.Converted, byName["svid2_inspection.xml"]);
+            Assert.StartsWith("#NOT CONVERTED#", Load("svid2_inspection.xml").SelectSingleNode("//Criteria/Criterion[@ID=2]/@Expression").Value);
+            Assert.Contains(results[inspFile].Warnings, w => w.Contains("70000"));
+
+            Assert.Equal(FileConversionResult.Converted, byName["sdko2_fcalculator.xml"]);
+            Assert.StartsWith("#NOT CONVERTED#", Load("sdko2_fcalculator.xml").SelectSingleNode("//Formula[@Order=4]").InnerText);
+            Assert.Contains(results[fcalcFile].Warnings, w => w.Contains("70000"));
+        }
+
+        [Fact]
         public void BrokenSystemConfigStopsTheBatch()
         {
             string cfg = Path.Combine(m_Src, "sdko2_config.xml");
