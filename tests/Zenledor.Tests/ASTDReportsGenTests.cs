@@ -126,6 +126,23 @@ namespace Zenledor.Tests
         }
 
         [Fact]
+        public void AMeasuresConfigWithoutVibroGroupsAndATechStateGroupWithOnlyMessagesStillBuild()
+        {
+            XDocument config = XDocument.Load(m_Config);
+            XElement model = config.Root.Elements("MachineModel").First();
+            model.Elements("ReportConfig").Single(r => (string)r.Attribute("FolderKey") == "Measures").Element("VibroGroups").Remove();
+            model.Elements("ReportConfig").Single(r => (string)r.Attribute("FolderKey") == "TechState").Element("Groups")
+                .Add(new XElement("Group", new XAttribute("Name", "Журнал агрегата"), new XElement("Messages", new XAttribute("Show", "1"), new XAttribute("MaxCount", "5"))));
+            config.Save(m_Config);
+            string output;
+            Assert.Equal(0, Run(out output, "/ShopId:1", "/MachineId:2", "/FolderKey:Measures"));
+            Assert.Contains("Режим", PdfText(Built(output).Single()));
+
+            Assert.Equal(0, Run(out output, "/ShopId:1", "/MachineId:2", "/FolderKey:TechState"));
+            Assert.Contains("Журналагрегата", PdfText(Built(output).Single()));
+        }
+
+        [Fact]
         public void ABadCommandLinePrintsTheUsageAndBuildsNothing()
         {
             string output;

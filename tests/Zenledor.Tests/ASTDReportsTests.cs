@@ -80,6 +80,23 @@ namespace Zenledor.Tests
         }
 
         [Fact]
+        public void ParamsReportDropsValuesBeyondTheColumnsAndBlanksTheMissingOnes()
+        {
+            MachineParamsReportDO report = ParamsDO(1);
+            report.Groups[0].Prameters[0].Values.Add(new MachineParamsReportValueDO { Value = "0.333", Time = T0.AddHours(2) });
+            MachineParamsReportPrameterDO shortParameter = new MachineParamsReportPrameterDO { Name = "Температура масла", Symbol = "Tм", Unit = "°C", Requirements = "не более 80" };
+            shortParameter.Values.Add(new MachineParamsReportValueDO { Value = "65", Time = T0 });
+            report.Groups[0].Prameters.Add(shortParameter);
+
+            new MachineParamsReport().CreateReport(report, m_File);
+
+            string text = PagesText().Single();
+            AssertContains(text, "Давление масла 0 Pм МПа 0.310 0.290 не менее 0.2 МПа", "Температура масла Tм °C 65 не более 80");
+            Assert.DoesNotContain("0.333", text);
+            Assert.DoesNotContain("неболее80неменее", text);
+        }
+
+        [Fact]
         public void TechStateReportShowsParametersAndMessageJournal()
         {
             MachineTechStateReportDO report = new MachineTechStateReportDO { CompanyName = "Компания", PlantName = "КС", ShopName = "Цех", SystemName = "Система", ReportName = "Техсостояние", MachineModel = "ГПА", MachineId = "3", MachineModelPicture = new Bitmap(40, 20) };
@@ -116,6 +133,28 @@ namespace Zenledor.Tests
         }
 
         [Fact]
+        public void VibroStateReportDropsValuesBeyondTheColumnsAndBlanksTheMissingOnes()
+        {
+            MachineVibroStateReportDO report = new MachineVibroStateReportDO { CompanyName = "Компания", PlantName = "КС", ShopName = "Цех", SystemName = "Система", ReportName = "Вибросостояние", MachineModel = "ГПА", MachineId = "3", Strings = new[] { "Дата", "Время" }, ColDataCount = 2 };
+            MachineVibroStateReportChannelDO channel = new MachineVibroStateReportChannelDO { Name = "Опора 1 верт." };
+            string[][] values = { new[] { "2.35", "2.41", "2.47" }, new[] { "4.10", "4.20" }, new[] { "0.51" } };
+            for (int p = 0; p < values.Length; p++)
+            {
+                MachineVibroStateReportPrameterDO parameter = new MachineVibroStateReportPrameterDO { Name = "Параметр " + p, Unit = "мм/с", WarningLevel = "7.1" + p, AlarmLevel = "11.2" + p };
+                foreach (string value in values[p]) parameter.Values.Add(new MachineVibroStateReportValueDO { Value = value, Time = T0 });
+                channel.Prameters.Add(parameter);
+            }
+            report.Channels.Add(channel);
+
+            new MachineVibroStateReport().CreateReport(report, m_File);
+
+            string text = PagesText().Single();
+            AssertContains(text, "Параметр 0 мм/с 2.35 2.41 7.10 11.20", "Параметр 1 мм/с 4.10 4.20 7.11 11.21", "Параметр 2 мм/с 0.51 7.12 11.22");
+            Assert.DoesNotContain("2.47", text);
+            Assert.DoesNotContain("11.2211.21", text);
+        }
+
+        [Fact]
         public void MeasuresReportShowsDirectionsAndGroupColumns()
         {
             MachineMeasuresReportDO report = new MachineMeasuresReportDO { CompanyName = "Компания", PlantName = "КС", ShopName = "Цех", SystemName = "Система", ReportName = "Замеры", MachineModel = "ГПА", MachineId = "3", RowDataCount = 1 };
@@ -145,6 +184,10 @@ namespace Zenledor.Tests
             string text = PagesText().Single();
             AssertContains(text, "Состояние", "Дата и время", "Напр.", "Опора 1", "СКЗ", "Режим", "Обороты", "Допустимо", "08:15",
                            "Верт.", "1.11", "Гор.", "2.22", "Осев.", "3.33", "5120", "4980");
+
+            report.Measure = null;
+            new MachineMeasuresReport().CreateReport(report, m_File);
+            AssertContains(PagesText().Single(), "Замеры: ГПА, машина № 3");
         }
     }
 }

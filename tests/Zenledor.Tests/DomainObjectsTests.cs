@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
 using Xunit;
 using Zenledor.ASTDCommonInterfaces;
 using Zenledor.DomainObjects;
@@ -41,6 +42,57 @@ namespace Zenledor.Tests
             Assert.Equal(new object[] { "wave", 1000f, 2048, "spectrum", "other" },
                 new object[] { wave.Name, wave.HighFrequency, wave.Samples, wave.Spectrum.Name, ((WaveProperties)read[1]).Name });
             Assert.Equal("V1H2", tag.TagTextID);
+        }
+
+        private static T Reserialized<T>(T value)
+        {
+            BinaryFormatter formatter = new BinaryFormatter();
+            MemoryStream stream = new MemoryStream();
+            formatter.Serialize(stream, value);
+            stream.Position = 0;
+            return (T)formatter.Deserialize(stream);
+        }
+
+        [Fact]
+        public void AModelPictureEmptiedAfterASerializationComesBackEmpty()
+        {
+            byte[] picture = { 0x89, 0x50, 0x4E, 0x47 };
+            ElementModel element = new ElementModel(DataSourceTypes.DataSourceDefault, false, false);
+            MachineModel machine = new MachineModel();
+            element.Picture.Write(picture, 0, picture.Length);
+            machine.Picture.Write(picture, 0, picture.Length);
+            Assert.Equal(picture, ((MemoryStream)Reserialized(element).Picture).ToArray());
+            Assert.Equal(picture, ((MemoryStream)Reserialized(machine).Picture).ToArray());
+
+            element.Picture.SetLength(0);
+            machine.Picture.SetLength(0);
+            Assert.Equal(0, Reserialized(element).Picture.Length);
+            Assert.Equal(0, Reserialized(machine).Picture.Length);
+        }
+
+        [Fact]
+        public void ClonesAndCopiesKeepTheirNestedPartsApartFromTheSource()
+        {
+            ElementModel element = new ElementModel(DataSourceTypes.DataSourceDefault, false, false);
+            element.Picture.Write(new byte[] { 1, 2, 3 }, 0, 3);
+            ElementModel elementClone = (ElementModel)element.Clone();
+            elementClone.Picture.SetLength(0);
+            Assert.Equal(new byte[] { 1, 2, 3 }, ((MemoryStream)element.Picture).ToArray());
+
+            PortableDevice device = new PortableDevice { RegularTransducers = new[] { new Transducer { Sensitivity = 10f } } };
+            PortableDevice deviceClone = (PortableDevice)device.Clone();
+            deviceClone.RegularTransducers[0].Sensitivity = 20f;
+            Assert.Equal(10f, device.RegularTransducers[0].Sensitivity);
+
+            EnvelopeProperties source = new EnvelopeProperties();
+            source.EnvelopeSpectrum.Lines = 800;
+            source.EnvelopeSpectrum.WindowType = WindowTypes.WindowTypeHamming;
+            EnvelopeProperties target = new EnvelopeProperties();
+            EnvelopeSpectrumProperties spectrum = target.EnvelopeSpectrum;
+            target.CopyDomainProperties(source);
+            Assert.Same(spectrum, target.EnvelopeSpectrum);
+            Assert.Equal(800, spectrum.Lines);
+            Assert.Equal(WindowTypes.WindowTypeHamming, spectrum.WindowType);
         }
     }
 }

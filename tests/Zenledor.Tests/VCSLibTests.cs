@@ -83,6 +83,17 @@ namespace Zenledor.Tests
             Assert.Equal("Режим", families.First.Description);
             Assert.Equal(new uint[] { 3, 1 }, families.Ids.ToArray());
             Assert.Equal("Вибрация двигателя", families[1].Description);
+            foreach (object family in (System.Collections.IEnumerable)families)
+                Assert.IsAssignableFrom<IFamilyConfig>(family);
+        }
+
+        [Fact]
+        public void MachinesOfOneModelInAShopKeepTheirOwnElements()
+        {
+            ISystemItemCollection<uint, IMachineConfig> machines = new SystemConfigProvider(m_Controller).Shops[0].Machines;
+            Assert.Equal(machines[0].Model.Id, machines[1].Model.Id);
+            Assert.Equal(1u, machines[0].Elements[0].Machine.Id);
+            Assert.Equal(2u, machines[1].Elements[0].Machine.Id);
         }
 
         [Fact]
