@@ -100,7 +100,7 @@ namespace Zenledor.Tests
             Assert.Contains("20261212_2000_shift.mht", output);
 
             File.WriteAllText(Path.Combine(m_Data, "Config.xml"), File.ReadAllText(Path.Combine(m_Data, "Config.xml"))
-                .Replace("../../../021_ZenledorASTDReportsGen/bin/Debug/ASTDReportsGen.exe", ""));
+                .Replace("../../../Zenledor.ASTDReportsGen/bin/Debug/ASTDReportsGen.exe", ""));
             Assert.Equal(0, Run(out output, "/server:localhost", "/function:CreateAstdReport", "/commandLineParameters:/shop:1"));
             Assert.Contains("Генератор отчётов не настроен", output);
             Assert.DoesNotContain("created", output);
