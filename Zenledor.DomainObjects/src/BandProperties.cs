@@ -81,6 +81,14 @@ namespace Zenledor.DomainObjects {
             BandPropertiesClone(target);
             return target;
         }
+
+        public override void CopyDomainProperties(object srcObject) {
+            base.CopyDomainProperties(srcObject);
+            BandProperties source = (BandProperties)srcObject;
+            m_BandType = source.m_BandType;
+            m_HighBandRange = source.m_HighBandRange;
+            m_LowBandRange = source.m_LowBandRange;
+        }
         #endregion
 
         #region IStreamObject Members

@@ -93,6 +93,12 @@ namespace Zenledor.Tests
             Assert.Same(spectrum, target.EnvelopeSpectrum);
             Assert.Equal(800, spectrum.Lines);
             Assert.Equal(WindowTypes.WindowTypeHamming, spectrum.WindowType);
+
+            RelBandProperties band = new RelBandProperties { PhaseId = 3, HighBandRange = 200f };
+            RelBandProperties bandCopy = new RelBandProperties();
+            bandCopy.CopyDomainProperties(band);
+            Assert.Equal(3, bandCopy.PhaseId);
+            Assert.Equal(200f, bandCopy.HighBandRange);
         }
     }
 }
