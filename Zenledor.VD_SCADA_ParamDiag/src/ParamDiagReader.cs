@@ -284,77 +284,77 @@ namespace Zenledor.VD_SCADA_ParamDiag {
         public Dictionary<long, List<ParamDiagReaderSliceDO>> ReadData(DateTime from, DateTime to, TimeSpan rarPeriod) {
             try {
                 lock (m_OperationLock) {
-                // Stored in the instance because the async handler reads it through
-                // RemoveLastDataSlicesOfParameters. Zero disables all period trimming.
-                m_RarPeriod = rarPeriod.Ticks;
+                    // Stored in the instance because the async handler reads it through
+                    // RemoveLastDataSlicesOfParameters. Zero disables all period trimming.
+                    m_RarPeriod = rarPeriod.Ticks;
                 
-                CheckConnection();
-                // Requires SetConfig to have been called first, since ResultDO reads
-                // m_TrendTagIDs.
-                ResultDO ret = new ResultDO(m_TrendTagIDs);
-                m_ServerLocalTimeConvert.Update();
-                DateTime fromUtc = m_ServerLocalTimeConvert.ServerTimeToUtcTime(from);
-                DateTime toUtc = m_ServerLocalTimeConvert.ServerTimeToUtcTime(to);
+                    CheckConnection();
+                    // Requires SetConfig to have been called first, since ResultDO reads
+                    // m_TrendTagIDs.
+                    ResultDO ret = new ResultDO(m_TrendTagIDs);
+                    m_ServerLocalTimeConvert.Update();
+                    DateTime fromUtc = m_ServerLocalTimeConvert.ServerTimeToUtcTime(from);
+                    DateTime toUtc = m_ServerLocalTimeConvert.ServerTimeToUtcTime(to);
 
-                AsyncOpEventsHandler handler = new AsyncOpEventsHandler(this);
-                var dailyTrends = (IDailyRawTrends) m_FacadeController;
-                dailyTrends.GetDailyRawTrendsDataAbsInterval(
-                    m_Config.ShopID, m_Config.MachineID, m_TrendTagIDs,
-                    fromUtc, toUtc, rarPeriod, handler);
+                    AsyncOpEventsHandler handler = new AsyncOpEventsHandler(this);
+                    var dailyTrends = (IDailyRawTrends) m_FacadeController;
+                    dailyTrends.GetDailyRawTrendsDataAbsInterval(
+                        m_Config.ShopID, m_Config.MachineID, m_TrendTagIDs,
+                        fromUtc, toUtc, rarPeriod, handler);
 
-                handler.WaitForCompletion();
-                // A SCADAFacadeException rethrown here is logged and yields null like the other
-                // facade errors. Any other error type propagates to the caller.
-                if (handler.Error != null)
-                    throw handler.Error;
+                    handler.WaitForCompletion();
+                    // A SCADAFacadeException rethrown here is logged and yields null like the other
+                    // facade errors. Any other error type propagates to the caller.
+                    if (handler.Error != null)
+                        throw handler.Error;
 
-                // Удаление данных измерений с допуском до и с допуском после последней записи в массиве измерений:
-                ResultDO resDaily = handler.ResultDO;
-                foreach(List<ParamDiagReaderSliceDO> paramValues in resDaily.Values) {
-                    if (paramValues.Count > 0) {
-                        // Удаление данных измерений с допуском после последней записи в массиве измерений:
-                        if (m_RarPeriod > 0) {
-                            int indLast = paramValues.Count - 1;
-                            DateTime timeServer = paramValues[indLast].Time;
-                            long rarPeriodBasedTime = m_ServerLocalTimeConvert.ServerTimeToUtcTime(timeServer).ToFileTimeUtc();
-                            // A last daily sample that is not on a period boundary in UTC file
-                            // time is dropped. Only that one sample is checked.
-                            if ((rarPeriodBasedTime % m_RarPeriod) != 0)
-                                paramValues.RemoveAt(indLast);
-                        }
-                        // Удаление данных измерений с допуском до первой записи в массиве архивных измерений:
+                    // Удаление данных измерений с допуском до и с допуском после последней записи в массиве измерений:
+                    ResultDO resDaily = handler.ResultDO;
+                    foreach(List<ParamDiagReaderSliceDO> paramValues in resDaily.Values) {
                         if (paramValues.Count > 0) {
-                            DateTime timeOfSlicesStart = paramValues[0].Time;
-                            // Pulls the archive request end back to the earliest first daily
-                            // sample across all tags. For example, a "to" of 10:30 with daily data
-                            // starting at 10:05 becomes 10:05.
-                            if (to > timeOfSlicesStart) {
-                                to = timeOfSlicesStart;
-                                toUtc = m_ServerLocalTimeConvert.ServerTimeToUtcTime(to);
+                            // Удаление данных измерений с допуском после последней записи в массиве измерений:
+                            if (m_RarPeriod > 0) {
+                                int indLast = paramValues.Count - 1;
+                                DateTime timeServer = paramValues[indLast].Time;
+                                long rarPeriodBasedTime = m_ServerLocalTimeConvert.ServerTimeToUtcTime(timeServer).ToFileTimeUtc();
+                                // A last daily sample that is not on a period boundary in UTC file
+                                // time is dropped. Only that one sample is checked.
+                                if ((rarPeriodBasedTime % m_RarPeriod) != 0)
+                                    paramValues.RemoveAt(indLast);
+                            }
+                            // Удаление данных измерений с допуском до первой записи в массиве архивных измерений:
+                            if (paramValues.Count > 0) {
+                                DateTime timeOfSlicesStart = paramValues[0].Time;
+                                // Pulls the archive request end back to the earliest first daily
+                                // sample across all tags. For example, a "to" of 10:30 with daily data
+                                // starting at 10:05 becomes 10:05.
+                                if (to > timeOfSlicesStart) {
+                                    to = timeOfSlicesStart;
+                                    toUtc = m_ServerLocalTimeConvert.ServerTimeToUtcTime(to);
+                                }
                             }
                         }
                     }
-                }
 
-                IRetrospectiveRawTrends rarTrends = m_FacadeController;
-                IDictionary<long, RawTrendBaseDO> rarRawTrendDO = rarTrends.GetRetrospectiveRawTrendsDataAbsInterval(
-                    m_Config.ShopID, m_Config.MachineID, m_TrendTagIDs, fromUtc, toUtc, rarPeriod);
+                    IRetrospectiveRawTrends rarTrends = m_FacadeController;
+                    IDictionary<long, RawTrendBaseDO> rarRawTrendDO = rarTrends.GetRetrospectiveRawTrendsDataAbsInterval(
+                        m_Config.ShopID, m_Config.MachineID, m_TrendTagIDs, fromUtc, toUtc, rarPeriod);
 
-                ConvertDO(rarRawTrendDO, ret);
+                    ConvertDO(rarRawTrendDO, ret);
 
-                // Объединение измерений:
-                foreach (KeyValuePair<long, List<ParamDiagReaderSliceDO>> paramData in resDaily) {
-                    List<ParamDiagReaderSliceDO> targetListOfSlices = ret[paramData.Key];
-                    // Archive slices after the boundary preceding the first daily sample are
-                    // removed, so the daily data replaces them. Daily slices are appended
-                    // afterwards, keeping time order.
-                    if (m_RarPeriod > 0 && paramData.Value.Count > 0) {
-                        long sourceTime = m_ServerLocalTimeConvert.ServerTimeToUtcTime(paramData.Value[0].Time).ToFileTimeUtc();
-                        RemoveParameterLastDataSlices(sourceTime, targetListOfSlices);
+                    // Объединение измерений:
+                    foreach (KeyValuePair<long, List<ParamDiagReaderSliceDO>> paramData in resDaily) {
+                        List<ParamDiagReaderSliceDO> targetListOfSlices = ret[paramData.Key];
+                        // Archive slices after the boundary preceding the first daily sample are
+                        // removed, so the daily data replaces them. Daily slices are appended
+                        // afterwards, keeping time order.
+                        if (m_RarPeriod > 0 && paramData.Value.Count > 0) {
+                            long sourceTime = m_ServerLocalTimeConvert.ServerTimeToUtcTime(paramData.Value[0].Time).ToFileTimeUtc();
+                            RemoveParameterLastDataSlices(sourceTime, targetListOfSlices);
+                        }
+                        targetListOfSlices.AddRange(paramData.Value);
                     }
-                    targetListOfSlices.AddRange(paramData.Value);
-                }
-                return ret;
+                    return ret;
                 }
             }
             catch (SCADAFacadeException ex) {

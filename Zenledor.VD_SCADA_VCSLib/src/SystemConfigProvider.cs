@@ -488,20 +488,20 @@ namespace Zenledor.VD_SCADA_VCSLib
 							// vcs_servers.xml has a matching node under this shop and machine.
 							ISystemItemCollection<uint, ITachoPointConfig> tachoPoints = TachoPoints;
 							if (tachoPoints != null)
-							foreach(uint tachoPointNum in tachoPoints.Ids) 
-							{
-								// Example: shop 3, machine 5 and point 1 give root/Plant/Shop[@id
-								// = 3]/Machine[@num = 5]/tacho_points/point[@num = 1]. XPath
-								// compares the attribute against a number, so an attribute written
-								// "03" also matches 3.
-								xPath = string.Format(TACHO_POINT_XPATH_FORMAT, m_Shop.Id, machine.LogicNumber, tachoPointNum);
-								
-								xmlNodes = xmlConfigNode.SelectNodes(xPath);
-								if (xmlNodes.Count > 0)
+								foreach(uint tachoPointNum in tachoPoints.Ids) 
 								{
-									m_ShopViewVisibleTachoPoints.Add(tachoPointNum);
+									// Example: shop 3, machine 5 and point 1 give root/Plant/Shop[@id
+									// = 3]/Machine[@num = 5]/tacho_points/point[@num = 1]. XPath
+									// compares the attribute against a number, so an attribute written
+									// "03" also matches 3.
+									xPath = string.Format(TACHO_POINT_XPATH_FORMAT, m_Shop.Id, machine.LogicNumber, tachoPointNum);
+								
+									xmlNodes = xmlConfigNode.SelectNodes(xPath);
+									if (xmlNodes.Count > 0)
+									{
+										m_ShopViewVisibleTachoPoints.Add(tachoPointNum);
+									}
 								}
-							}
 						}
 
 					#endregion Constructors

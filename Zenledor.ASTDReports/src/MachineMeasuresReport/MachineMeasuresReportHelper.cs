@@ -131,51 +131,51 @@ namespace Zenledor.ASTDReports.MachineMeasuresReport
 
             if (m_MachineReportDO.Measure != null)
             {
-            foreach (MachineMeasuresReportGroupDO group in m_MachineReportDO.Measure.VibroGroups)
-            {
-                foreach (MachineMeasuresReportColumnDO column in group.Columns)
+                foreach (MachineMeasuresReportGroupDO group in m_MachineReportDO.Measure.VibroGroups)
                 {
-                    foreach(MachineMeasuresReportParameterDO param in column.Parameters)
+                    foreach (MachineMeasuresReportColumnDO column in group.Columns)
                     {
-                        for (int i = 0; i < m_MachineReportDO.RowDataCount; i++)
+                        foreach(MachineMeasuresReportParameterDO param in column.Parameters)
                         {
-                            if (i >= m_MachineReportDO.RowDataCount)
-                                break;
-                            DateTime dt = param.Values[i].Time;
-                            if (dt != DateTime.MinValue)
+                            for (int i = 0; i < m_MachineReportDO.RowDataCount; i++)
                             {
-                                if (lowest[i] > dt)
-                                    lowest[i] = dt;
-                                if (highest[i] < dt)
-                                    highest[i] = dt;
+                                if (i >= m_MachineReportDO.RowDataCount)
+                                    break;
+                                DateTime dt = param.Values[i].Time;
+                                if (dt != DateTime.MinValue)
+                                {
+                                    if (lowest[i] > dt)
+                                        lowest[i] = dt;
+                                    if (highest[i] < dt)
+                                        highest[i] = dt;
+                                }
                             }
                         }
                     }
                 }
-            }
 
-            foreach (MachineMeasuresReportGroupDO group in m_MachineReportDO.Measure.ParamGroups)
-            {
-                foreach (MachineMeasuresReportColumnDO column in group.Columns)
+                foreach (MachineMeasuresReportGroupDO group in m_MachineReportDO.Measure.ParamGroups)
                 {
-                    foreach (MachineMeasuresReportParameterDO param in column.Parameters)
+                    foreach (MachineMeasuresReportColumnDO column in group.Columns)
                     {
-                        for (int i = 0; i < m_MachineReportDO.RowDataCount; i++)
+                        foreach (MachineMeasuresReportParameterDO param in column.Parameters)
                         {
-                            if (i >= m_MachineReportDO.RowDataCount)
-                                break;
-                            DateTime dt = param.Values[i].Time;
-                            if (dt != DateTime.MinValue)
+                            for (int i = 0; i < m_MachineReportDO.RowDataCount; i++)
                             {
-                                if (lowest[i] > dt)
-                                    lowest[i] = dt;
-                                if (highest[i] < dt)
-                                    highest[i] = dt;
+                                if (i >= m_MachineReportDO.RowDataCount)
+                                    break;
+                                DateTime dt = param.Values[i].Time;
+                                if (dt != DateTime.MinValue)
+                                {
+                                    if (lowest[i] > dt)
+                                        lowest[i] = dt;
+                                    if (highest[i] < dt)
+                                        highest[i] = dt;
+                                }
                             }
                         }
                     }
                 }
-            }
             }
             m_Dates = new string[m_MachineReportDO.RowDataCount];
             m_Times = new string[m_MachineReportDO.RowDataCount];
