@@ -282,7 +282,7 @@ namespace Zenledor.DomainObjects
 				for(int i = 0; i < m_RegularTransducers.Length; i++)
 				{
 					if(m_RegularTransducers[i] != null)
-						target.m_RegularTransducers[i] = (Transducer)((ICloneable)m_RegularTransducers[i]).Clone();
+						target.m_RegularTransducers[i] = (Transducer)m_RegularTransducers[i].Clone();
 				}
 			}
 		}
