@@ -22,7 +22,7 @@ namespace Astd3Tnd64Dump
         /// <summary>
         /// Сообщение о том, что не удалось получить доступ к файлу данных
         /// </summary>
-        private const string ErrorMsgNoVDEDataFile = "Отсутствует файл трендов";
+        private const string ErrorMsgNoTrendFile = "Отсутствует файл трендов";
         #endregion
 
         static int Main(string[] args)
@@ -40,7 +40,7 @@ namespace Astd3Tnd64Dump
                 // Если файла трендов не существует - выходим.
                 if (!File.Exists(args[0]))
                 {
-                    Console.WriteLine(ErrorMsgNoVDEDataFile);
+                    Console.WriteLine(ErrorMsgNoTrendFile);
                     return 2;
                 }
 

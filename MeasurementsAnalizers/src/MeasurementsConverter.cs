@@ -40,18 +40,18 @@ namespace MeasurementsAnalizers
                 // rounded step number.
                 if (m_TimeRoundValue.Equals(TimeSpan.Zero))
                 {
-                    X_Y_data = _CreateArrayFrom<DateTime>(x_axis_data, y_axis_data, _ConvertToDateTimeFromDateTime<DateTime>);
+                    X_Y_data = _CreateArrayFrom<DateTime>(x_axis_data, y_axis_data, _ConvertToDateTimeFromDateTime);
                 }
                 else
                 {
-                    X_Y_data = _CreateArrayFrom<long>(x_axis_data, y_axis_data, _ConvertToLongFromDateTime<long>);
+                    X_Y_data = _CreateArrayFrom<long>(x_axis_data, y_axis_data, _ConvertToLongFromDateTime);
                 }
             }
             catch
             {
                 // If the rounded path throws, the conversion is repeated with exact timestamps. An
                 // exception from this retry is not caught.
-                X_Y_data = _CreateArrayFrom<DateTime>(x_axis_data, y_axis_data, _ConvertToDateTimeFromDateTime<DateTime>);
+                X_Y_data = _CreateArrayFrom<DateTime>(x_axis_data, y_axis_data, _ConvertToDateTimeFromDateTime);
             }
             return X_Y_data;
         }
@@ -89,7 +89,7 @@ namespace MeasurementsAnalizers
         }
         #endregion Dictionary<T, float> _GetValidData<T>(List<ParamDiagReaderSliceDO> data, ConvertFromDateTime<T> timeConvert)
 
-        private long _ConvertToLongFromDateTime<Long>(DateTime timeToConvert)
+        private long _ConvertToLongFromDateTime(DateTime timeToConvert)
         {
             // Adding half a step before the integer division rounds to the nearest step number;
             // the result is not a tick count. With a 10-tick step, 14 ticks give (14+5)/10 = 1 and
@@ -98,7 +98,7 @@ namespace MeasurementsAnalizers
             return (timeToConvert.Ticks + m_TimeRoundValue.Ticks / 2) / m_TimeRoundValue.Ticks;
         }
 
-        private DateTime _ConvertToDateTimeFromDateTime<DateTime>(DateTime timeToConvert)
+        private DateTime _ConvertToDateTimeFromDateTime(DateTime timeToConvert)
         {
             return timeToConvert;
         }

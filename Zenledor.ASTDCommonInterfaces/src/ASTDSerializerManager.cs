@@ -20,7 +20,7 @@ namespace Zenledor.ASTDCommonInterfaces {
         /// </summary>
         private Dictionary<object, int> m_Serialized = new Dictionary<object, int>();
 
-        private int IsSerialized(object obj) {
+        private int GetSerializedId(object obj) {
             int id = 0;
             if (m_Serialized.TryGetValue(obj, out id) == false)
                 return 0;
@@ -62,7 +62,7 @@ namespace Zenledor.ASTDCommonInterfaces {
                 return;
             }
 
-            ObjectId = IsSerialized(obj);
+            ObjectId = GetSerializedId(obj);
             if (ObjectId != 0) {
                 bw.Write(ObjectId);
                 return;
@@ -84,7 +84,7 @@ namespace Zenledor.ASTDCommonInterfaces {
                 return;
             }
 
-            ObjectId = IsSerialized(obj);
+            ObjectId = GetSerializedId(obj);
             if (ObjectId != 0) {
                 bw.Write(ObjectId);
                 return;

@@ -487,24 +487,24 @@ namespace Zenledor.ASTDReportsGen
                                             statuses = trendStatuses[dateTimeIndex];
                                         }
 
-                                        float release = continualParamTrendDO.Values[dateTimeIndex];
-                                        var addPropsRelease = handbook.GetFloatParamValueHandbookItem(intTag, release,
+                                        float paramValue = continualParamTrendDO.Values[dateTimeIndex];
+                                        var addPropsParamValue = handbook.GetFloatParamValueHandbookItem(intTag, paramValue,
                                             (Zenledor.DomainObjects.ValidityDataTypes)(int)paramTrendBaseDO.Validities[dateTimeIndex], Convert(statuses));
 
                                         // The float is rounded to Precision decimal places and
                                         // formatted with the current culture.
-                                        FillValueData(value, Math.Round(release, paramInfo.Precision).ToString(), addPropsRelease);
+                                        FillValueData(value, Math.Round(paramValue, paramInfo.Precision).ToString(), addPropsParamValue);
                                     }
                                     break;
                                 case ParameterMeanTypes.Discrete:
                                     {
                                         var discreteParamTrendDO = (DiscreteParamTrendDO)paramTrendBaseDO;
 
-                                        int release = discreteParamTrendDO.Values[dateTimeIndex];
-                                        var addPropsRelease = handbook.GetIntegerParamValueHandbookItem(intTag, release,
+                                        int paramValue = discreteParamTrendDO.Values[dateTimeIndex];
+                                        var addPropsParamValue = handbook.GetIntegerParamValueHandbookItem(intTag, paramValue,
                                             (Zenledor.DomainObjects.ValidityDataTypes)(int)paramTrendBaseDO.Validities[dateTimeIndex]);
 
-                                        FillValueData(value, release.ToString(), addPropsRelease);
+                                        FillValueData(value, paramValue.ToString(), addPropsParamValue);
                                     }
 
                                     break;

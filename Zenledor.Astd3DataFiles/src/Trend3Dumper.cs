@@ -346,10 +346,9 @@ namespace Zenledor.Astd3DataFiles
 
       if (trendData3 != null)
       {
-        // Despite its name, this holds the number of values, not a step. Values are printed two
-        // per line, so 5 values give Math.Ceiling(5 / 2f) = 3 lines, and the last line holds one
-        // entry. The float division is exact for counts up to 2^24.
-        int timeStep = trendDescriptor.MaxValuesCount;
+        // Values are printed two per line, so 5 values give Math.Ceiling(5 / 2f) = 3 lines, and the
+        // last line holds one entry. The float division is exact for counts up to 2^24.
+        int valuesCount = trendDescriptor.MaxValuesCount;
 
         sbyte[] validities = trendData3.GetValidities();
         sbyte[] states = trendData3.GetStates();
@@ -361,7 +360,7 @@ namespace Zenledor.Astd3DataFiles
           case DataTypes.DataTypeByte:
             byte[] byteValues = trendData3.GetByteValues();
 
-            for (int sub_index = 0; sub_index < Math.Ceiling(timeStep / 2f); sub_index++)
+            for (int sub_index = 0; sub_index < Math.Ceiling(valuesCount / 2f); sub_index++)
             {
               string strForPrint = string.Empty;
               for (int i = 0; i < 2; i++)
@@ -406,7 +405,7 @@ namespace Zenledor.Astd3DataFiles
           case DataTypes.DataTypeSByte:
             sbyte[] sbyteValues = trendData3.GetSByteValues();
 
-            for (int sub_index = 0; sub_index < Math.Ceiling(timeStep / 2f); sub_index++)
+            for (int sub_index = 0; sub_index < Math.Ceiling(valuesCount / 2f); sub_index++)
             {
               string strForPrint = string.Empty;
               for (int i = 0; i < 2; i++)
@@ -436,7 +435,7 @@ namespace Zenledor.Astd3DataFiles
           case DataTypes.DataTypeFloat:
             float[] floatValues = trendData3.GetFloatValues();
 
-            for (int sub_index = 0; sub_index < Math.Ceiling(timeStep / 2f); sub_index++)
+            for (int sub_index = 0; sub_index < Math.Ceiling(valuesCount / 2f); sub_index++)
             {
               string strForPrint = string.Empty;
               for (int i = 0; i < 2; i++)
@@ -476,7 +475,7 @@ namespace Zenledor.Astd3DataFiles
             {
               shortValues = trendData3.GetInt16Values();
             }
-            for (int sub_index = 0; sub_index < Math.Ceiling(timeStep / 2f); sub_index++)
+            for (int sub_index = 0; sub_index < Math.Ceiling(valuesCount / 2f); sub_index++)
             {
               string strForPrint = string.Empty;
               for (int i = 0; i < 2; i++)
@@ -515,7 +514,7 @@ namespace Zenledor.Astd3DataFiles
           case DataTypes.DataTypeBoolean:
             int[] intValues = trendData3.GetInt32Values();
 
-            for (int sub_index = 0; sub_index < Math.Ceiling(timeStep / 2f); sub_index++)
+            for (int sub_index = 0; sub_index < Math.Ceiling(valuesCount / 2f); sub_index++)
             {
               string strForPrint = string.Empty;
               for (int i = 0; i < 2; i++)
@@ -545,7 +544,7 @@ namespace Zenledor.Astd3DataFiles
           case DataTypes.DataTypeUnsignedInteger:
             uint[] uIntValues = trendData3.GetUInt32Values();
 
-            for (int sub_index = 0; sub_index < Math.Ceiling(timeStep / 2f); sub_index++)
+            for (int sub_index = 0; sub_index < Math.Ceiling(valuesCount / 2f); sub_index++)
             {
               string strForPrint = string.Empty;
               for (int i = 0; i < 2; i++)
@@ -575,7 +574,7 @@ namespace Zenledor.Astd3DataFiles
           case DataTypes.DataTypeUnsignedInteger16:
             ushort[] ushortValues = trendData3.GetUInt16Values();
 
-            for (int sub_index = 0; sub_index < Math.Ceiling(timeStep / 2f); sub_index++)
+            for (int sub_index = 0; sub_index < Math.Ceiling(valuesCount / 2f); sub_index++)
             {
               string strForPrint = string.Empty;
               for (int i = 0; i < 2; i++)
@@ -614,7 +613,7 @@ namespace Zenledor.Astd3DataFiles
                                 DateTimeKind.
                                   Local));
             }
-            for (int sub_index = 0; sub_index < Math.Ceiling(timeStep / 2f); sub_index++)
+            for (int sub_index = 0; sub_index < Math.Ceiling(valuesCount / 2f); sub_index++)
             {
               string strForPrint = string.Empty;
               for (int i = 0; i < 2; i++)

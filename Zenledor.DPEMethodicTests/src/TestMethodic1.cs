@@ -96,21 +96,21 @@ namespace Zenledor.DPEMethodicTests
 				// only constants are caught entry by entry.
 				string	paramName	= xmlPolynom.Attributes["Name"].Value;
 				string	paramType	= xmlPolynom.Attributes["Type"].Value;
-				FuncBase polinkom = null;
+				FuncBase polynom = null;
 
 				switch (paramType)
 				{
 					case SINFUNC:
-						polinkom = new SinFunc();
-						ConfigFunc(ref polinkom, xmlPolynom);
+						polynom = new SinFunc();
+						ConfigFunc(ref polynom, xmlPolynom);
 						break;
 					case PARABOLAFUNC:
-						polinkom = new ParabolaFunc();
-						ConfigFunc(ref polinkom, xmlPolynom);
+						polynom = new ParabolaFunc();
+						ConfigFunc(ref polynom, xmlPolynom);
 						break;
 					case LOGFUNC:
-						polinkom = new LogFunc();
-						ConfigFunc(ref polinkom, xmlPolynom);
+						polynom = new LogFunc();
+						ConfigFunc(ref polynom, xmlPolynom);
 						break;
 					// An unknown type is logged and skipped, and Config still succeeds.
 					default:
@@ -119,10 +119,10 @@ namespace Zenledor.DPEMethodicTests
 						break;
 				}
 
-				if (polinkom != null)
+				if (polynom != null)
 				{
 					// Add throws on a duplicate Name, and that exception leaves Config.
-					m_Polynoms.Add(paramName, polinkom);
+					m_Polynoms.Add(paramName, polynom);
 				}				
 			}
 
@@ -282,16 +282,16 @@ namespace Zenledor.DPEMethodicTests
 				if (m_Polynoms.ContainsKey(paramName))
 				{
 					polinom = m_Polynoms[paramName];
-					foreach (PolinomPointDO polMethinomPointDO in keyValuePair.Value)
+					foreach (PolinomPointDO polinomPointDO in keyValuePair.Value)
 					{
 						value = 0;
 						try
 						{
 							// An X outside the range leaves Y unchanged. An exception skips only
 							// that point.
-							if (polinom.Calculate(polMethinomPointDO.X, out value))
+							if (polinom.Calculate(polinomPointDO.X, out value))
 							{
-								polMethinomPointDO.Y = value;
+								polinomPointDO.Y = value;
 							}
 						}
 						catch (Exception e)

@@ -2976,7 +2976,7 @@ namespace Zenledor.SCADA.ScadaCfgConverter
 				//Process OPC_Driver
 				// Gets GUIS, OpcServerNames, Computers, Parameters
 				XmlNode sourcesList = opcDriver.SelectNodes("SourcesConfiguration").Item(0);
-				XmlNodeList csssrlList = sourcesList.SelectNodes("Source");
+				XmlNodeList sourceNodes = sourcesList.SelectNodes("Source");
 				int cycleTime = Convert.ToInt32(opcDriver.Attributes["CycleTime_ms"].Value);
 				string verNum = opcDriver.SelectNodes("version_info").Item(0).Attributes["number"].Value;
 
@@ -2985,9 +2985,9 @@ namespace Zenledor.SCADA.ScadaCfgConverter
 					String.Format(ResourceLoaderStr.GetString("Sau_OPCDriver_TemplateBegin"),
 					cycleTime, XmlEncode.Encode(verNum)));
 				sbSauCol.Append(ResourceLoaderStr.GetString("Sau_SourcesCfg_TemplateBegin"));
-				for (int i = 0; i < csssrlList.Count; ++i)
+				for (int i = 0; i < sourceNodes.Count; ++i)
 				{
-					XmlNode source = csssrlList.Item(i);
+					XmlNode source = sourceNodes.Item(i);
 					XmlAttribute opcServerGUIDAttr =
 						source.Attributes["OpcServerGUID"];
 					XmlAttribute opcServerNameAttr =
@@ -3032,7 +3032,7 @@ namespace Zenledor.SCADA.ScadaCfgConverter
 					sbSauCol.Append(
 						ResourceLoaderStr.GetString("Sau_Parameters_TemplateEnd"));
 					sbSauCol.Append(ResourceLoaderStr.GetString("Sau_Source_TemplateEnd"));
-				} // for (int i = 0; i < csssrlList.Count; ++i)
+				} // for (int i = 0; i < sourceNodes.Count; ++i)
 				sbSauCol.Append(ResourceLoaderStr.GetString("Sau_SourcesCfg_TemplateEnd"));
 				sbSauCol.Append(ResourceLoaderStr.GetString("Sau_OPCDriver_TemplateEnd"));
 

@@ -148,9 +148,9 @@ namespace Zenledor.VD_SCADA_ParamDiag {
         /// 600,000,000.
         /// </summary>
         private long GetPrevRarPeriodEnd(long time) {
-            long timeShiftLomainder = time % m_RarPeriod;
-            if (timeShiftLomainder > 0)
-                return time - timeShiftLomainder;
+            long timeShiftRemainder = time % m_RarPeriod;
+            if (timeShiftRemainder > 0)
+                return time - timeShiftRemainder;
             else
                 return time - m_RarPeriod;
         }

@@ -53,15 +53,15 @@ namespace Zenledor.ASTDReports.MachineParamsReport
             RepObjCreateParams createParams = new RepObjCreateParams();
             createParams.m_Page = page;
 
-            UserDataText textCompina = new UserDataText();
-            textCompina.m_Text = string.Format(ResourceLoaderStr.GetString("MachineReportHeaderFmt"),
+            UserDataText headerTitle = new UserDataText();
+            headerTitle.m_Text = string.Format(ResourceLoaderStr.GetString("MachineReportHeaderFmt"),
                                                 machineReportDO.CompanyName,
                                                 machineReportDO.PlantName,
                                                 machineReportDO.ShopName);
             // Bands are added to the page in creation order, so these calls fix the printed order:
             // company header, system name, report name, print-date stamp, then the table.
             createParams.m_Style = StyleHeaderReportHeader;
-            CreateTextObject(createParams, textCompina, true);
+            CreateTextObject(createParams, headerTitle, true);
 
             UserDataText textSn = new UserDataText();
             textSn.m_Text = machineReportDO.SystemName;
