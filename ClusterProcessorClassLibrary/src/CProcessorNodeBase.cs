@@ -28,20 +28,20 @@ namespace ClusterProcessorClassLibrary
 
         CechaConfig Cecha { get { return (CechaConfig)cfg; } }
 
-        public bool Config(object nodeCfg, Stream result, Stream history, object nodeId)
+        public bool Config(object nodeCfg, Stream resultStream, Stream historyStream, object nodeId)
         {
             this.cfg = nodeCfg;
-            this.resultStream = result;
-            this.historyStream = history;
-            if (history.Length > 0)
+            this.resultStream = resultStream;
+            this.historyStream = historyStream;
+            if (historyStream.Length > 0)
             {
-                history.Position = 0;
-                this.history = ReadRecords(new BinaryReader(history));
+                historyStream.Position = 0;
+                history = ReadRecords(new BinaryReader(historyStream));
             }
-            if (result.Length > 0)
+            if (resultStream.Length > 0)
             {
-                result.Position = 0;
-                var reader = new BinaryReader(result);
+                resultStream.Position = 0;
+                var reader = new BinaryReader(resultStream);
                 newRecords = reader.ReadInt32();
                 int count = reader.ReadInt32();
                 for (int i = 0; i < count; i++)

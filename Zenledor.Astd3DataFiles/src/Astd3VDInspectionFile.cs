@@ -128,7 +128,8 @@ namespace Zenledor.Astd3DataFiles
 
 		/// <summary>
 		/// Dumps the inspections as XML: to the file at path, or with ONE_INSP_TO_ONE_FILE each to
-		/// its own file in the folder path. Properties are written as 022's property elements.
+		/// its own file in the folder path. Each object's simple public properties are written as
+		/// "property" elements.
 		/// </summary>
 		public bool DumpXLS(string path, DUMP_TARGET target, DUMP_MODE mode, out string message)
 		{

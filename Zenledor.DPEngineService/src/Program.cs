@@ -25,7 +25,7 @@ namespace Zenledor.DPEngineService
     public static class Program
     {
         private const string EVENT_SOURCE = "DPEngineService";
-        private const string DIAG_SRV_WRITE_SUCCESS = "Цех {0}, машина {1}, методика {2}: запись в сервер диагностики выполнена ({3})";
+        private const string DIAG_SRV_WRITE_SUCCESS_FORMAT = "Цех {0}, машина {1}, методика {2}: запись в сервер диагностики выполнена ({3})";
         private const string DIAG_SRV_WRITE_ERROR_FORMAT = "Цех {0}, машина {1}, методика {2}: ошибка записи в сервер диагностики: {3} {4}";
 
         public static int Main(string[] args)
@@ -112,7 +112,7 @@ namespace Zenledor.DPEngineService
                 DpeInOutsFactory.CreateInputBlocks(config.SelectNodes("Inputs/Block"), terminate, logSrvConnector),
                 companyID, plantID, shopID, machineID));
             engine.Outputs.AddRange(DpeInOutsFactory.CloneIOBlocks(
-                DpeInOutsFactory.CreateOutputBlocks(diagSrvWriter, logWriter, DIAG_SRV_WRITE_SUCCESS,
+                DpeInOutsFactory.CreateOutputBlocks(diagSrvWriter, logWriter, DIAG_SRV_WRITE_SUCCESS_FORMAT,
                     DIAG_SRV_WRITE_ERROR_FORMAT, config.SelectNodes("Outputs/Block"), methodicType.Name, terminate, logSrvConnector),
                 companyID, plantID, shopID, machineID));
             return engine;

@@ -13,7 +13,7 @@ namespace Zenledor.DiagSrvInterface
         /// Формирование матрицы рассеивания по соответствующему y ближайшему x с учетом заданного периода валидности на точку параметра X
         /// </summary>
         NearestPointsWithValidityTime,
-        // Requested by 004 ParamDiagReader
+        // Used by ParamDiagReader
         Gap
     }
 }

@@ -20,10 +20,10 @@ namespace Zenledor.DiagSrvInterface
         /// </summary>
         Both,
 
-        // Requested by 004 ParamDiagReader for trends (Average) and dependences (Last)
+        // Used by ParamDiagReader for trends (Average) and dependences (Last)
         Average,
         Last,
-        // Requested by 021 MachineParamsReportGen
+        // Used by MachineParamsReportGen
         SumCount
     }
 }

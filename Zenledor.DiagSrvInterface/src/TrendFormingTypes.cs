@@ -13,9 +13,9 @@ namespace Zenledor.DiagSrvInterface
         /// Исходные данные с учетом заданного периода валидности параметра
         /// </summary>
         RawDataWithValidityTime,
-        // Requested by 004 ParamDiagReader
+        // Used by ParamDiagReader
         Gap,
-        // Requested by 021 MachineParamsReportGen
+        // Used by MachineParamsReportGen
         MinCount
     }
 }

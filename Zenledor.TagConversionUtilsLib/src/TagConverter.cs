@@ -132,7 +132,7 @@ namespace Zenledor.TagConversionUtilsLib
 
         public static TagPrefixes ExtractTagPrefix(long intTag)
         {
-            TagPrefixes prefix = (TagPrefixes)(int)((ulong)intTag >> 56);
+            TagPrefixes prefix = (TagPrefixes)((ulong)intTag >> 56);
             return Enum.IsDefined(typeof(TagPrefixes), prefix) ? prefix : TagPrefixes.Unknown;
         }
 
@@ -161,7 +161,8 @@ namespace Zenledor.TagConversionUtilsLib
             return IntTag2StrTag(MakeVibroParameterIntTag(point, id, direction, paramNum));
         }
 
-        // The Split methods fill their arguments and return true only for a tag of their prefix.
+        // The ref Split methods below fill their arguments and return true only for a tag of their
+        // prefix; SplitElementTag and SplitMachineTag always fill theirs.
         public static bool SplitCommonTag(long intTag, ref CommonTagIDs id)
         {
             if (ExtractTagPrefix(intTag) != TagPrefixes.Common)

@@ -154,9 +154,9 @@ namespace FastReport.Table
             {
                 foreach (TableCell cell in m_Printed[r].Shown)
                 {
-                    float rows = 0;
-                    for (int k = r; k < r + cell.RowSpan; k++) rows += m_Printed[k].Height;
-                    m_Printed[r + cell.RowSpan - 1].Height += Math.Max(0, cell.CalcHeight() - rows);
+                    float spannedHeight = 0;
+                    for (int k = r; k < r + cell.RowSpan; k++) spannedHeight += m_Printed[k].Height;
+                    m_Printed[r + cell.RowSpan - 1].Height += Math.Max(0, cell.CalcHeight() - spannedHeight);
                 }
             }
             return m_Printed;

@@ -227,7 +227,7 @@ namespace Zenledor.VD_SCADA_Facade_3_1
         }
         #endregion
 
-        #region 010 server interfaces
+        #region Diagnostic server interfaces
         public List<CompanyInfo> GetCompaniesInfo()
         {
             XElement company = Config.Element("company");
