@@ -68,7 +68,7 @@ namespace Zenledor.SCADA.ScadaCfgConverter
             {
                 string vp1 = TagConverter.MakeVibroParameterStrTag(Convert.ToUInt16(m_PointNum),
                     ParameterTagIDs.TableData, Convert.ToByte(m_Direction), Convert.ToByte(0));
-                res = vp1.Replace(vp1[vp1.Length - 1], '*');
+                res = vp1.Substring(0, vp1.Length - 1) + "*";
             }
             else if (!IsEmpty())
             {
@@ -254,12 +254,12 @@ namespace Zenledor.SCADA.ScadaCfgConverter
 
             // The range is inclusive; if oldTag1 is greater than oldTag2, nothing is added and the
             // result is empty.
-            for (UInt16 tag = oldTag1; tag <= oldTag2; tag++)
+            for (int tag = oldTag1; tag <= oldTag2; tag++)
             {
                 long srcTag = 0;
                 // Old tags without a mapping are skipped without a warning; the caller reports
                 // only an entirely empty result.
-                if (m_TagMap.TryGetValue(tag, out srcTag))
+                if (m_TagMap.TryGetValue((UInt16)tag, out srcTag))
                 {
                     TagPrefixes prefix = TagConverter.ExtractTagPrefix(srcTag);
                     if (prefix == TagPrefixes.VibroParameterTag)

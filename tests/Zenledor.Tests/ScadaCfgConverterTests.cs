@@ -103,7 +103,7 @@ namespace Zenledor.Tests
         public void TagAbove65535IsMarkedNotConvertedAndTheFilesStillConvert()
         {
             string inspFile = Path.Combine(m_Src, "svid2_inspection.xml");
-            File.WriteAllText(inspFile, File.ReadAllText(inspFile).Replace("[205] &gt; 500", "[70000] &gt; 500"));
+            File.WriteAllText(inspFile, File.ReadAllText(inspFile).Replace("[205] &gt; 500", "[70000] &gt; 500").Replace("[400]", "[65530-65535]"));
             string fcalcFile = Path.Combine(m_Src, "sdko2_fcalculator.xml");
             File.WriteAllText(fcalcFile, File.ReadAllText(fcalcFile).Replace("T401", "T70000"));
             Dictionary<string, IFileConversionInfo> results;
@@ -112,6 +112,7 @@ namespace Zenledor.Tests
             Assert.Equal(FileConversionResult.Converted, byName["svid2_inspection.xml"]);
             Assert.StartsWith("#NOT CONVERTED#", Load("svid2_inspection.xml").SelectSingleNode("//Criteria/Criterion[@ID=2]/@Expression").Value);
             Assert.Contains(results[inspFile].Warnings, w => w.Contains("70000"));
+            Assert.Contains(results[inspFile].Warnings, w => w.Contains("65530-65535"));
 
             Assert.Equal(FileConversionResult.Converted, byName["sdko2_fcalculator.xml"]);
             Assert.StartsWith("#NOT CONVERTED#", Load("sdko2_fcalculator.xml").SelectSingleNode("//Formula[@Order=4]").InnerText);
