@@ -150,6 +150,7 @@ namespace Zenledor.DomainObjects {
             m_HighFrequency = br.ReadSingle();
             // Cast without a range check, so an unknown number is kept as an undefined enum value.
             m_AverageType = (AverageTypes)br.ReadInt32();
+            m_AverageNumber = br.ReadInt32();
         }
 
         public override void WriteToStream(IASTDSerializerManager mng, BinaryWriter bw) {
@@ -157,6 +158,7 @@ namespace Zenledor.DomainObjects {
             bw.Write(m_LowFrequency);
             bw.Write(m_HighFrequency);
             bw.Write((int)m_AverageType);
+            bw.Write(m_AverageNumber);
         }
         #endregion
     }

@@ -23,15 +23,18 @@ namespace Zenledor.Tests
                 BinaryWriter bw = new BinaryWriter(stream);
                 writer.WriteListObjectsToStream(graph, bw);
                 writer.WriteObjectToStream(new Tag1("V1H2"), bw);
+                writer.WriteObjectToStream(new BumpTestProperties { AverageNumber = 8, StartThreshold = 0.5f }, bw);
             }
             stream.Position = 0;
             List<object> read;
             Tag1 tag;
+            BumpTestProperties bump;
             using (ASTDSerializerManager reader = new ASTDSerializerManager())
             {
                 BinaryReader br = new BinaryReader(stream);
                 read = (List<object>)reader.ReadListObjectsFromStream(br, typeof(List<object>), typeof(WaveProperties));
                 tag = (Tag1)reader.ReadObjectFromStream(br, typeof(Tag1));
+                bump = (BumpTestProperties)reader.ReadObjectFromStream(br, typeof(BumpTestProperties));
             }
 
             Assert.Equal(4, read.Count);
@@ -42,6 +45,7 @@ namespace Zenledor.Tests
             Assert.Equal(new object[] { "wave", 1000f, 2048, "spectrum", "other" },
                 new object[] { wave.Name, wave.HighFrequency, wave.Samples, wave.Spectrum.Name, ((WaveProperties)read[1]).Name });
             Assert.Equal("V1H2", tag.TagTextID);
+            Assert.Equal(new object[] { 8, 0.5f }, new object[] { bump.AverageNumber, bump.StartThreshold });
         }
 
         private static T Reserialized<T>(T value)
