@@ -120,7 +120,11 @@ namespace Zenledor.VD_SCADA_CliSrvCommon
                             else
                             {
                                 propertySet = subtree.Name;
-                                contentExpected = true;
+                                contentExpected = !subtree.IsEmptyElement;
+                                // A self-closing element has neither text nor an end element: it
+                                // is a property set with an empty value.
+                                if (subtree.IsEmptyElement)
+                                    properties.WriteProperties(propertySet, String.Empty);
                             }
                             break;
                         case XmlNodeType.EndElement:

@@ -53,6 +53,7 @@ namespace Zenledor.Tests
             var storage = new PropertiesXmlStorage(file, true);
             storage.GetPropertySetStorage("Sub").GetPropertySetStorage("Deep").GetPropertySets().WriteProperties("R", "r");
             storage.GetPropertySetStorage("Sub").GetPropertySets().WriteProperties("Q", "q");
+            storage.GetPropertySetStorage("Sub").GetPropertySets().WriteProperties("Empty", "");
             storage.GetPropertySetStorage("Sub2").GetPropertySets().WriteProperties("Z", "z");
             storage.GetPropertySets().WriteProperties("P1", "1");
             storage.GetPropertySets().WriteProperties("P2", "2");
@@ -64,6 +65,7 @@ namespace Zenledor.Tests
             Assert.Equal(new[] { "P1", "P2", "P3" }, reloaded.GetPropertySets().EnumPropertySetNames());
             Assert.Equal("r", reloaded.GetExistingPropertySetStorage("Sub").GetExistingPropertySetStorage("Deep").GetPropertySets().ReadProperties("R"));
             Assert.Equal("q", reloaded.GetExistingPropertySetStorage("Sub").GetPropertySets().ReadProperties("Q"));
+            Assert.Equal("", reloaded.GetExistingPropertySetStorage("Sub").GetPropertySets().ReadProperties("Empty"));
             Assert.Equal("z", reloaded.GetExistingPropertySetStorage("Sub2").GetPropertySets().ReadProperties("Z"));
         }
 
