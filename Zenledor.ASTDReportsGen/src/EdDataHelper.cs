@@ -99,7 +99,7 @@ namespace Zenledor.ASTDReportsGen
                 case DataTypes.WordParam: return m_EdData.GetValueAsWord(tag1);
                 // Convert.ToInt32 throws OverflowException for values outside the Int32 range.
                 case DataTypes.DataTypeInteger: return Convert.ToInt32(m_EdData.GetValueAsDword(tag1));
-                case DataTypes.DataTypeFileTime: return Convert.ToInt32(m_EdData.GetValueAsFileTime(tag1));
+                case DataTypes.DataTypeFileTime: return unchecked((int)m_EdData.GetValueAsFileTime(tag1));
                 default: throw new InvalidCastException("EdDataHelper.GetDiscreteValue");
             }
         }
